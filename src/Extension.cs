@@ -1,0 +1,13 @@
+using UnityEngine;
+
+public static class  Extension{
+
+    //-------------------------
+    // Check StringFormat
+    //-------------------------
+    public static string Format(this string str, params string[] param)
+    {
+        string tmpStr = string.Format(str, param);
+        return tmpStr;
+    }
+}

@@ -1,0 +1,186 @@
+using UnityEngine;
+using System.Collections.Generic;
+
+using Parse;
+using Facebook;
+
+public class LAPAvatarRewardPopup : Singleton<LAPInfoSkillPopup>
+{
+    exAtlas _uiAtlas;
+
+    exSpriteFont _goldSprFnt;
+    exSpriteFont _silverSprFnt;
+    exSpriteFont _bronzeSprFnt;
+    exSpriteFont _avatarName;
+
+    public Texture2D _defaultTexture;
+
+    string _userId;
+    string _userName;
+    Texture _userTexture;
+
+    public string userId
+    {
+        get { return _userId; }
+        set { _userId = value; }
+    }
+
+    public string userName
+    {
+        get { return _userName; }
+        set 
+        { 
+            _userName = value;
+
+            if (_avatarName == null)
+                _avatarName = GameObject.Find("avatarName").GetComponent<exSpriteFont>();
+
+            // Shows only the first word of the name. Words of 10 or more characters are cut to 8
+            // plus "..", e.g. "Christopher" becomes "Christop..".
+            if (_userName.Length > 0)
+            {
+                string[] _avatarArray = _userName.Split(' ');
+
+                if(_avatarArray[0].Length < 10)
+                _avatarName.text = _avatarArray[0];
+                else
+                    _avatarName.text = _avatarArray[0].Substring(0,8) +"..";
+            }
+        }
+    }
+
+    public Texture userTexture
+    {
+        set
+        {
+            _userTexture = value;
+
+            GameObject _avatarCard = transform.Find("avatarSlotPF").gameObject;
+            GameObject _avatarPicObj = _avatarCard.transform.Find("avatarPic").gameObject;
+            _avatarPicObj.renderer.material.mainTexture = _userTexture;
+        }
+
+        get { return _userTexture; }
+    }
+
+    /// <summary>
+    /// Resets to the placeholder each time the popup opens, so a previous friend's picture and name
+    /// do not appear while the new ones load.
+    /// </summary>
+    void OnEnable()
+    {
+        userTexture = _defaultTexture;
+        userName = "loading..";
+    }
+
+    public void SearchComponent()
+    {
+
+        if (!_goldSprFnt)
+            _goldSprFnt = transform.FindChild("goldRewardFnt").GetComponent<exSpriteFont>();
+
+        if (!_silverSprFnt)
+            _silverSprFnt = transform.FindChild("silverRewardFnt").GetComponent<exSpriteFont>();
+
+        if (!_bronzeSprFnt)
+            _bronzeSprFnt = transform.FindChild("bronzeRewardFnt").GetComponent<exSpriteFont>();
+
+        if (!_uiAtlas)
+            _uiAtlas = LAPMainControl.instance.UIAtlas;
+    }
+
+    /// <summary>
+    /// Trophy counts go through the shared player info object, so calling this overwrites the gold,
+    /// silver and bronze values held there. Without a "Trophy" key every count shows 0.
+    /// </summary>
+    public void ShowTrophy(ParseObject friendData)
+    {
+        SearchComponent();
+
+        if(friendData.ContainsKey("Trophy"))
+        {
+            LAPPlayerInfo.instance.setTrophy(friendData.Get<string>("Trophy"));
+
+            _goldSprFnt.text = LAPPlayerInfo.instance.gTrophy.ToString();
+            _silverSprFnt.text = LAPPlayerInfo.instance.sTrophy.ToString();
+            _bronzeSprFnt.text = LAPPlayerInfo.instance.bTrophy.ToString();
+
+        }
+
+        else
+        {
+            _goldSprFnt.text = "0";
+            _silverSprFnt.text = "0";
+            _bronzeSprFnt.text = "0";
+        }
+
+        if(friendData.ContainsKey("FBId"))
+        {
+            setAvatar(friendData.Get<string>("FBId"));
+        }
+    }
+
+    public void setAvatar(string id)
+    {
+        _userId = id;
+        
+        FBUtil.TextureCallback _textureCallback = delegate(Texture t)
+        {
+            userTexture = t;
+        };
+
+        
+		// A cached texture is used when present; otherwise the picture is fetched asynchronously
+		// and applied when the callback runs.
+		if(!LAPPlayerInfo.instance.fbIdToTextureDic.ContainsKey(id))
+		{
+        	StartCoroutine(FBUtil.GetPictureTexture(id, 128, 128, null, true, _textureCallback));
+		}
+		else
+		{
+			userTexture = LAPPlayerInfo.instance.fbIdToTextureDic[id];
+		}
+
+		if(LAPPlayerInfo.instance.friendIdToName.ContainsKey(id))
+		{
+			setAvatarName(LAPPlayerInfo.instance.friendIdToName[id]);
+		}
+		else
+		{
+			getFbNameFromId();
+		}
+    }
+
+	/// <summary>
+	/// Caches the shortened display text, not the full name, under the current _userId.
+	/// </summary>
+	void setAvatarName(string name)
+	{
+		userName = name;
+		
+		if(!LAPPlayerInfo.instance.friendIdToName.ContainsKey(_userId))
+		LAPPlayerInfo.instance.friendIdToName.Add(_userId,_avatarName.text);
+	}
+	
+	public void getFbNameFromId()
+	{
+		if(!LANetWork.instance.isConnectedToInternet)
+			return;
+		
+		// The response is expected to contain a "name" field; a response without it throws a
+		// KeyNotFoundException.
+		FB.API(_userId+"?fields=name",Facebook.HttpMethod.GET,delegate (FBResult r){
+		var dict2 = Facebook.MiniJSON.Json.Deserialize(r.Text) as Dictionary<string, object>;
+		
+		var fbNameObj = dict2["name"];
+		var fbNameStr = fbNameObj.ToString();
+			
+		setAvatarName(fbNameStr);
+		
+	    });
+	}
+    void onTextureLoaded(Texture t)
+    {
+        userTexture = t;
+    }
+}

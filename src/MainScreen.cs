@@ -1,0 +1,9 @@
+using UnityEngine;
+
+
+/// <summary>
+/// Component attached to the main screen; it has no members.
+/// </summary>
+public class MainScreen : MonoBehaviour 
+{
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class RotateSample : MonoBehaviour {
+
+	void Start () {
+		// Rocks a quarter turn about x and back forever, starting after 0.4 seconds.
+		iTween.RotateBy(gameObject, iTween.Hash("x", .25, "easeType", "easeInOutBack",
+			                                 "loopType", "pingPong", "delay", .4));
+	}
+}
