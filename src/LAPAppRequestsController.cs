@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System;
-using Kiss.Event;
 
 /// <summary>
 /// Keeps the incoming social gift requests by id, and deletes them through the Facebook Graph API,

@@ -66,12 +66,23 @@ public class LAPMainControl : Singleton<LAPMainControl>
 
     void OnApplicationPause(bool pauseStatus)
     {
+        if (pauseStatus)
+        {
+            _pauseTime = DateTime.Now;
+            Singleton<LAPPlayerInfo>.instance.saveHeartTime();
+        }
+        else
+        {
+            _resumeTime = DateTime.Now;
+            Singleton<LAPPlayerInfo>.instance.checkPauseIncreaseHeart(_resumeTime - _pauseTime);
+        }
     }
 
     void OnApplicationQuit()
     {
         // Saves prefs on quit so tip flags and other values written during the session are not
         // lost.
+        Singleton<LAPPlayerInfo>.instance.saveHeartTime();
         PlayerPrefs.Save();
     }
 

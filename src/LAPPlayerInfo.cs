@@ -612,6 +612,12 @@ public class LAPPlayerInfo : Singleton<LAPPlayerInfo>
 		}
 	}
 
+	public void saveHeartTime(){
+		lastTimePlayed = DateTime.Now.Ticks.ToString();
+		Singleton<LAPSaveGameManager>.instance.setIntPlayerPref(LAPSaveGameManager.HEART_TIME_MINUTE,_countTimeMinuteToAddHeart);
+		Singleton<LAPSaveGameManager>.instance.setIntPlayerPref(LAPSaveGameManager.HEART_TIME_SECOND,_countTimeSecondToAddHeart);
+	}
+
 	public void checkPauseIncreaseHeart(TimeSpan span){
 		// Reloads the saved heart count, but keeps the countdown minute and second held in memory
 		// from before the pause.
@@ -1000,6 +1006,7 @@ public class LAPPlayerInfo : Singleton<LAPPlayerInfo>
 	void setSkillpointInStart(){
 		foreach(string skillStr in SKILLLIST){
 			_skillNameToLevel[skillStr] = Singleton<LAPSaveGameManager>.instance.getIntPlayerPref(skillStr);
+			skillUsed += _skillNameToLevel[skillStr];
 		}
 	}
 

@@ -309,7 +309,7 @@ public class LAPSimpleBt : Button {
             Singleton<SelectSkillScreen>.instance.showRefreshSkillG();
         }
         else if (buttonName == "refreshSkill") {
-            return;
+            Singleton<SelectSkillScreen>.instance.refreshSkill();
         }
         else if (buttonName == "noRefreshBT") {
             Singleton<SelectSkillScreen>.instance.hideRefreshSkillG();
@@ -423,6 +423,7 @@ public class LAPSimpleBt : Button {
             Singleton<LAPUpMain>.instance.disableAllBt();
             Singleton<SelectSkillScreen>.instance.hideSkillPackPopup(false);
             Singleton<SelectSkillScreen>.instance.ShowLoadingIcon();
+            Singleton<LAStoreKit>.instance.restorePurchase();
         }
         else if (buttonName == "closeSkillPackBT") {
             Singleton<SelectSkillScreen>.instance.hideSkillPackPopup(true);

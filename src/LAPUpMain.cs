@@ -289,7 +289,10 @@ public class LAPUpMain : Singleton<LAPUpMain> {
 
 	public void showShopCrystalG()
 	{
-		
+		_purchaseCrystalGObj.SetActive(true);
+		_purchaseCrystalCo.findSetObj();
+		_purchaseCrystalCo.showblackAlpha();
+		disableAllBt();
 	}
 	public void hideShopCrystalG()
 	{

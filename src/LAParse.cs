@@ -405,6 +405,7 @@ public class LAParse : Singleton<LAParse>
 			_userDataPObj["IdSendHeart"] = friendStr;
 			_userDataPObj["ResetDate"] = DateTime.Now.ToString();
 			_userDataPObj.SaveAsync();
+			_isSavingSendHeart = false;
 		}
 		else
 		{
@@ -430,6 +431,7 @@ public class LAParse : Singleton<LAParse>
 						_userDataPObj = newData;
 						_userDataPObj.SaveAsync();
 					}
+					_isSavingSendHeart = false;
 				});
 		}
 	}

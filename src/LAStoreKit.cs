@@ -1,5 +1,7 @@
 using UnityEngine;
+using System.Collections.Generic;
 using System.Security.Cryptography;
+using Store;
 
 public class LAStoreKit : Singleton<LAStoreKit>
 {
@@ -30,8 +32,48 @@ public class LAStoreKit : Singleton<LAStoreKit>
         }
     }
 
+    // Crystal packs of the shop: crystals given by buy01..buy03; the price tier is the place (1..3).
+    private static readonly string[] CRYSTAL_PACK_IDS = { "buy01", "buy02", "buy03" };
+    private static readonly int[] CRYSTAL_PACK_AMOUNTS = { 5000, 12000, 30000 };
+
     public void buyItem(string itemId)
     {
+        Billing.Purchase(this, itemId, onBuyItemAnswer);
+    }
+
+    private void onBuyItemAnswer(string itemId, bool paid)
+    {
+        int pack = System.Array.IndexOf(CRYSTAL_PACK_IDS, itemId);
+        if (paid && pack >= 0)
+        {
+            addCoin(CRYSTAL_PACK_AMOUNTS[pack]);
+            savePurchaseCount(pack + 1);
+        }
+        else if (paid && itemId == "skillBonusPack")
+        {
+            Singleton<LAParse>.instance.saveSkillPackPurchase(Singleton<LAPPlayerInfo>.instance.currentBonusSkillPoint + 1);
+        }
+        else if (paid && itemId == "maxSkillPoint")
+        {
+            Singleton<LAParse>.instance.saveSkillPackPurchase(LAPSetting.MAX_BONUS_SKILL_POINT);
+        }
+        hideLoadingIcon();
+        enablePopup();
+        if (paid && pack >= 0)
+        {
+            showBuySuccess();
+        }
+    }
+
+    public void restorePurchase()
+    {
+        Billing.Restore(this, onRestoreAnswer);
+    }
+
+    // Only maxSkillPoint is given back: crystals and single bonus points are used up when bought.
+    private void onRestoreAnswer(List<string> itemIds)
+    {
+        onBuyItemAnswer("maxSkillPoint", itemIds.Contains("maxSkillPoint"));
     }
 
     /// <summary>
@@ -52,6 +94,19 @@ public class LAStoreKit : Singleton<LAStoreKit>
         {
             return;
         }
+        _isBuying = true;
+        Billing.Purchase(this, heartId, onBuyHeartAnswer);
+    }
+
+    private void onBuyHeartAnswer(string heartId, bool paid)
+    {
+        if (paid)
+        {
+            Singleton<LAPPlayerInfo>.instance.heartCount = Singleton<LAPPlayerInfo>.instance.maxHeart;
+        }
+        _isBuying = false;
+        hideLoadingIcon();
+        enablePopup();
     }
 
     private void hideLoadingIcon()

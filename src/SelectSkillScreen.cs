@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using Kiss.Event;
 
 /// <summary>
 /// Pre-match skill screen: spends skill points, toggles skills into five slots and shows the

@@ -1,0 +1,59 @@
+// Stand-in for the ex2D plug-in's exPlane, exSpriteBase, exSprite and exSpriteFont: sprite state (atlas and
+// index, colours, text, offset, size, scale) with nothing drawn. Each sprite carries a MeshRenderer, so that
+// renderer.enabled shows or hides it.
+using System;
+using UnityEngine;
+
+[RequireComponent(typeof(MeshRenderer))]
+public class exPlane : MonoBehaviour
+{
+	public Vector2 offset = Vector2.zero;
+	public float width;
+	public float height;
+}
+
+public class exSpriteBase : exPlane
+{
+	public Vector2 scale = Vector2.one;
+}
+
+public class exSprite : exSpriteBase
+{
+	public Color color = Color.white;
+	public exAtlas atlas;
+	public int index = -1;
+
+	// The atlas's name for the shown sprite, or null.
+	public string spriteName
+	{
+		get
+		{
+			if (atlas == null || index < 0 || index >= atlas.names.Count)
+				return null;
+			return atlas.names[index];
+		}
+	}
+
+	public void SetSprite(exAtlas atlas, int index)
+	{
+		SetSprite(atlas, index, false);
+	}
+
+	// Shows sprite number index of the atlas; an index the atlas lacks is an error.
+	public void SetSprite(exAtlas atlas, int index, bool useTextureOffset)
+	{
+		if (atlas == null)
+			throw new ArgumentNullException("atlas");
+		if (index < 0 || index >= atlas.names.Count)
+			throw new ArgumentOutOfRangeException("index", "atlas '" + atlas.name + "' has no sprite " + index);
+		this.atlas = atlas;
+		this.index = index;
+	}
+}
+
+public class exSpriteFont : exSpriteBase
+{
+	public string text = "";
+	public Color topColor = Color.white;
+	public Color botColor = Color.white;
+}
