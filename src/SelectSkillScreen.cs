@@ -293,7 +293,7 @@ public class SelectSkillScreen : Singleton<SelectSkillScreen> {
     public void refreshSkill() {
         unequipAllSkill();
         resetSkillPoint();
-        hideRefreshSkillNoEnable();
+        hideRefreshSkillG();
     }
 
     public void showInfoSetG(string skillSlug) {

@@ -54,10 +54,12 @@ namespace Parse
 			return new ParseQuery<T>(_className, _conditions, _orderKey, _orderDescending, count);
 		}
 
-		// The first matching row, or null when none matches.
+		// The first matching row; when none matches the task fails, as the callers' IsFaulted checks expect.
 		public Task<T> FirstAsync()
 		{
 			T first = Run().FirstOrDefault();
+			if (first == null)
+				return Task.FromException<T>(new InvalidOperationException("No results matched the query."));
 			return Task.FromResult(first);
 		}
 

@@ -59,12 +59,9 @@ namespace StandInPlayer
 		private static void TapObject(GameObject target)
 		{
 			Input.mouseButtonDown = true;
-			Engine.SendMessage(target, "OnMouseDown");
-			Engine.Step(FrameTime);
+			Engine.Step(FrameTime, () => Engine.SendMessage(target, "OnMouseDown"));
 			Input.mouseButtonDown = false;
-			if (target)
-				Engine.SendMessage(target, "OnMouseUp");
-			Engine.Step(FrameTime);
+			Engine.Step(FrameTime, () => { if (target) Engine.SendMessage(target, "OnMouseUp"); });
 		}
 
 		/// <summary>One finger that touches the middle of the screen, moves by (dx, dy) pixels and lifts.</summary>
@@ -84,13 +81,12 @@ namespace StandInPlayer
 
 		public static void Pause()
 		{
-			Engine.Broadcast("OnApplicationPause", true);
+			Engine.Step(FrameTime, () => Engine.Broadcast("OnApplicationPause", true));
 		}
 
 		public static void Resume()
 		{
-			Engine.Broadcast("OnApplicationPause", false);
-			Engine.Step(FrameTime);
+			Engine.Step(FrameTime, () => Engine.Broadcast("OnApplicationPause", false));
 		}
 
 		/// <summary>The current screen, what each active object shows, and the board during a round.</summary>
