@@ -29,11 +29,18 @@ namespace StandInPlayer
 				Engine.Step(FrameTime);
 		}
 
-		/// <summary>Taps the active object of that name (or path ending) whose collider is enabled.</summary>
+		/// <summary>Taps the active object of that name (or path ending) whose collider is enabled, else the GUI button
+		/// of that text.</summary>
 		public static bool Tap(string name)
 		{
 			GameObject target = Engine.Objects.FirstOrDefault(o => o && o.activeInHierarchy && o.collider != null
 				&& o.collider.enabled && (o.name == name || ("/" + ScreenLoader.PathOf(o)).EndsWith("/" + name)));
+			if (target == null && GUILayout.drawn.Contains("[" + name + "]"))
+			{
+				GUILayout.Press(name);
+				Engine.Step(FrameTime);
+				return true;
+			}
 			if (target == null)
 			{
 				Debug.Log("tap: nothing to tap named " + name);
@@ -110,6 +117,8 @@ namespace StandInPlayer
 					text.Append(" clip=" + anim.GetCurrentClipName());
 				text.AppendLine();
 			}
+			foreach (string gui in GUILayout.drawn)
+				text.AppendLine("  gui: " + gui);
 			if (Application.loadedLevelName == LAPScreenControl.GAMEPLAYSCREEN && Singleton<DiamondControl>.instance != null)
 			{
 				DiamondControl board = Singleton<DiamondControl>.instance;
