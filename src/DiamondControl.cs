@@ -2725,6 +2725,7 @@ public class DiamondControl : Singleton <DiamondControl>
                 changeColorDiamond(changeGemToColor,
                     changeGemToColor.row, changeGemToColor.col,
                     changeGemCO.color);
+                start++;
             }
         }
         else
