@@ -1447,7 +1447,10 @@ public class LAPPlayerInfo : Singleton<LAPPlayerInfo>
 	}
 	
 	public void addFriendIdToScoreDic(string userId,int friendScore){
-
+		if(_friendIdToScoreDic.ContainsKey(userId) && _scoreFriendToFriendIdListDic.ContainsKey(_friendIdToScoreDic[userId])){
+			_scoreFriendToFriendIdListDic[_friendIdToScoreDic[userId]].Remove(userId);
+			_scoreFriendList.Remove(_friendIdToScoreDic[userId]);
+		}
 		_friendIdToScoreDic[userId] = friendScore;
 		if( _scoreFriendToFriendIdListDic.ContainsKey(friendScore)){
 				_scoreFriendToFriendIdListDic[friendScore].Add(userId);

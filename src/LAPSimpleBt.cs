@@ -220,7 +220,7 @@ public class LAPSimpleBt : Button {
         else if (buttonName == "sendHeartBackBT") {
             if (_msgPopup.everPan)
                 return;
-            Singleton<LAPFacebook>.instance.callFBToSendReq(_id);
+            Singleton<LAPFacebook>.instance.callFBToSendReq(transform.parent.GetComponent<LAPAppReqShow>().userId);
             // The request is removed from the popup straight after sending back, without waiting
             // for the Facebook result.
             _msgPopup.removeAppReq(_id);

@@ -216,6 +216,9 @@ namespace Facebook
 
 				if (method == HttpMethod.GET && parts.Length == 2 && parts[1] == "picture")
 					return new GraphAnswer { IsPicture = true };
+				// Graph API v1.0 gave a user's public fields (id, name) by id without an access token.
+				if (asUser == null && method == HttpMethod.GET && parts.Length == 1 && parts[0] != "me" && parts[0] != "app" && parts[0] != "fql")
+					return UserFields(FindUser(parts[0]), Arg(args, "fields"));
 				if (asUser == null)
 					return Error("An active access token must be used to query information about the current user.", "OAuthException");
 
