@@ -63,7 +63,8 @@ namespace StandInPlayer
 			return true;
 		}
 
-		private static void TapObject(GameObject target)
+		/// <summary>A tap on one given object (rows whose buttons share a name).</summary>
+		public static void TapObject(GameObject target)
 		{
 			Input.mouseButtonDown = true;
 			Engine.Step(FrameTime, () => Engine.SendMessage(target, "OnMouseDown"));
@@ -112,7 +113,7 @@ namespace StandInPlayer
 				text.Append("  " + ScreenLoader.PathOf(go) + " (" + p.x.ToString("0", CultureInfo.InvariantCulture) + ","
 					+ p.y.ToString("0", CultureInfo.InvariantCulture) + ")");
 				if (font != null)
-					text.Append(" text=\"" + font.text + "\"");
+					text.Append(" text=\"" + font.text.Replace("\n", "\\n") + "\"");
 				if (anim != null && anim.IsPlaying())
 					text.Append(" clip=" + anim.GetCurrentClipName());
 				text.AppendLine();

@@ -156,9 +156,9 @@ public class IntroAndRankingTests : GameTest
 		LoginWithFriendRows();
 		GamePlayer.Tap("friendRankingBT");
 		GamePlayer.Wait(1f);
-		TapOn(SendHeartButton("1000101"));
+		GamePlayer.TapObject(SendHeartButton("1000101"));
 		GamePlayer.Wait(0.5f);
-		TapOn(SendHeartButton("1000103"));
+		GamePlayer.TapObject(SendHeartButton("1000103"));
 		GamePlayer.Wait(0.5f);
 
 		Assert.Equal(new[] { "1000101", "1000103" }, FBStandIn.Requests.Where(r => r.Data == "type:send,obj:heart").Select(r => r.To));
@@ -227,12 +227,12 @@ public class IntroAndRankingTests : GameTest
 		GamePlayer.Wait(0.5f);
 		List<LAPAppReqShow> rows = GameObject.Find("slotMsgSet").GetComponentsInChildren<LAPAppReqShow>().OrderByDescending(r => r.transform.position.y).ToList();
 		Assert.Equal(new[] { "you recieve heart \n from Mira.", "help! Theo\n is out of heart." }, rows.Select(r => Text(r, "textSprFnt")));
-		TapOn(rows[0].transform.Find("okayBT").gameObject);
+		GamePlayer.TapObject(rows[0].transform.Find("okayBT").gameObject);
 		Assert.True(rows[0].transform.Find("okay").gameObject.activeSelf);
 		Assert.True(GamePlayer.Tap("acceptSelectBT"));
 		Assert.Equal(3, The<LAPPlayerInfo>().heartCount);
 
-		TapOn(rows[1].transform.Find("sendbackBT").gameObject);
+		GamePlayer.TapObject(rows[1].transform.Find("sendbackBT").gameObject);
 		GamePlayer.Wait(0.5f);
 		Assert.Equal(4, The<LAPPlayerInfo>().heartCount);
 		// Theo gets a heart ("type:send") and the reply ("type:sendback").
@@ -279,7 +279,7 @@ public class IntroAndRankingTests : GameTest
 		List<LAPInviteSelectSlot> slots = GameObject.Find("invitePanSet").GetComponentsInChildren<LAPInviteSelectSlot>().ToList();
 		Assert.Equal(LAPSetting.INVITE_LIST_NUMBER, slots.Count);
 		GameObject first = slots[0].transform.Find("selectFriendInviteBT").gameObject;
-		TapOn(first);
+		GamePlayer.TapObject(first);
 		Assert.False(first.activeSelf);
 		Assert.Equal("1000201", FBStandIn.Requests.Single().To);
 
@@ -411,15 +411,6 @@ public class IntroAndRankingTests : GameTest
 	private static ParseObject MyRow()
 	{
 		return ParseStore.Rows("UserData").First(r => r.Get<string>("FBId") == "1000001");
-	}
-
-	// The player's tap (GamePlayer.Tap) on one object, for rows whose buttons share a name.
-	private static void TapOn(GameObject target)
-	{
-		Input.mouseButtonDown = true;
-		Engine.Step(GamePlayer.FrameTime, () => Engine.SendMessage(target, "OnMouseDown"));
-		Input.mouseButtonDown = false;
-		Engine.Step(GamePlayer.FrameTime, () => Engine.SendMessage(target, "OnMouseUp"));
 	}
 
 	// The player's requests still on the Graph stand-in.

@@ -40,7 +40,7 @@ public class RankingExtrasTests : GameTest
 		LogInToRanking();
 
 		LAPFacebookData mira = Engine.Objects.Select(o => o.GetComponent<LAPFacebookData>()).First(d => d != null && d.userId == "1000101");
-		TapObject(mira.transform.Find("rewardBT").gameObject);
+		GamePlayer.TapObject(mira.transform.Find("rewardBT").gameObject);
 		GamePlayer.Wait(0.2f);
 
 		Assert.True(Shown("avatarRewardGroup"));
@@ -416,14 +416,5 @@ public class RankingExtrasTests : GameTest
 	private static string Text(string path)
 	{
 		return Find(path).GetComponent<exSpriteFont>().text;
-	}
-
-	// A tap on one given object (GamePlayer.Tap takes the first of a name; ranking rows share theirs).
-	private static void TapObject(GameObject target)
-	{
-		Input.mouseButtonDown = true;
-		Engine.Step(GamePlayer.FrameTime, () => Engine.SendMessage(target, "OnMouseDown"));
-		Input.mouseButtonDown = false;
-		Engine.Step(GamePlayer.FrameTime, () => Engine.SendMessage(target, "OnMouseUp"));
 	}
 }
