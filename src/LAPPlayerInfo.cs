@@ -1447,6 +1447,7 @@ public class LAPPlayerInfo : Singleton<LAPPlayerInfo>
 	}
 	
 	public void addFriendIdToScoreDic(string userId,int friendScore){
+
 		if(_friendIdToScoreDic.ContainsKey(userId) && _scoreFriendToFriendIdListDic.ContainsKey(_friendIdToScoreDic[userId])){
 			_scoreFriendToFriendIdListDic[_friendIdToScoreDic[userId]].Remove(userId);
 			_scoreFriendList.Remove(_friendIdToScoreDic[userId]);
