@@ -4,7 +4,6 @@ namespace UnityEngine
 	public class Camera : Behaviour
 	{
 		public float orthographicSize = 5f;
-		public bool orthographic = true;
 
 		// The first enabled camera on an active object tagged "MainCamera", else the first enabled camera.
 		public static Camera main

@@ -98,20 +98,6 @@ namespace UnityEngine
 			return _ints.ContainsKey(key) || _floats.ContainsKey(key) || _strings.ContainsKey(key);
 		}
 
-		public static void DeleteKey(string key)
-		{
-			Load();
-			Forget(key);
-		}
-
-		public static void DeleteAll()
-		{
-			Load();
-			_ints.Clear();
-			_floats.Clear();
-			_strings.Clear();
-		}
-
 		// Writes every value to FilePath.
 		public static void Save()
 		{

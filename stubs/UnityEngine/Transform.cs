@@ -143,16 +143,6 @@ namespace UnityEngine
 			}
 		}
 
-		public int childCount
-		{
-			get { return children.Count; }
-		}
-
-		public Transform GetChild(int index)
-		{
-			return children[index];
-		}
-
 		// A direct child by name, or a path "a/b" of children; inactive children are found too.
 		public Transform Find(string name)
 		{
