@@ -196,7 +196,7 @@ public class Ads : Singleton<Ads>
 
     /// <summary>
     /// Shows a cached ad on the loading screen. When no ad URLs are known, the continue button
-    /// reappears after 8 seconds unless isNeedShowBT is set.
+    /// reappears after 8 seconds if isNeedShowBT is set.
     /// </summary>
     public void setLoadingShowAds(bool isNeedShowBT = false)
     {
@@ -209,7 +209,7 @@ public class Ads : Singleton<Ads>
         {
             hideAds();
 
-            if (!isNeedShowBT)
+            if (isNeedShowBT)
             {
                 // The frame counter and Invoke both call invokeShowBT; the frame count assumes
                 // about 60 fps, so whichever fires first shows the button.
@@ -250,6 +250,10 @@ public class Ads : Singleton<Ads>
 
     void invokeShowBT()
     {
+        // Whichever of Invoke and the frame counter fires first shows the button; the other is dropped.
+        _delayShow = 0;
+        CancelInvoke("invokeShowBT");
+
         if (_loadingGroupObj == null)
             _loadingGroupObj = GameObject.Find("loadingGroup");
 

@@ -1687,6 +1687,10 @@ public class DiamondControl : Singleton <DiamondControl>
 
         foreach (LAPDiamond changeCO in tgList)
         {
+            // A bomb UFO held back for its upgrade blast stays on the board: its cell is not empty.
+            if (_gemCoForUpgardeUFOList.Contains(changeCO))
+                continue;
+
             _col2FallList.Add(changeCO.col);
 
             if (_colToCountRowDelete.ContainsKey(changeCO.col)

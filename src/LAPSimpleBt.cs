@@ -494,6 +494,7 @@ public class LAPSimpleBt : Button {
             Singleton<RankingScreen>.instance.showLoading(true);
             Singleton<RankingScreen>.instance.isInGlobalRanking = true;
             Singleton<RankingScreen>.instance.setRankingBT();
+            Singleton<LAPPlayerInfo>.instance.resetFriend();
             Singleton<LAParse>.instance.loadGlobalRanking();
         }
         else if (buttonName == "friendRankingBT") {

@@ -48,7 +48,18 @@ public class LAParse : Singleton<LAParse>
 			                   .WhereEqualTo ("FBId", userId);
 
 		query.FirstAsync ().ContinueWith (t => {
-			callbackFnc(t.Result);
+			ParseObject userDataIns = null;
+			if(!t.IsFaulted)
+				userDataIns = t.Result;
+
+			//push new userData
+			if(userDataIns == null)
+			{
+				userDataIns = new ParseObject("UserData");
+				userDataIns.Add("FBId", userId);
+				userDataIns.SaveAsync();
+			}
+			callbackFnc(userDataIns);
 		});
 	}
 
@@ -668,6 +679,7 @@ public class LAParse : Singleton<LAParse>
 		if(_friendsParseObjList  != null)
 		{
 			_isSetFriendsScoreFinish = true;
+			int oldRank = Singleton<LAPPlayerInfo>.instance.rank;
 			foreach(ParseObject obj in _friendsParseObjList)
 			{
 				int score = 0;
@@ -692,7 +704,6 @@ public class LAParse : Singleton<LAParse>
 				}
 			}
 
-			int oldRank = Singleton<LAPPlayerInfo>.instance.rank;
 			Singleton<LAPPlayerInfo>.instance.setFriendSort();
 			if(oldRank != Singleton<LAPPlayerInfo>.instance.rank)
 			{
@@ -854,7 +865,10 @@ public class LAParse : Singleton<LAParse>
         }
         Singleton<LAPPlayerInfo>.instance.everInvite = data;
 
-        LAPPurchaseCrystalPopup popup = GameObject.Find("PurchaseCrystalGroup").GetComponent<LAPPurchaseCrystalPopup>();
-        popup.CheckInviteCrystalPopup();
+        GameObject obj = GameObject.Find("PurchaseCrystalGroup");
+        if(obj)
+        {
+            obj.GetComponent<LAPPurchaseCrystalPopup>().CheckInviteCrystalPopup();
+        }
     }
 }

@@ -290,26 +290,33 @@ public class GamePlayTests : GameTest
 	}
 
 	// Job 37: back from the results -> the loading group with the ad picture; its continue button appears 5 s later
-	// and goes to RankingScreen.
-	[Fact]
-	public void BackFromResultsShowsTheAdThenContinueGoesToRanking()
+	// (8 s with no ads) and goes to RankingScreen.
+	[Theory]
+	[InlineData(true)]
+	[InlineData(false)]
+	public void BackFromResultsShowsTheAdThenContinueGoesToRanking(bool withAds)
 	{
+		if (!withAds)
+			System.IO.File.WriteAllText(Parse.ParseStore.FilePath, "{\"Ads\":[]}");
 		StartRound(false);
 		EndRoundNow();
+		GamePlayer.Wait(10);
 		Assert.True(Shown("resultSetGroup"));
 		Assert.True(GamePlayer.Tap("resultSet/backBT"));
 		Assert.False(Shown("resultSetGroup"));
 		Assert.True(Shown("loadingGroup"));
-		Assert.NotNull(Find("loadingGroup/adsShow").renderer.material.mainTexture);
+		Assert.Equal(withAds, Shown("adsShow"));
 		Assert.False(Shown("continueBT"));
-		GamePlayer.Wait(5.1f);
+		GamePlayer.Wait(withAds ? 5.1f : 8.1f);
 		Assert.True(GamePlayer.Tap("loadingGroup/continueBT"));
 		Assert.Equal(LAPScreenControl.RANKINGSCREEN, Application.loadedLevelName);
+		GamePlayer.Wait(1);
+		AssertNoExceptions();
 	}
 
 	// Board rules: only edge neighbours of one colour link (a bend links, a diagonal does not); four clear with no UFO,
 	// six leave a bomb UFO and eight a colour UFO on the tapped gem; a UFO fires alone: a bomb clears the 3x3 around
-	// it, a colour UFO every gem of one colour.
+	// it, a colour UFO every gem of one colour; upgraded (UFO upgrade 2) a bomb blasts again where it fell.
 	[Fact]
 	public void GroupShapeAndSizeDecideTheClearAndTheUfo()
 	{
@@ -342,6 +349,16 @@ public class GamePlayTests : GameTest
 		int score = Info.score;
 		TapGem(5, 3);
 		Assert.Contains((Info.score - score) / 5 - 1, counts.Where(c => c.Key != DiamondControl.BOMBCOLOR).Select(c => c.Value).Append(0));
+
+		GamePlayer.Wait(1.2f);
+		SetField(Info, "_upgradeUFO", 2);
+		Paint();
+		Gem(0, 3).setColor(DiamondControl.BOMB);
+		score = Info.score;
+		TapGem(0, 3);
+		GamePlayer.Wait(1.2f);
+		Assert.Equal(score + (6 + 9) * 5, Info.score);
+		Assert.DoesNotContain(AllGems(), gem => gem.isUFOColor);
 		AssertNoExceptions();
 	}
 

@@ -55,12 +55,16 @@ public class IntroAndRankingTests : GameTest
 		AssertNoExceptions();
 	}
 
-	// Job 3: logging in loads the profile, the app requests and the player's Parse row, then the ranking screen.
-	[Fact]
-	public void FacebookLoginLoadsRequestsAndParseDataThenRanking()
+	// Job 3: logging in loads the profile, the app requests and the player's Parse row (a new player gets one and
+	// the start crystals), then the ranking screen.
+	[Theory]
+	[InlineData(true)]
+	[InlineData(false)]
+	public void FacebookLoginLoadsRequestsAndParseDataThenRanking(bool hasRow)
 	{
 		GamePlayer.Boot();
-		SaveRow("1000001", 700, Season(), ("Crystal", 4321), ("Lv", 4));
+		if (hasRow)
+			SaveRow("1000001", 700, Season(), ("Crystal", 4321), ("Lv", 4));
 		GamePlayer.Wait(0.5f);
 		Assert.True(GamePlayer.Tap("FacebookBT"));
 		GamePlayer.Wait(1f);
@@ -71,9 +75,10 @@ public class IntroAndRankingTests : GameTest
 		Assert.Equal(new[] { "5000001_1000001", "5000002_1000001" }, The<LAPAppRequestsController>().appReqIdList);
 		LAPPlayerInfo info = The<LAPPlayerInfo>();
 		Assert.Equal("1000001", info.fbId);
-		Assert.Equal(4321, info.myCrystal);
-		Assert.Equal(4, info.level);
-		Assert.Equal(700, info.highScore);
+		Assert.Equal(hasRow ? 4321 : LAPSetting.START_CRYSTAL, info.myCrystal);
+		Assert.Equal(hasRow ? 4 : 0, info.level);
+		Assert.Equal(hasRow ? 700 : 0, info.highScore);
+		Assert.NotNull(MyRow());
 		Assert.Equal("2", Find("mainUp/SlotMailSet/mailFnt").GetComponent<exSpriteFont>().text);
 		AssertNoExceptions();
 	}
@@ -123,10 +128,12 @@ public class IntroAndRankingTests : GameTest
 		Assert.Equal("1000104", slots.Last().userId);
 		Assert.Equal(rank, The<LAPPlayerInfo>().rank);
 		Assert.Equal(rank, PlayerPrefs.GetInt(LAPSaveGameManager.RANK));
+		Assert.Equal(rank, MyRow().Get<int>("Rank"));
 
 		Assert.True(GamePlayer.Tap("globalRankingBT"));
 		GamePlayer.Wait(1f);
 		Assert.True(The<RankingScreen>().isInGlobalRanking);
+		Assert.Equal(new[] { "1000001", "1000101", "1000102", "1000103", "1000301" }, Slots().Select(s => s.userId).OrderBy(id => id));
 		AssertNoExceptions();
 	}
 
@@ -268,7 +275,7 @@ public class IntroAndRankingTests : GameTest
 
 	// Job 10: INVITE_NOTIF_DAYS after the last invite popup it shows ten friends without the game; one is invited
 	// by selectFriendInviteBT, all by inviteAllBT (INVITE_CRYSTAL_BONUS); the list's inviteBT is the first
-	// invite: bonus once, saved. (LAParse.saveEverInvite then throws, a known oddity: no AssertNoExceptions.)
+	// invite: bonus once, saved.
 	[Fact]
 	public void InvitePopupAndListInviteFriendsAndTheFirstInviteGivesCrystals()
 	{
@@ -298,6 +305,7 @@ public class IntroAndRankingTests : GameTest
 		Assert.True(MyRow().Get<bool>("FirstTimeInvite"));
 		GamePlayer.Tap("inviteBT");
 		Assert.Equal(crystals + 2 * LAPSetting.INVITE_CRYSTAL_BONUS, The<LAPPlayerInfo>().myCrystal);
+		AssertNoExceptions();
 	}
 
 	// Job 11: RATE_NOTIF_DAYS after the last rate-us popup (invite popup not due) it shows; yes opens the page,
