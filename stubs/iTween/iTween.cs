@@ -25,13 +25,15 @@ public class iTween : MonoBehaviour
 	private Vector3 _from;
 	private Vector3 _to;
 	private float _duration;
+	private float _delay;
 	private float _delayLeft;
 	private float _elapsed;
 	private Loop _loop;
 	private bool _begun;
 	private bool _stopped;
 
-	// Moves target's position in a straight line to position over time seconds; replaces a running move.
+	// Moves target's position in a straight line to position over time seconds; replaces a running move unless it
+	// is the same one.
 	public static void MoveTo(GameObject target, Vector3 position, float time)
 	{
 		Launch(target, Kind.Move, false, position, time, 0f, Loop.None);
@@ -74,14 +76,20 @@ public class iTween : MonoBehaviour
 			return;
 		foreach (iTween running in target.GetComponents<iTween>())
 		{
-			if (running._kind == kind)
-				running.Finish();
+			if (running._kind != kind || running._stopped)
+				continue;
+			// An identical tween already running keeps going and the new call is dropped.
+			if (running._relative == relative && running._target == value && running._duration == time
+				&& running._delay == delay && running._loop == loop)
+				return;
+			running.Finish();
 		}
 		iTween tween = target.AddComponent<iTween>();
 		tween._kind = kind;
 		tween._relative = relative;
 		tween._target = value;
 		tween._duration = time;
+		tween._delay = delay;
 		tween._delayLeft = delay;
 		tween._loop = loop;
 	}

@@ -137,7 +137,8 @@ public class IntroAndRankingTests : GameTest
 		AssertNoExceptions();
 	}
 
-	// Job 6: a pan scrolls the ranking list (the finger's move, then its inertia) and a pan back returns it.
+	// Job 6: a pan scrolls the ranking list (the finger's move, then its inertia); past an end it springs back to the
+	// last page, and a pan back returns it to the first.
 	[Fact]
 	public void PanningScrollsTheRankingListAndBack()
 	{
@@ -149,9 +150,12 @@ public class IntroAndRankingTests : GameTest
 		GamePlayer.Pan(0, 100);
 		GamePlayer.Wait(3f);
 		Assert.Equal(865f, list.position.y, 0);
-		GamePlayer.Pan(0, -100);
+		GamePlayer.Pan(0, 100);
 		GamePlayer.Wait(3f);
-		Assert.Equal(-35f, list.position.y, 0);
+		Assert.InRange(list.position.y, 990f, 1000f);
+		GamePlayer.Pan(0, -200);
+		GamePlayer.Wait(3f);
+		Assert.InRange(list.position.y, -40f, -30f);
 		AssertNoExceptions();
 	}
 
