@@ -116,6 +116,9 @@ namespace StandInPlayer
 					text.Append(" text=\"" + font.text.Replace("\n", "\\n") + "\"");
 				if (anim != null && anim.IsPlaying())
 					text.Append(" clip=" + anim.GetCurrentClipName());
+				exPlane plane = go.GetComponent<exPlane>();
+				if (plane != null && plane.widthSet)
+					text.Append(" width=" + plane.width.ToString("0.#", CultureInfo.InvariantCulture));
 				text.AppendLine();
 			}
 			foreach (string gui in GUILayout.drawn)

@@ -163,7 +163,7 @@ namespace StandInPlayer
 		{
 			CultureInfo inv = CultureInfo.InvariantCulture;
 			if (type == typeof(string))
-				return value;
+				return value.Replace("\\n", "\n");
 			if (type.IsEnum)
 				return Enum.Parse(type, value);
 			if (type == typeof(Vector3) || type == typeof(Vector2) || type == typeof(Color))

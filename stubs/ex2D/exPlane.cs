@@ -8,7 +8,16 @@ using UnityEngine;
 public class exPlane : MonoBehaviour
 {
 	public Vector2 offset = Vector2.zero;
-	public float width;
+	private float _width;
+
+	public float width
+	{
+		get { return _width; }
+		set { _width = value; widthSet = true; }
+	}
+
+	// Stand-in only: whether a width has been set (the player's show prints it then).
+	public bool widthSet { get; private set; }
 	public float height;
 }
 

@@ -238,12 +238,12 @@ public class IntroAndRankingTests : GameTest
 		GamePlayer.Wait(0.5f);
 		List<LAPAppReqShow> rows = GameObject.Find("slotMsgSet").GetComponentsInChildren<LAPAppReqShow>().OrderByDescending(r => r.transform.position.y).ToList();
 		Assert.Equal(new[] { "you recieve heart \n from Mira.", "help! Theo\n is out of heart." }, rows.Select(r => Text(r, "textSprFnt")));
-		GamePlayer.TapObject(rows[0].transform.Find("okayBT").gameObject);
+		Assert.True(GamePlayer.TapAt(-200, rows[0].transform.position.y));
 		Assert.True(rows[0].transform.Find("okay").gameObject.activeSelf);
 		Assert.True(GamePlayer.Tap("acceptSelectBT"));
 		Assert.Equal(3, The<LAPPlayerInfo>().heartCount);
 
-		GamePlayer.TapObject(rows[1].transform.Find("sendbackBT").gameObject);
+		Assert.True(GamePlayer.TapAt(200, rows[1].transform.position.y));
 		GamePlayer.Wait(0.5f);
 		Assert.Equal(4, The<LAPPlayerInfo>().heartCount);
 		// Theo gets a heart ("type:send") and the reply ("type:sendback").

@@ -93,14 +93,16 @@ public class SelectSkillTests : GameTest
 		AssertNoExceptions();
 	}
 
-	// Job 23: an info button opens the info popup with its skill's text; closeInfoBT closes it.
-	// (The bomb's info is left out: LAPInfoSkillPopup seeds _lastIndex with the bomb's sprite, so the first bomb
-	// info shows no text - reported as a src/ gap.)
+	// Job 23: an info button opens the info popup with its skill's text (the bomb's first, as the screen holds it);
+	// closeInfoBT closes it.
 	[Fact]
 	public void InfoButtonsShowTheSkillText()
 	{
 		GamePlayer.Boot();
 		ToSkillScreen();
+		GamePlayer.Tap("bombInfoBT");
+		Assert.StartsWith("Chance to add a Bomb", Find("InfoSetGroup/textFnt").GetComponent<exSpriteFont>().text);
+		GamePlayer.Tap("closeInfoBT");
 		GamePlayer.Tap("comboInfoBT");
 		Assert.True(Shown("InfoSetGroup"));
 		Assert.StartsWith("Make combo easier", Find("InfoSetGroup/textFnt").GetComponent<exSpriteFont>().text);
