@@ -32,11 +32,6 @@ public static class FB
 			}
 			return _graphFile;
 		}
-		set
-		{
-			_graphFile = value;
-			FBGraph.Unload();
-		}
 	}
 
 	public static bool IsLoggedIn
@@ -189,10 +184,8 @@ public static class FB
 		else
 		{
 			FBStandIn.FeedPost post = new FBStandIn.FeedPost();
-			post.From = me.Id;
 			post.To = string.IsNullOrEmpty(toId) ? me.Id : toId;
 			post.Id = post.To + "_" + FBGraph.NextId();
-			post.Link = link;
 			post.LinkName = linkName;
 			post.LinkCaption = linkCaption;
 			post.LinkDescription = linkDescription;

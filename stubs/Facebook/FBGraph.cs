@@ -89,15 +89,6 @@ namespace Facebook
 			}
 		}
 
-		// Drops the loaded graph so the next call reads the (new) graph file.
-		public static void Unload()
-		{
-			lock (_lock)
-			{
-				_loaded = false;
-			}
-		}
-
 		public static List<T> Copy<T>(List<T> list)
 		{
 			lock (_lock)

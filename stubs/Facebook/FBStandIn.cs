@@ -43,9 +43,7 @@ namespace Facebook
 		public class FeedPost
 		{
 			public string Id;
-			public string From;
 			public string To;
-			public string Link;
 			public string LinkName;
 			public string LinkCaption;
 			public string LinkDescription;

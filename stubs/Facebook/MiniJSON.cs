@@ -1,10 +1,8 @@
 // Stand-in for the Facebook SDK's MiniJSON (Facebook.MiniJSON.Json): Deserialize gives
 // Dictionary<string, object>, List<object>, long, double, string, bool or null; Serialize writes them back.
 // The parsing and writing are handed on to System.Text.Json.
-using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 using System.Text.Encodings.Web;
 using System.Text.Json;
@@ -83,20 +81,10 @@ namespace Facebook.MiniJSON
 				writer.WriteStringValue((string)value);
 			else if (value is bool)
 				writer.WriteBooleanValue((bool)value);
-			else if (value is char)
-				writer.WriteStringValue(value.ToString());
-			else if (value is float)
-				writer.WriteNumberValue(double.Parse(((float)value).ToString("R", CultureInfo.InvariantCulture), CultureInfo.InvariantCulture));
 			else if (value is double)
 				writer.WriteNumberValue((double)value);
-			else if (value is decimal)
-				writer.WriteNumberValue((decimal)value);
-			else if (value is Enum)
-				writer.WriteNumberValue(Convert.ToInt64(value));
-			else if (value is sbyte || value is byte || value is short || value is ushort || value is int || value is uint || value is long)
-				writer.WriteNumberValue(Convert.ToInt64(value));
-			else if (value is ulong)
-				writer.WriteNumberValue((ulong)value);
+			else if (value is long)
+				writer.WriteNumberValue((long)value);
 			else if (value is IDictionary)
 			{
 				writer.WriteStartObject();
@@ -114,8 +102,6 @@ namespace Facebook.MiniJSON
 					Write(writer, item);
 				writer.WriteEndArray();
 			}
-			else
-				writer.WriteStringValue(value.ToString());
 		}
 	}
 }

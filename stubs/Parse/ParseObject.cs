@@ -28,7 +28,6 @@ namespace Parse
 
 		public object this[string key]
 		{
-			get { return _fields[key]; }
 			set
 			{
 				_fields[key] = ParseStore.Normalize(value);
@@ -61,11 +60,6 @@ namespace Parse
 			return (T)Convert.ChangeType(value, target, System.Globalization.CultureInfo.InvariantCulture);
 		}
 
-		public void Increment(string key)
-		{
-			Increment(key, 1L);
-		}
-
 		public void Increment(string key, long amount)
 		{
 			object current;
@@ -76,16 +70,6 @@ namespace Parse
 				this[key] = amount;
 			else
 				this[key] = Convert.ToInt64(current) + amount;
-		}
-
-		public void Increment(string key, double amount)
-		{
-			object current;
-			_fields.TryGetValue(key, out current);
-			if (current == null)
-				this[key] = amount;
-			else
-				this[key] = Convert.ToDouble(current) + amount;
 		}
 
 		// Stores the row (a new ObjectId the first time) and writes the store file.

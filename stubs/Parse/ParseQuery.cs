@@ -13,20 +13,18 @@ namespace Parse
 		private readonly string _className;
 		private readonly List<Func<Dictionary<string, object>, bool>> _conditions;
 		private readonly string _orderKey;
-		private readonly bool _orderDescending;
 		private readonly int _limit;
 
 		internal ParseQuery(string className)
-			: this(className, new List<Func<Dictionary<string, object>, bool>>(), null, false, -1)
+			: this(className, new List<Func<Dictionary<string, object>, bool>>(), null, -1)
 		{
 		}
 
-		private ParseQuery(string className, List<Func<Dictionary<string, object>, bool>> conditions, string orderKey, bool orderDescending, int limit)
+		private ParseQuery(string className, List<Func<Dictionary<string, object>, bool>> conditions, string orderKey, int limit)
 		{
 			_className = className;
 			_conditions = conditions;
 			_orderKey = orderKey;
-			_orderDescending = orderDescending;
 			_limit = limit;
 		}
 
@@ -46,12 +44,12 @@ namespace Parse
 
 		public ParseQuery<T> OrderByDescending(string key)
 		{
-			return new ParseQuery<T>(_className, _conditions, key, true, _limit);
+			return new ParseQuery<T>(_className, _conditions, key, _limit);
 		}
 
 		public ParseQuery<T> Limit(int count)
 		{
-			return new ParseQuery<T>(_className, _conditions, _orderKey, _orderDescending, count);
+			return new ParseQuery<T>(_className, _conditions, _orderKey, count);
 		}
 
 		// The first matching row; when none matches the task fails, as the callers' IsFaulted checks expect.
@@ -73,7 +71,7 @@ namespace Parse
 		{
 			List<Func<Dictionary<string, object>, bool>> conditions = new List<Func<Dictionary<string, object>, bool>>(_conditions);
 			conditions.Add(condition);
-			return new ParseQuery<T>(_className, conditions, _orderKey, _orderDescending, _limit);
+			return new ParseQuery<T>(_className, conditions, _orderKey, _limit);
 		}
 
 		private List<T> Run()
@@ -83,11 +81,8 @@ namespace Parse
 			{
 				Comparison<ParseObject> byKey = (a, b) => ParseStore.Compare(FieldOrNull(a, _orderKey), FieldOrNull(b, _orderKey));
 				List<ParseObject> sorted = rows.ToList();
-				// OrderBy is stable, so rows with equal values keep the store's order.
-				if (_orderDescending)
-					rows = sorted.OrderByDescending(row => row, Comparer<ParseObject>.Create(byKey));
-				else
-					rows = sorted.OrderBy(row => row, Comparer<ParseObject>.Create(byKey));
+				// OrderByDescending is stable, so rows with equal values keep the store's order.
+				rows = sorted.OrderByDescending(row => row, Comparer<ParseObject>.Create(byKey));
 			}
 			if (_limit >= 0)
 				rows = rows.Take(_limit);

@@ -43,26 +43,6 @@ namespace Parse
 			}
 		}
 
-		// Forgets what is in memory and reads the file again.
-		public static void Reset()
-		{
-			lock (_lock)
-			{
-				_classes = null;
-				Load();
-			}
-		}
-
-		// Empties the store and its file.
-		public static void Clear()
-		{
-			lock (_lock)
-			{
-				_classes = new Dictionary<string, List<ParseObject>>();
-				Write();
-			}
-		}
-
 		// Copies of the stored rows of one class, in the order they were first saved.
 		public static List<ParseObject> Rows(string className)
 		{
@@ -112,13 +92,11 @@ namespace Parse
 			}
 		}
 
-		// Numbers are kept as long or double, as the server gives them back.
+		// Numbers are kept as long or double, as the server gives them back (the game sets int and long).
 		internal static object Normalize(object value)
 		{
-			if (value is int || value is long || value is short || value is byte || value is sbyte || value is uint || value is ushort || value is ulong)
+			if (value is int)
 				return Convert.ToInt64(value);
-			if (value is float || value is double || value is decimal)
-				return Convert.ToDouble(value);
 			return value;
 		}
 

@@ -11,7 +11,6 @@ namespace UnityEngine
 		internal GameObject owner;
 
 		// Life-cycle state kept by the Engine.
-		internal long serial;
 		internal bool awoken;
 		internal bool onEnableCalled;
 		internal bool started;
@@ -41,8 +40,6 @@ namespace UnityEngine
 
 		public Renderer renderer { get { return owner.renderer; } }
 		public Collider collider { get { return owner.collider; } }
-		public AudioSource audio { get { return owner.audio; } }
-		public Animation animation { get { return owner.animation; } }
 
 		public T GetComponent<T>()
 		{
@@ -56,12 +53,7 @@ namespace UnityEngine
 
 		public T[] GetComponentsInChildren<T>()
 		{
-			return owner.GetComponentsInChildren<T>(false);
-		}
-
-		public T[] GetComponentsInChildren<T>(bool includeInactive)
-		{
-			return owner.GetComponentsInChildren<T>(includeInactive);
+			return owner.GetComponentsInChildren<T>();
 		}
 
 		// Whether the Engine treats the component as switched on (Behaviours can be switched off).
@@ -150,24 +142,8 @@ namespace UnityEngine
 		}
 	}
 
-	// The handle StartCoroutine returns; yielding it waits until that coroutine ends.
-	public sealed class Coroutine : YieldInstruction
+	// The handle StartCoroutine returns.
+	public sealed class Coroutine
 	{
-		internal bool finished;
-	}
-
-	public class YieldInstruction
-	{
-	}
-
-	// Yielded from a coroutine: resumes after that many seconds of scaled time.
-	public sealed class WaitForSeconds : YieldInstruction
-	{
-		internal float seconds;
-
-		public WaitForSeconds(float seconds)
-		{
-			this.seconds = seconds;
-		}
 	}
 }

@@ -22,11 +22,6 @@ namespace UnityEngine
 		private Transform _transform;
 
 		public string tag = "Untagged";
-		public int layer;
-
-		public GameObject() : this("New Game Object")
-		{
-		}
 
 		public GameObject(string name)
 		{
@@ -87,11 +82,6 @@ namespace UnityEngine
 		// Adds the components named by [RequireComponent] first when they are missing.
 		public Component AddComponent(Type componentType)
 		{
-			if (componentType == typeof(Transform))
-			{
-				Debug.LogError("Can't add component 'Transform' to " + name + " because such a component is already added to the game object!");
-				return _transform;
-			}
 			return Engine.AddComponentInternal(this, componentType, true);
 		}
 
@@ -120,32 +110,27 @@ namespace UnityEngine
 		// Depth first over this object and its children; only active objects count.
 		public T GetComponentInChildren<T>()
 		{
-			T[] all = GetComponentsInChildren<T>(false);
+			T[] all = GetComponentsInChildren<T>();
 			if (all.Length == 0)
 				return default(T);
 			return all[0];
 		}
 
+		// This object first, then its children depth first; inactive objects are left out.
 		public T[] GetComponentsInChildren<T>()
 		{
-			return GetComponentsInChildren<T>(false);
-		}
-
-		// This object first, then its children depth first; inactive objects only when includeInactive.
-		public T[] GetComponentsInChildren<T>(bool includeInactive)
-		{
 			List<T> found = new List<T>();
-			CollectInChildren(this, includeInactive, found);
+			CollectInChildren(this, found);
 			return found.ToArray();
 		}
 
-		private static void CollectInChildren<T>(GameObject go, bool includeInactive, List<T> found)
+		private static void CollectInChildren<T>(GameObject go, List<T> found)
 		{
-			if (!includeInactive && !go.activeInHierarchy)
+			if (!go.activeInHierarchy)
 				return;
 			AddComponentsOf(go, found);
 			foreach (Transform child in go.transform.children.ToArray())
-				CollectInChildren(child.owner, includeInactive, found);
+				CollectInChildren(child.owner, found);
 		}
 
 		private static void AddComponentsOf<T>(GameObject go, List<T> found)

@@ -17,15 +17,6 @@ namespace UnityEngine
 		public static int FloorToInt(float f) { return (int)Math.Floor(f); }
 		public static int CeilToInt(float f) { return (int)Math.Ceiling(f); }
 
-		public static float Clamp(float value, float min, float max)
-		{
-			if (value < min)
-				return min;
-			if (value > max)
-				return max;
-			return value;
-		}
-
 		public static int Clamp(int value, int min, int max)
 		{
 			if (value < min)
@@ -37,7 +28,11 @@ namespace UnityEngine
 
 		public static float Clamp01(float value)
 		{
-			return Clamp(value, 0f, 1f);
+			if (value < 0f)
+				return 0f;
+			if (value > 1f)
+				return 1f;
+			return value;
 		}
 	}
 
@@ -46,17 +41,11 @@ namespace UnityEngine
 	{
 		public const int DefaultSeed = 12345;
 
-		private static int _seed = DefaultSeed;
 		private static System.Random _source = new System.Random(DefaultSeed);
 
 		public static int seed
 		{
-			get { return _seed; }
-			set
-			{
-				_seed = value;
-				_source = new System.Random(value);
-			}
+			set { _source = new System.Random(value); }
 		}
 
 		// Between min (inclusive) and max (exclusive); min when the range is empty.

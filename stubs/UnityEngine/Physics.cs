@@ -18,12 +18,11 @@ namespace UnityEngine
 	public struct Ray
 	{
 		public Vector3 origin;
-		public Vector3 direction;
 
+		// Rays run along z here: the direction is not kept.
 		public Ray(Vector3 origin, Vector3 direction)
 		{
 			this.origin = origin;
-			this.direction = direction.normalized;
 		}
 	}
 
@@ -32,11 +31,6 @@ namespace UnityEngine
 		public Collider collider;
 		public Vector3 point;
 		public float distance;
-
-		public Transform transform
-		{
-			get { return collider == null ? null : collider.transform; }
-		}
 	}
 
 	public static class Physics

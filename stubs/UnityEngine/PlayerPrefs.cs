@@ -37,38 +37,23 @@ namespace UnityEngine
 
 		public static int GetInt(string key)
 		{
-			return GetInt(key, 0);
-		}
-
-		public static int GetInt(string key, int defaultValue)
-		{
 			Load();
 			int value;
-			return _ints.TryGetValue(key, out value) ? value : defaultValue;
+			return _ints.TryGetValue(key, out value) ? value : 0;
 		}
 
 		public static float GetFloat(string key)
 		{
-			return GetFloat(key, 0f);
-		}
-
-		public static float GetFloat(string key, float defaultValue)
-		{
 			Load();
 			float value;
-			return _floats.TryGetValue(key, out value) ? value : defaultValue;
+			return _floats.TryGetValue(key, out value) ? value : 0f;
 		}
 
 		public static string GetString(string key)
 		{
-			return GetString(key, "");
-		}
-
-		public static string GetString(string key, string defaultValue)
-		{
 			Load();
 			string value;
-			return _strings.TryGetValue(key, out value) ? value : defaultValue;
+			return _strings.TryGetValue(key, out value) ? value : "";
 		}
 
 		public static void SetInt(string key, int value)

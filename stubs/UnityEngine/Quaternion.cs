@@ -21,14 +21,9 @@ namespace UnityEngine
 		public static Quaternion identity { get { return new Quaternion(0f, 0f, 0f, 1f); } }
 
 		// Rotates z degrees around z, then x around x, then y around y.
-		public static Quaternion Euler(float x, float y, float z)
-		{
-			return AngleAxis(y, Vector3.up) * AngleAxis(x, Vector3.right) * AngleAxis(z, Vector3.forward);
-		}
-
 		public static Quaternion Euler(Vector3 euler)
 		{
-			return Euler(euler.x, euler.y, euler.z);
+			return AngleAxis(euler.y, Vector3.up) * AngleAxis(euler.x, Vector3.right) * AngleAxis(euler.z, Vector3.forward);
 		}
 
 		public static Quaternion AngleAxis(float angle, Vector3 axis)
@@ -99,30 +94,6 @@ namespace UnityEngine
 			Quaternion p = new Quaternion(v.x, v.y, v.z, 0f);
 			Quaternion r = q * p * Inverse(q);
 			return new Vector3(r.x, r.y, r.z);
-		}
-
-		public static bool operator ==(Quaternion a, Quaternion b)
-		{
-			float dot = a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
-			return dot > 0.999999f;
-		}
-
-		public static bool operator !=(Quaternion a, Quaternion b)
-		{
-			return !(a == b);
-		}
-
-		public override bool Equals(object other)
-		{
-			if (!(other is Quaternion))
-				return false;
-			Quaternion q = (Quaternion)other;
-			return x.Equals(q.x) && y.Equals(q.y) && z.Equals(q.z) && w.Equals(q.w);
-		}
-
-		public override int GetHashCode()
-		{
-			return x.GetHashCode() ^ (y.GetHashCode() << 2) ^ (z.GetHashCode() >> 2) ^ (w.GetHashCode() >> 1);
 		}
 
 		public override string ToString()

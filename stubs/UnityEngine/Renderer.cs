@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine's Renderer, MeshRenderer and Material (UnityEngine): whether an object is drawn,
-// and its material's colour and texture. Nothing is drawn.
+// and its material's texture. Nothing is drawn.
 namespace UnityEngine
 {
 	public class Renderer : Component
@@ -23,11 +23,6 @@ namespace UnityEngine
 				}
 				return sharedMaterial;
 			}
-			set
-			{
-				sharedMaterial = value;
-				_ownMaterial = true;
-			}
 		}
 	}
 
@@ -37,7 +32,6 @@ namespace UnityEngine
 
 	public class Material : Object
 	{
-		public Color color = Color.white;
 		public Texture mainTexture;
 
 		public Material()
@@ -47,7 +41,6 @@ namespace UnityEngine
 		public Material(Material source)
 		{
 			name = source.name;
-			color = source.color;
 			mainTexture = source.mainTexture;
 		}
 	}

@@ -7,7 +7,6 @@ namespace UnityEngine
 {
 	public enum Space
 	{
-		World = 0,
 		Self = 1
 	}
 
@@ -74,7 +73,6 @@ namespace UnityEngine
 		public Vector3 localEulerAngles
 		{
 			get { return localRotationField.eulerAngles; }
-			set { localRotationField = Quaternion.Euler(value); }
 		}
 
 		public Vector3 up { get { return rotation * Vector3.up; } }
@@ -84,10 +82,10 @@ namespace UnityEngine
 		public Transform parent
 		{
 			get { return parentTransform; }
-			set { SetParent(value, true); }
+			set { SetParent(value); }
 		}
 
-		public void SetParent(Transform newParent, bool worldPositionStays)
+		private void SetParent(Transform newParent)
 		{
 			if (newParent == parentTransform)
 				return;
@@ -106,11 +104,8 @@ namespace UnityEngine
 			Detach();
 			if (newParent != null)
 				AttachTo(newParent);
-			if (worldPositionStays)
-			{
-				position = worldPosition;
-				rotation = worldRotation;
-			}
+			position = worldPosition;
+			rotation = worldRotation;
 
 			// A child put under a prefab leaves the world; a prefab object put under a live object joins it.
 			if (newParent != null && newParent.owner.inWorld != owner.inWorld)
@@ -172,21 +167,13 @@ namespace UnityEngine
 			return Find(name);
 		}
 
-		// Moves by translation along the object's own axes (Space.Self) or the world axes.
+		// Moves by translation along the object's own axes.
 		public void Translate(Vector3 translation)
 		{
-			Translate(translation, Space.Self);
+			position = position + rotation * translation;
 		}
 
-		public void Translate(Vector3 translation, Space relativeTo)
-		{
-			if (relativeTo == Space.Self)
-				position = position + rotation * translation;
-			else
-				position = position + translation;
-		}
-
-		// Rotates by Euler angles about the object's own axes (Space.Self) or the world axes.
+		// Rotates by Euler angles about the object's own axes (the game passes Space.Self only).
 		public void Rotate(Vector3 eulerAngles)
 		{
 			Rotate(eulerAngles, Space.Self);
@@ -195,10 +182,7 @@ namespace UnityEngine
 		public void Rotate(Vector3 eulerAngles, Space relativeTo)
 		{
 			Quaternion turn = Quaternion.Euler(eulerAngles);
-			if (relativeTo == Space.Self)
-				localRotationField = localRotationField * turn;
-			else
-				rotation = turn * rotation;
+			localRotationField = localRotationField * turn;
 		}
 	}
 }

@@ -1,6 +1,6 @@
-// Stand-in for the ex2D plug-in's exPlane, exSpriteBase, exSprite and exSpriteFont: sprite state (atlas and
-// index, colours, text, offset, size, scale) with nothing drawn. Each sprite carries a MeshRenderer, so that
-// renderer.enabled shows or hides it.
+// Stand-in for the ex2D plug-in's exPlane, exSpriteBase, exSprite and exSpriteFont: sprite state (colours, text,
+// offset, size, scale) with nothing drawn; SetSprite checks the index against the atlas. Each sprite carries a
+// MeshRenderer, so that renderer.enabled shows or hides it.
 using System;
 using UnityEngine;
 
@@ -9,7 +9,6 @@ public class exPlane : MonoBehaviour
 {
 	public Vector2 offset = Vector2.zero;
 	public float width;
-	public float height;
 }
 
 public class exSpriteBase : exPlane
@@ -20,19 +19,6 @@ public class exSpriteBase : exPlane
 public class exSprite : exSpriteBase
 {
 	public Color color = Color.white;
-	public exAtlas atlas;
-	public int index = -1;
-
-	// The atlas's name for the shown sprite, or null.
-	public string spriteName
-	{
-		get
-		{
-			if (atlas == null || index < 0 || index >= atlas.names.Count)
-				return null;
-			return atlas.names[index];
-		}
-	}
 
 	public void SetSprite(exAtlas atlas, int index)
 	{
@@ -46,8 +32,6 @@ public class exSprite : exSpriteBase
 			throw new ArgumentNullException("atlas");
 		if (index < 0 || index >= atlas.names.Count)
 			throw new ArgumentOutOfRangeException("index", "atlas '" + atlas.name + "' has no sprite " + index);
-		this.atlas = atlas;
-		this.index = index;
 	}
 }
 

@@ -1,5 +1,5 @@
 // Stand-in for the iTween plug-in: MoveTo / MoveBy / RotateBy tweens run by a component added to the object,
-// stepping linearly in Update over scaled time (ease types are not modelled), with delay and loop types.
+// stepping linearly in Update over scaled time (ease types are not modelled), with delay and ping-pong looping.
 using System;
 using System.Collections;
 using UnityEngine;
@@ -15,7 +15,6 @@ public class iTween : MonoBehaviour
 	private enum Loop
 	{
 		None,
-		Loop,
 		PingPong
 	}
 
@@ -116,16 +115,9 @@ public class iTween : MonoBehaviour
 			return;
 		}
 		_elapsed = 0f;
-		if (_loop == Loop.PingPong)
-		{
-			Vector3 swap = _from;
-			_from = _to;
-			_to = swap;
-		}
-		else
-		{
-			Apply(_from);
-		}
+		Vector3 swap = _from;
+		_from = _to;
+		_to = swap;
 	}
 
 	private Vector3 Current()
@@ -178,8 +170,6 @@ public class iTween : MonoBehaviour
 		string value = Get(args, "looptype") as string;
 		if (value == null)
 			return Loop.None;
-		if (string.Equals(value, "loop", StringComparison.OrdinalIgnoreCase))
-			return Loop.Loop;
 		if (string.Equals(value, "pingPong", StringComparison.OrdinalIgnoreCase))
 			return Loop.PingPong;
 		return Loop.None;
