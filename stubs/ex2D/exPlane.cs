@@ -1,6 +1,6 @@
-// Stand-in for the ex2D plug-in's exPlane, exSpriteBase, exSprite and exSpriteFont: sprite state (atlas and
-// index, colours, text, offset, size, scale) with nothing drawn. Each sprite carries a MeshRenderer, so that
-// renderer.enabled shows or hides it.
+// Stand-in for the ex2D plug-in's exPlane, exSpriteBase, exSprite and exSpriteFont: sprite state (colours, text,
+// offset, size, scale) with nothing drawn; SetSprite checks the index against the atlas. Each sprite carries a
+// MeshRenderer, so that renderer.enabled shows or hides it.
 using System;
 using UnityEngine;
 
@@ -18,7 +18,6 @@ public class exPlane : MonoBehaviour
 
 	// Stand-in only: whether a width has been set (the player's show prints it then).
 	public bool widthSet { get; private set; }
-	public float height;
 }
 
 public class exSpriteBase : exPlane
@@ -29,19 +28,6 @@ public class exSpriteBase : exPlane
 public class exSprite : exSpriteBase
 {
 	public Color color = Color.white;
-	public exAtlas atlas;
-	public int index = -1;
-
-	// The atlas's name for the shown sprite, or null.
-	public string spriteName
-	{
-		get
-		{
-			if (atlas == null || index < 0 || index >= atlas.names.Count)
-				return null;
-			return atlas.names[index];
-		}
-	}
 
 	public void SetSprite(exAtlas atlas, int index)
 	{
@@ -55,8 +41,6 @@ public class exSprite : exSpriteBase
 			throw new ArgumentNullException("atlas");
 		if (index < 0 || index >= atlas.names.Count)
 			throw new ArgumentOutOfRangeException("index", "atlas '" + atlas.name + "' has no sprite " + index);
-		this.atlas = atlas;
-		this.index = index;
 	}
 }
 
