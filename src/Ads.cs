@@ -45,20 +45,20 @@ public class Ads : Singleton<Ads>
 
         if (_toLoadAds != string.Empty)
         if (!_urlStrToTextureDic.ContainsKey(_toLoadAds))
-        StartCoroutine("onLoadTextureList");
+        StartCoroutine(onLoadTextureList(_toLoadAds));
     }
 
-    IEnumerator onLoadTextureList()
+    IEnumerator onLoadTextureList(string url)
     {
-        WWW www = new WWW(_toLoadAds);
+        WWW www = new WWW(url);
         yield return www;
 
         // Checked again after the download because another load of the same URL may have finished
-        // first, which would otherwise add it to the loaded list twice.
-        if (!_urlStrToTextureDic.ContainsKey(_toLoadAds))
+        // first, which would otherwise add it to the loaded list twice. A failed download is not kept.
+        if (!_urlStrToTextureDic.ContainsKey(url) && string.IsNullOrEmpty(www.error))
         {
-            _urlAdsLoadedList.Add(_toLoadAds);
-            _urlStrToTextureDic[_toLoadAds] = (Texture)www.texture;
+            _urlAdsLoadedList.Add(url);
+            _urlStrToTextureDic[url] = (Texture)www.texture;
         }
     }
 

@@ -145,7 +145,9 @@ public class LAPFacebook : Singleton<LAPFacebook> {
 	public void callFBToSendReq(string userId,LAPFacebookData fbData) {
 		string[] userIdList = new string[]{userId};
 		Facebook.FacebookDelegate callback = delegate(FBResult r) {
-			if(r.Text != string.Empty) {
+			bool isCancelled = false;
+			FBUtil.getFbResultString(r.Text).TryGetValue("cancelled", out isCancelled);
+			if(r.Text != string.Empty && !isCancelled) {
 				fbData.callInvokeToCount();
 				Singleton<LAPSendHeartControl>.instance.addIdListToStringforAddLAParse(userId);
 			}
@@ -253,14 +255,13 @@ public class LAPFacebook : Singleton<LAPFacebook> {
 		Dictionary<string, object> scoresList = new Dictionary<string, object>();
 		
 		_friendsList = FBUtil.DeserializeScores(respones.Text);
+		_rankFriendsIdList.Clear();
 		
 		foreach(object obj in _friendsList) {
 			Dictionary<string, object> response = (Dictionary<string, object>)obj;	
 			Dictionary<string, object> user = (Dictionary<string, object>)response["user"];
 			
-			// Dictionary.Add throws if the response repeats a user id. _rankFriendsIdList is never
-			// cleared, so repeated calls append the same ids again. Ids that were seen before are
-			// still skipped later through resList.Contains.
+			// Dictionary.Add throws if the response repeats a user id.
 			scoresList.Add((string)user["id"], response);
 			
 			var friendId = user["id"].ToString();
@@ -295,6 +296,10 @@ public class LAPFacebook : Singleton<LAPFacebook> {
 	private void sortRank() {
 
 		Debug.Log("sortRank");
+		// Rebuilt from this load alone, so scores from an earlier load do not stay in the ranking.
+		_friendIdToScoreDic.Clear();
+		_scoreFriendToFriendIdListDic.Clear();
+		_friendScoreList.Clear();
 		
 		foreach(ParseObject p in _friendsParseObjList)
 		{
@@ -499,10 +504,12 @@ public class LAPFacebook : Singleton<LAPFacebook> {
 
 	public void loginFB()
 	{
-		// After logoutFB, the next login call only clears the flag and makes no SDK call. The SDK
-		// session is never closed, so this is a local toggle between guest and logged-in play.
+		// After logoutFB, the next login call only clears the logout and guest flags and makes no SDK
+		// call. The SDK session is never closed, so this is a local toggle between guest and
+		// logged-in play.
 		if(_isLogOut) {
 			_isLogOut = false;
+			_isPlayByGuest = false;
 			Debug.Log("LAPFacebook : fake log in");
 			return;
 		} else {
@@ -560,12 +567,11 @@ public class LAPFacebook : Singleton<LAPFacebook> {
 		if(!instance.isLoggedIn()) {
 			return;
 		}
-		// The array length is fixed at INVITE_LIST_NUMBER. An idList longer than that throws
-		// IndexOutOfRange. A shorter list leaves null slots. IndexOf returns the first match, so
-		// repeated ids fill one slot.
-		string[] userIdList = new string[LAPSetting.INVITE_LIST_NUMBER];
-		foreach(string id in idList) {
-			userIdList[idList.IndexOf(id)] = id;
+		// One slot for each id, repeated ids once, so no slot is left null.
+		List<string> ids = idList.Distinct().ToList();
+		string[] userIdList = new string[ids.Count];
+		foreach(string id in ids) {
+			userIdList[ids.IndexOf(id)] = id;
 		}
 		Facebook.FacebookDelegate callback = delegate(FBResult r) {
 			Dictionary<string,bool> resultDict = FBUtil.getFbResultString(r.Text);
@@ -573,9 +579,9 @@ public class LAPFacebook : Singleton<LAPFacebook> {
 			bool isCancelled = false;
 			resultDict.TryGetValue("cancelled", out isCancelled);
 			Debug.Log("r.Text ="+r.Text);
-			if(!isCancelled) {
-				// This bonus is added every time the dialog is not cancelled. sendInviteCallback,
-				// by contrast, grants it only once, guarded by everInvite.
+			if(r.Error == null && !isCancelled) {
+				// This bonus is added every time the dialog is sent (no error, not cancelled).
+				// sendInviteCallback, by contrast, grants it only once, guarded by everInvite.
 				Singleton<LAPPlayerInfo>.instance.myCrystal += LAPSetting.INVITE_CRYSTAL_BONUS;
 				if(Singleton<PopUp>.instance != null) {
 					Singleton<RankingScreen>.instance.hideInviteG();
@@ -690,7 +696,8 @@ public class LAPFacebook : Singleton<LAPFacebook> {
 		
 		FB.API("/" + myUserId + "?fields=name" + accessTokenReq, Facebook.HttpMethod.GET, delegate(FBResult r) {
 			var json = Json.Deserialize(r.Text) as Dictionary<string, object>;
-			_myName = json["name"].ToString();
+			if(json != null && json.ContainsKey("name"))
+				_myName = json["name"].ToString();
 		});
 
 		callcheckAppreq();
@@ -759,17 +766,16 @@ public class LAPFacebook : Singleton<LAPFacebook> {
 			Dictionary<string,object> tempDict = Json.Deserialize(json) as Dictionary<string,object>;
 			object resTemp;
 			if(tempDict.TryGetValue("uid",out resTemp)) {
-				// Json.Serialize is used to turn the uid and name into strings. A string value
-				// keeps its JSON quotes, so these keys are not in the same form as the plain ids
-				// from the Graph scores.
-				string id = Json.Serialize(resTemp);
+				// ToString gives the uid and name as plain text (a string value has no JSON
+				// quotes), in the same form as the ids from the Graph scores.
+				string id = resTemp.ToString();
 				Singleton<LAPPlayerInfo>.instance.friendNotInstalledIdList.Add(id);
 
 				object nameObjTemp;
 				if(tempDict.TryGetValue("name",out nameObjTemp)) {
 					// Dictionary.Add throws if the id is already present, and the coroutine stops
 					// there. _isGetFriendNotInstalledFinished then never becomes true.
-					Singleton<LAPPlayerInfo>.instance.friendIdToName.Add(id,Json.Serialize(nameObjTemp));
+					Singleton<LAPPlayerInfo>.instance.friendIdToName.Add(id,nameObjTemp.ToString());
 				}
 			}
 		}
@@ -792,7 +798,7 @@ public class LAPFacebook : Singleton<LAPFacebook> {
 
 		object data;
 		List<object> dataList = new List<object>();
-		if(res.TryGetValue("data",out data)) {
+		if(res != null && res.TryGetValue("data",out data)) {
 			dataList = (List<object>)data;
 		}
 
@@ -822,8 +828,8 @@ public class LAPFacebook : Singleton<LAPFacebook> {
 			}
 		}
 
-		// The finish flag and the event fire even when the response has no "data" key. In that
-		// case the request list is simply empty.
+		// The finish flag and the event fire even when the response is an error or has no "data"
+		// key. In that case no request is added.
 		Singleton<LAPAppRequestsController>.instance.isLoadAppReqFinish = true;
 		if(onCheckAppreqCallbackEvent != null) {
 			onCheckAppreqCallbackEvent();
@@ -845,7 +851,8 @@ public class LAPFacebook : Singleton<LAPFacebook> {
 		if(response.Text != null) {
 			Dictionary<string, object> resArr = Json.Deserialize(response.Text) as Dictionary<string, object>;
 			// This stores the "id" field of the picture response, not a picture URL.
-			_urlAvatar = (string)resArr["id"];
+			if(resArr != null && resArr.ContainsKey("id"))
+				_urlAvatar = (string)resArr["id"];
 		}
 
 		// Any finished picture request, even an error, moves the player on. From the intro screen

@@ -234,9 +234,10 @@ public class LAPFacebookData : MonoBehaviour {
 				return;
 			}
 			Dictionary<string, object> dic = Facebook.MiniJSON.Json.Deserialize(r.Text) as Dictionary<string, object>;	
-			string getName = dic["name"].ToString();
-			
-			username = getName;
+			object getName;
+			if(dic != null && dic.TryGetValue("name", out getName)) {
+				username = getName.ToString();
+			}
 		});
 	}	
 }

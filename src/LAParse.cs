@@ -73,7 +73,10 @@ public class LAParse : Singleton<LAParse>
 			.WhereEqualTo ("FBId", friendFbId);
 		
 		query.FirstAsync ().ContinueWith (t => {
-			friendCallBack(t.Result);
+			// A friend with no row yet is shown with an empty row of that id.
+			ParseObject emptyDataIns = new ParseObject("UserData");
+			emptyDataIns.Add("FBId", friendFbId);
+			friendCallBack(t.IsFaulted ? emptyDataIns : t.Result);
 		});
 	}
     

@@ -119,7 +119,7 @@ public static class FB
 	// answer. With to null the dialog lets the user pick: the stand-in picks every friend it offers, i.e.
 	// friends without the game when filters is "app_non_users" or data is an invite ("type:invite..."),
 	// else friends with the game; minus excludeIds, at most maxRecipients. Nobody to pick answers
-	// {"cancelled":true}, as a closed dialog does.
+	// {"cancelled":true}, as a closed dialog does (so does every dialog while FBStandIn.CancelDialogs is set).
 	public static void AppRequest(string message, string[] to, string filters, string[] excludeIds, int? maxRecipients, string data, string title, FacebookDelegate callback)
 	{
 		GraphUser me = FBGraph.SessionUser;
@@ -138,7 +138,7 @@ public static class FB
 			if (maxRecipients.HasValue && recipients.Count > maxRecipients.Value)
 				recipients = recipients.GetRange(0, maxRecipients.Value);
 
-			if (recipients.Count == 0)
+			if (recipients.Count == 0 || FBStandIn.CancelDialogs)
 			{
 				result = new FBResult("{\"cancelled\":true}", null, null);
 			}

@@ -1,16 +1,20 @@
 // Stand-in only (no counterpart in the Facebook SDK): what the Facebook stand-in was asked during the run,
-// for the player and tests, and Reset to start over from the graph file.
+// for the player and tests, Reset to start over from the graph file, and a switch that cancels the dialogs.
 using System.Collections.Generic;
 
 namespace Facebook
 {
 	public static class FBStandIn
 	{
-		// Reloads the graph file (FB.GraphFile), logs out, and forgets the requests, scores and posts made.
+		// Reloads the graph file (FB.GraphFile), logs out, forgets the requests, scores and posts made, and lets dialogs go through.
 		public static void Reset()
 		{
 			FBGraph.Reset();
+			CancelDialogs = false;
 		}
+
+		// While set, FB.AppRequest answers {"cancelled":true}, as a dialog the user closes does.
+		public static bool CancelDialogs;
 
 		// Requests made with FB.AppRequest in this run, one per recipient.
 		public static List<Request> Requests

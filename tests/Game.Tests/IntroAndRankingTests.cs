@@ -177,6 +177,14 @@ public class IntroAndRankingTests : GameTest
 		Assert.True(SendHeartButton("1000102").activeSelf);
 		Assert.True(PlayerPrefs.HasKey("1000001" + LAPSaveGameManager.LASTTIMESENDHEARTID + "1000103"));
 		Assert.Equal("1000101;1000103", MyRow().Get<string>("IdSendHeart"));
+
+		// A send-heart dialog the player cancels sends nothing: the button stays and nothing is saved.
+		FBStandIn.CancelDialogs = true;
+		GamePlayer.TapObject(SendHeartButton("1000102"));
+		GamePlayer.Wait(0.5f);
+		Assert.True(SendHeartButton("1000102").activeSelf);
+		Assert.False(PlayerPrefs.HasKey("1000001" + LAPSaveGameManager.LASTTIMESENDHEARTID + "1000102"));
+		Assert.Equal("1000101;1000103", MyRow().Get<string>("IdSendHeart"));
 		AssertNoExceptions();
 	}
 
@@ -228,14 +236,20 @@ public class IntroAndRankingTests : GameTest
 	}
 
 	// Job 9: the inbox lists both requests; the selected gift is accepted (a heart), then the heart sent back
-	// on the other row (a heart and a reply), each request deleted; closeMsgBT closes the empty inbox.
-	[Fact]
-	public void MailInboxAcceptsSelectedAndSendsHeartBack()
+	// on the other row (a heart and a reply), each request deleted; closeMsgBT closes the empty inbox. Opened
+	// while the network is down, it lists the requests loaded before.
+	[Theory]
+	[InlineData(false)]
+	[InlineData(true)]
+	public void MailInboxAcceptsSelectedAndSendsHeartBack(bool openedOffline)
 	{
 		LoginWithFriendRows();
 		The<LAPPlayerInfo>().heartCount = 2;
+		if (openedOffline)
+			Application.internetReachability = NetworkReachability.NotReachable;
 		Assert.True(GamePlayer.Tap("mailBT"));
 		GamePlayer.Wait(0.5f);
+		Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
 		List<LAPAppReqShow> rows = GameObject.Find("slotMsgSet").GetComponentsInChildren<LAPAppReqShow>().OrderByDescending(r => r.transform.position.y).ToList();
 		Assert.Equal(new[] { "you recieve heart \n from Mira.", "help! Theo\n is out of heart." }, rows.Select(r => Text(r, "textSprFnt")));
 		Assert.True(GamePlayer.TapAt(-200, rows[0].transform.position.y));
@@ -289,12 +303,19 @@ public class IntroAndRankingTests : GameTest
 		Assert.True(Shown("inviteGroupPF"));
 		List<LAPInviteSelectSlot> slots = GameObject.Find("invitePanSet").GetComponentsInChildren<LAPInviteSelectSlot>().ToList();
 		Assert.Equal(LAPSetting.INVITE_LIST_NUMBER, slots.Count);
+		Assert.Equal("Ada", slots[0].username);
 		GameObject first = slots[0].transform.Find("selectFriendInviteBT").gameObject;
 		GamePlayer.TapObject(first);
 		Assert.False(first.activeSelf);
 		Assert.Equal("1000201", FBStandIn.Requests.Single().To);
 
 		int crystals = The<LAPPlayerInfo>().myCrystal;
+		// Sent while the network is down, the invite fails: no crystals, the popup stays.
+		Application.internetReachability = NetworkReachability.NotReachable;
+		Assert.True(GamePlayer.Tap("inviteAllBT"));
+		Assert.Equal(crystals, The<LAPPlayerInfo>().myCrystal);
+		Assert.True(Shown("inviteGroupPF"));
+		Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
 		Assert.True(GamePlayer.Tap("inviteAllBT"));
 		GamePlayer.Wait(1f);
 		Assert.False(Shown("inviteGroupPF"));
@@ -352,6 +373,24 @@ public class IntroAndRankingTests : GameTest
 		GamePlayer.Tap("friendRankingBT");
 		GamePlayer.Wait(1f);
 		Assert.Equal(3, The<LAPPlayerInfo>().rank);
+	}
+
+	// Job 4's save of the friends' top three (global tab): saved again after a friend's score fell, it follows the
+	// new scores.
+	[Fact]
+	public void FriendsTopThreeSavedAgainFollowsTheNewScores()
+	{
+		LoginWithFriendRows();
+		Assert.Equal("1000101,1000103,1000001;Mira Lindqvist,Sana Kobayashi,Alex Tester", MyRow().Get<string>("WeeklyTopRank"));
+		ParseObject mira = ParseStore.Rows("UserData").First(r => r.Get<string>("FBId") == "1000101");
+		mira["Score"] = 100;
+		mira.SaveAsync();
+		GamePlayer.Tap("playBT");
+		GamePlayer.Wait(1f);
+		GamePlayer.Tap("backBT");
+		GamePlayer.Wait(1f);
+		Assert.Equal("1000103,1000001,1000102;Sana Kobayashi,Alex Tester,Theo Okafor", MyRow().Get<string>("WeeklyTopRank"));
+		AssertNoExceptions();
 	}
 
 	// Season slugs: "s<week 1-4>m<month>y<year>"; the next week rolls over to the next month and year; a bad

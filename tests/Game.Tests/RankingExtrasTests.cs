@@ -208,19 +208,47 @@ public class RankingExtrasTests : GameTest
 		AssertNoExceptions();
 	}
 
-	// Job 19: the Parse "Ads" row's picture shows on the loading screen before a round, and a tap opens its link.
-	[Fact]
-	public void HouseAdShowsOnTheLoadingScreenAndOpensItsLink()
+	// Job 19: the Parse "Ads" row's picture shows on the loading screen before a round, and a tap opens its link; a
+	// picture that fails to download is not shown.
+	[Theory]
+	[InlineData(true)]
+	[InlineData(false)]
+	public void HouseAdShowsOnTheLoadingScreenAndOpensItsLink(bool pictureFound)
 	{
+		if (!pictureFound)
+			System.IO.File.WriteAllText(ParseStore.FilePath, "{\"Ads\":[{\"AdPic\":\"" + new Uri(System.IO.Path.Combine(Folder, "missing.png")).AbsoluteUri + "\",\"AdLink\":\"https://example.com/more-games\"}]}");
 		GuestToRanking();
 		GamePlayer.Tap("playBT");
 		GamePlayer.Wait(0.5f);
 		GamePlayer.Tap("playBT");
 		GamePlayer.Wait(1);
 
-		Assert.NotNull(Find("loadingGroup/adsShow").renderer.material.mainTexture);
-		GamePlayer.Tap("adsShow");
-		Assert.Equal(new[] { "https://example.com/more-games" }, Application.openedURLs);
+		Assert.Equal(pictureFound, Shown("adsShow"));
+		if (pictureFound)
+		{
+			Assert.NotNull(Find("loadingGroup/adsShow").renderer.material.mainTexture);
+			GamePlayer.Tap("adsShow");
+			Assert.Equal(new[] { "https://example.com/more-games" }, Application.openedURLs);
+		}
+		AssertNoExceptions();
+	}
+
+	// Job 19's pictures: a second load that starts before the first download ends (a download takes more than a frame
+	// on a device) keeps each picture under its own URL.
+	[Fact]
+	public void AdPicturesLoadedTogetherAreEachKeptUnderTheirOwnUrl()
+	{
+		string[] urls = { PictureFile("a.png", 3), PictureFile("b.png", 7) };
+		System.IO.File.WriteAllText(ParseStore.FilePath, "{\"Ads\":[{\"AdPic\":\"" + urls[0] + "\"},{\"AdPic\":\"" + urls[1] + "\"}]}");
+		GamePlayer.Boot();
+		GamePlayer.Wait(0.5f);
+		The<Ads>().loadTextureList();
+		The<Ads>().loadTextureList();
+		GamePlayer.Wait(0.5f);
+
+		var pictures = (System.Collections.Generic.Dictionary<string, Texture>)Field(The<Ads>(), "_urlStrToTextureDic");
+		Assert.Equal(3, pictures[urls[0]].width);
+		Assert.Equal(7, pictures[urls[1]].width);
 		AssertNoExceptions();
 	}
 
@@ -352,6 +380,15 @@ public class RankingExtrasTests : GameTest
 		GuestToRanking();
 		GamePlayer.Tap("playBT");
 		GamePlayer.Wait(0.5f);
+	}
+
+	// A PNG header (all the engine reads) of that width, as a file URL.
+	private string PictureFile(string name, int width)
+	{
+		byte[] png = { 0x89, 0x50, 0x4E, 0x47, 0x0D, 0x0A, 0x1A, 0x0A, 0, 0, 0, 13, 0x49, 0x48, 0x44, 0x52, 0, 0, 0, (byte)width, 0, 0, 0, 1 };
+		string path = System.IO.Path.Combine(Folder, name);
+		System.IO.File.WriteAllBytes(path, png);
+		return new Uri(path).AbsoluteUri;
 	}
 
 	private static void Boot()
