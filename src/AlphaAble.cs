@@ -21,8 +21,9 @@ public class AlphaAble : MonoBehaviour {
     
     public float alpha {
         set {
-            // Skips the child walk when the value is unchanged, so repeated sets cost nothing.
-            if(_alpha != value) {
+            // Skips the child walk when the value is unchanged and already applied, so repeated
+            // sets cost nothing.
+            if(_alpha != value || _lastAlphaForAnim != value) {
                 _alpha = value;
                 updateAlphaAllChild();
             }

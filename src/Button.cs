@@ -255,11 +255,12 @@ public class Button : MonoBehaviour {
         if(Singleton<LAPMainControl>.instance.UIAtlas != null
             || Singleton<LAPMainControl>.instance.UIAtlas2 != null) {
             _btAtlas = Singleton<LAPMainControl>.instance.UIAtlas;
-            _downInt = _btAtlas.GetIndexByName(_downStr);
-            _upInt = _btAtlas.GetIndexByName(_upStr);
+            // A missing first atlas counts as the down name not found there.
+            _downInt = _btAtlas != null ? _btAtlas.GetIndexByName(_downStr) : -1;
+            _upInt = _btAtlas != null ? _btAtlas.GetIndexByName(_upStr) : -1;
             // Only the down name is checked, so an up name missing from the first atlas keeps
-            // index -1.
-            if(_downInt == -1) {
+            // index -1; without a second atlas the first one stays.
+            if(_downInt == -1 && Singleton<LAPMainControl>.instance.UIAtlas2 != null) {
                 _btAtlas = Singleton<LAPMainControl>.instance.UIAtlas2;
                 _downInt = _btAtlas.GetIndexByName(_downStr);
                 _upInt = _btAtlas.GetIndexByName(_upStr); 

@@ -92,11 +92,10 @@ internal class InputTracker
 	{
 		if(canceled)
 			return;
+		// Set before the loop, so a tracker with no current listeners is canceled too.
+		canceled = true;
 		foreach(MouseListener ml in current)
 		{
-			// The flag is set inside the loop, so a tracker with no current listeners stays
-			// uncanceled.
-			canceled = true;
 			ml.cancel();
             Debug.Log("m Cancel");
 		}
@@ -182,6 +181,9 @@ public class InputManager : Singleton<InputManager>
 
 		foreach(Touch t in Input.touches)
 		{
+			// A canceled finger whose tracker has ended gets no new one until it ends (see below).
+			if(!trackers.ContainsKey(t.fingerId) && canceledFingerID.Contains(t.fingerId))
+				continue;
 			hits = Physics.RaycastAll(Camera.main.ScreenPointToRay(t.position));
             Array.Sort(hits, layerSorter);
 			if(!trackers.ContainsKey(t.fingerId))
@@ -208,9 +210,9 @@ public class InputManager : Singleton<InputManager>
 				pair.Value.cancel();
 			}
 
-			// The earlier distance is rebuilt from the positions plus deltaPosition; the handlers
+			// The earlier distance is rebuilt from the positions minus deltaPosition; the handlers
 			// get the change, positive when the fingers move apart.
-			float prevDist = (Input.touches[0].deltaPosition+Input.touches[0].position-(Input.touches[1].deltaPosition+Input.touches[1].position)).magnitude;
+			float prevDist = (Input.touches[0].position-Input.touches[0].deltaPosition-(Input.touches[1].position-Input.touches[1].deltaPosition)).magnitude;
 			float nowDist = (Input.touches[0].position-Input.touches[1].position).magnitude;
 			foreach(PinchEvent evt in eventPinch)
 			{

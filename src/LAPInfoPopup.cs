@@ -39,7 +39,7 @@ public class LAPInfoPopup : Singleton<LAPInfoSkillPopup>
         }
         else if (slug == LAPPlayerInfo.SKILLPOINT)
         {
-            _spriteStr = "Star1ooo1";
+            _spriteStr = "Star10001";
             _string = _skillPoint;
         }
         _spriteIndex = _uiAtlas.GetIndexByName(_spriteStr);

@@ -16,8 +16,8 @@ public class LAPInfoSkillPopup : Singleton<LAPInfoSkillPopup>
     private Dictionary<string, string> _skillSlugToStringTextDic = new Dictionary<string, string>();
     
     /// <summary>
-    /// Seeded with the bomb sprite index on first call, so the first request for the bomb skill
-    /// matches it and returns before the icon, description and header are ever set.
+    /// Seeded with the bomb sprite index on first call; the first request for the bomb skill still
+    /// sets the icon, description and header, as the text shown differs.
     /// </summary>
     private int _lastIndex = -1;
     private readonly string _bombTextStr = "Chance to add a Bomb \n Capsule to Bubble.Destroy \n surrounding bubble when \n triggered. More Bomb Capsules \n and bigger destroy area for \n higher level.";
@@ -106,9 +106,8 @@ public class LAPInfoSkillPopup : Singleton<LAPInfoSkillPopup>
             _skillSlugToSpriteIndexDic[skillSlug] = index;
             _skillSlugToStringTextDic[skillSlug] = textStr;
         }
-        // Skips the update when the same icon is requested again, so two slugs sharing one sprite
-        // index would keep the first one's text.
-        if(_lastIndex == index)
+        // Skips the update only when the same icon and text are already shown.
+        if(_lastIndex == index && _textSprFnt.text == textStr)
         {
             return;
         }

@@ -72,6 +72,9 @@ public class LAPLVUpPopup : Singleton<LAPLVUpPopup>
 				// *5 or /5 = show round number( if LV = 17 /5 = 3.4 but int = 3)
 				int next = (LAPPlayerInfo.instance.level/5*5) + 5;
 				_nextStarLvFnt.text = next.ToString();
+				_nextStarFnt.gameObject.SetActive(true);
+				_nextStarLvFnt.gameObject.SetActive(true);
+				_nextStartIconSprAnim.gameObject.SetActive(true);
 			}else
 			{
 				_nextStarFnt.gameObject.SetActive(false);

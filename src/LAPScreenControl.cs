@@ -70,9 +70,10 @@ public class LAPScreenControl : Singleton<LAPScreenControl> {
 			// Entering the intro screen also resets the history, so lastScreen reports the intro
 			// screen.
 			_lastScreen = INTROSCREEN;
+		}else if(screen == MAINSCREEN) {
+			_toScreen = _currentScreen;
 		}
 		
-		// MAINSCREEN matches no branch, so _toScreen keeps its previous value for that screen.
 		Application.LoadLevel(_toScreen);
 	}
 }

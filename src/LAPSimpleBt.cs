@@ -49,7 +49,7 @@ public class LAPSimpleBt : Button {
         else if (buttonName == "sendHeartBT" || buttonName == "sendHeartBackBT") {
             setSpr("sendHeartUpBT", "sendHeartDownBT");
             // The send-heart buttons need a child named "arrow"; it is nudged down 2 units on
-            // press and reset on send.
+            // press and reset on release.
             _arrSpr = transform.Find("arrow").GetComponent<exSprite>();
         }
         else if (buttonName == "mailBT")
@@ -211,9 +211,9 @@ public class LAPSimpleBt : Button {
         }
         else if (buttonName == "sendHeartBT") {
             // A heart is sent only when the tap was not the end of a list pan, so dragging the
-            // list does not fire requests.
+            // list does not fire requests; the arrow goes back up either way.
+            (_arrSpr as exPlane).offset = new Vector2(0, 0);
             if (Singleton<LAPPlayerInfo>.instance.isAvatarRewardEnable && !Singleton<LAPRankingSlotController>.instance.everPan) {
-                (_arrSpr as exPlane).offset = new Vector2(0, 0);
                 Singleton<LAPFacebook>.instance.callFBToSendReq(_id, _fbDataCo);
             }
         }
@@ -269,10 +269,9 @@ public class LAPSimpleBt : Button {
         else if (buttonName == "plusHeartShopBT") {
             if (Singleton<LATutorial>.instance.hasAnyShowingTutorial())
                 return;
-            // The heart shop is opened only below 5 hearts; at 5 or more the release does nothing
-            // and the button keeps its pressed 1.45 scale.
+            // The release restores the normal scale; the heart shop is opened only below 5 hearts.
+            (_btSpr as exSpriteBase).scale = new Vector2(1.5f, 1.5f);
             if(Singleton<LAPPlayerInfo>.instance.heartCount < 5){
-                (_btSpr as exSpriteBase).scale = new Vector2(1.5f, 1.5f);
                 Singleton<LAPMainControl>.instance.googleTrack("openHeartShop");
                 Singleton<LAPFacebook>.instance.callFBToFindFriendSendReq();
             }

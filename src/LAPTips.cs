@@ -42,8 +42,7 @@ public class LAPTips : Singleton<LAPTips> {
 		tempTips.Add("Choose what skill you want\nto upgrade wisely.");
 		tempTips.Add("Destroy bubbles by tapping\non it. The more bubbles destroy\nthe more score you gain!!");
 		tempTips.Add("With higher level you will\ngain skill points to upgrade\nyou skill set.");
-		// No space after "free", so the bonus value follows the word directly.
-		tempTips.Add("You can earn free" + LAPSetting.INVITE_CRYSTAL_BONUS + "\nGems by inviting Your Friend.");
+		tempTips.Add("You can earn free " + LAPSetting.INVITE_CRYSTAL_BONUS + "\nGems by inviting Your Friend.");
 		
 		
 		

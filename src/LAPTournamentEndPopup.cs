@@ -215,9 +215,11 @@ public class LAPTournamentEndPopup : PopUp {
 			_winnerPlaceSpr.SetSprite(_uiAtlas, _uiAtlas.GetIndexByName("third"), false);
 			_trophyAnim.Play("bigTrophyBronze");
 		}
-		// Unlike setShowResult this does not check IsInvoking, so calling it while stars run adds
-		// a second loop.
-		invokeCreateStarFx();
+		// As in setShowResult, a running star loop is not started a second time.
+		if(!IsInvoking("createStarFx"))
+		{
+			invokeCreateStarFx();
+		}
 	}
 
 	/// <summary>

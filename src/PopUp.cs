@@ -78,6 +78,8 @@ public class PopUp : Singleton<PopUp> {
 	
 	public void hideblackAlpha()
 	{
+		// Stops a fade-in still running, so the two fades do not cancel out.
+		_isShowblackAlpha = false;
 		_isHideBlackAlpha = true;
 	}
 

@@ -26,8 +26,8 @@ public class UiProgressBar : MonoBehaviour
 			}
 			else if (value > this.maxProgress)
 			{
-				// Overshooting the maximum zeroes the sprite width, and Update skips any sprite of
-				// width zero, so the bar stays hidden afterwards.
+				// Overshooting the maximum zeroes the sprite width until Update next sets it from
+				// the progress.
 				this._spr.width = 0f;
 				this._progress = this.maxProgress;
 			}
@@ -64,7 +64,7 @@ public class UiProgressBar : MonoBehaviour
 	
 	private void Update()
 	{
-		if (this._maxProgress > 0f && this._spr.width != 0f)
+		if (this._maxProgress > 0f)
 		{
 			// Width scales linearly: progress 30 of max 60 gives 525 * 30 / 60 = 262.5.
 			this._tgWidth = this._maxWidth * this._progress / this._maxProgress;

@@ -11,7 +11,7 @@ public class GamePlayTests : GameTest
 {
 	private static readonly string RED = DiamondControl.RED;
 
-	// Job 29: the 8x7 board is built frozen, ready-go starts it, then the 60 s clock runs down.
+	// Job 29: the 8x7 board is built frozen, ready-go starts it, then the 60 s clock and its bar run down.
 	[Fact]
 	public void RoundStartsWithAFullBoardAfterReadyGoAndASixtySecondClock()
 	{
@@ -34,6 +34,8 @@ public class GamePlayTests : GameTest
 		Assert.Equal(60f, clock.maxProgress);
 		GamePlayer.Wait(10);
 		Assert.InRange(clock.progress, 49.95f, 50.05f);
+		// The bar, started at zero progress, follows the clock: 525 * 50 / 60.
+		Assert.InRange(Find("TimeInBarPF").GetComponent<exSprite>().width, 437f, 438f);
 		AssertNoExceptions();
 	}
 

@@ -93,8 +93,8 @@ public class SelectSkillTests : GameTest
 		AssertNoExceptions();
 	}
 
-	// Job 23: an info button opens the info popup with its skill's text (the bomb's first, as the screen holds it);
-	// closeInfoBT closes it.
+	// Job 23: an info button opens the info popup with its skill's text and header (the bomb's first, on the blank
+	// popup); closeInfoBT closes it.
 	[Fact]
 	public void InfoButtonsShowTheSkillText()
 	{
@@ -102,6 +102,7 @@ public class SelectSkillTests : GameTest
 		ToSkillScreen();
 		GamePlayer.Tap("bombInfoBT");
 		Assert.StartsWith("Chance to add a Bomb", Find("InfoSetGroup/textFnt").GetComponent<exSpriteFont>().text);
+		Assert.Equal("SKILL INFO", Find("InfoSetGroup/textHeaderFnt").GetComponent<exSpriteFont>().text);
 		GamePlayer.Tap("closeInfoBT");
 		GamePlayer.Tap("comboInfoBT");
 		Assert.True(Shown("InfoSetGroup"));
