@@ -193,7 +193,7 @@ public class DiamondControl : Singleton <DiamondControl>
 
         HashSet<GameObject> outList = new HashSet<GameObject>();
 
-        for (int i = 0; i < maxRow - 1; i++)
+        for (int i = 0; i < maxRow; i++)
         {
             outList.Add(_gemList[i][_col]);
         }
@@ -2513,7 +2513,11 @@ public class DiamondControl : Singleton <DiamondControl>
             for (int col = 0; col < maxCol; col++)
             {
                 hintList.Clear();
-
+                // UFOs are skipped, as in findGemThree: two of a type side by side are no pair.
+                if (_gemCoList[row][col].isUFOColor)
+                {
+                    continue;
+                }
 
                 doCheckToDelete(hintList, _gemCoList[row][col], true);
 
@@ -2659,8 +2663,8 @@ public class DiamondControl : Singleton <DiamondControl>
         {
             bool isModeRow = true;
 
-            // From a UFO, the pick steps alternately by row and by column, moving away from the
-            // edge, until it lands on a normal gem.
+            // From a UFO, the pick steps alternately down a row and right a column, going back to
+            // row 1 or column 1 at the edge, until it lands on a normal gem.
             while (changeGemCO.isUFOColor)
             {
                 if (isModeRow)
@@ -2671,7 +2675,7 @@ public class DiamondControl : Singleton <DiamondControl>
                     }
                     else
                     {
-                        randRow--;
+                        randRow = 1;
                     }
                 }
                 else
@@ -2682,7 +2686,7 @@ public class DiamondControl : Singleton <DiamondControl>
                     }
                     else
                     {
-                        randCol--;
+                        randCol = 1;
                     }
                 }
 
@@ -2755,8 +2759,8 @@ public class DiamondControl : Singleton <DiamondControl>
 
     /// <summary>
     /// Adds one combo point per successful tap, minus a decay for idle time. When the rounded
-    /// seconds since the last point exceed 2, that many points are taken off first. For example,
-    /// 3.6 s idle gives -4 then +1. Reaching _maxCombo starts combo time. Nothing changes while
+    /// seconds since the last point exceed 2, that many points are taken off first, down to 0 at
+    /// most. For example, 3.6 s idle gives -4 then +1. Reaching _maxCombo starts combo time. Nothing changes while
     /// combo time is running.
     /// </summary>
     public void checkCombo()
@@ -2769,6 +2773,10 @@ public class DiamondControl : Singleton <DiamondControl>
         if (Mathf.Round(_uiComboBar.difTime) > 2f)
         {
             _countCombo -= (int)Mathf.Round(_uiComboBar.difTime);
+            if (_countCombo < 0)
+            {
+                _countCombo = 0;
+            }
         }
 
         _countCombo += MULT_COMBO;

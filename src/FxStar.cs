@@ -23,7 +23,7 @@ public class FxStar : MonoBehaviour {
 	void Update () {
         // Moves along its own tilted up direction at 800 units per second, independent of frame
         // rate.
-        transform.Translate(transform.up * Time.deltaTime * _speed);
+        transform.Translate(Vector3.up * Time.deltaTime * _speed);
 	}
 
     void OnDisable()

@@ -318,10 +318,10 @@ public class LAPDiamond : Button {
         if(_enabled) {
             if(_sprAnim) {
                 // Cancels any pending return to the skill animation so that repeated misses do not
-                // queue up several returns.
+                // queue up several returns; the return is set again 0.5 seconds after this miss.
                 if(IsInvoking("playIdleSkillAnim")) {
                     CancelInvoke("playIdleSkillAnim");
-                    
+                    Invoke("playIdleSkillAnim", 0.5f);
                 }
                 // A skill gem goes back to its skill animation 0.5 seconds after the miss.
                 if(_sprAnim.IsPlaying(color+"_Skill")) {

@@ -762,9 +762,9 @@ public class LAPPlayerInfo : Singleton<LAPPlayerInfo>
 		myExp+=_lastExp*LAPSetting.EXP_MULT+LAPSetting.HARDCODE_EXP;
 		bool lvUp = false;
 		_lastBonusLvUp = 0;
-		// Loops so that one large gain can raise several levels; each lvUp adds its own crystal
-		// bonus, and _lastBonusLvUp keeps only the last one.
-		while(_myExp>getexpToNextLv()){
+		// Loops so that one large gain can raise several levels, up to MAX_LV; each lvUp adds its own
+		// crystal bonus, and _lastBonusLvUp keeps only the last one.
+		while(_level<LAPSetting.MAX_LV && _myExp>getexpToNextLv()){
 			lvUp = true; 
 			this.lvUp();
 		}
@@ -1069,6 +1069,7 @@ public class LAPPlayerInfo : Singleton<LAPPlayerInfo>
 	public void setPercentForSkill(){
 		_skillNameToPercentDic.Clear();
 		_upgradeUFO = 0;
+		_maxPercent = 0;
 		if(_skillUseList.Count >0)
 		{
 			foreach(string skillStr in _skillUseList){
@@ -1090,8 +1091,7 @@ public class LAPPlayerInfo : Singleton<LAPPlayerInfo>
 						if(_skillNameToPercentDic[skillStr]==0){
 							_skillNameToPercentDic.Remove(skillStr);
 						}
-						// _maxPercent is never reset here, so it keeps the highest value since
-						// start.
+						// _maxPercent keeps the highest chance of this game's skills.
 						if(_maxPercent < _skillNameToPercentDic[skillStr]){
 							_maxPercent = _skillNameToPercentDic[skillStr];
 						}
@@ -1557,7 +1557,7 @@ public class LAPPlayerInfo : Singleton<LAPPlayerInfo>
 
 	public void resetFriend(){
 		_friendIdList = null;
-		_friendIdSortedList = null;
+		_friendIdSortedList.Clear();
 		_friendIdToName.Clear();
 		_friendIdToScoreDic.Clear();
 		_friendIdToScoreFBDic.Clear();

@@ -25,7 +25,8 @@ public class LAPSkillBt : Button {
         // เอา sprite ลูกของ BT ออก แล้ว add ใน child BT
         this.setChildBtObj( this._iconSpr.gameObject );
         this.setChildBtObj( this.transform.Find("plusSkillBt").gameObject);
-        this.setChildBtObj( this.transform.Find("minusBt").gameObject);
+        Transform minusTr = this.transform.Find("minusBt");
+        this.setChildBtObj( minusTr != null ? minusTr.gameObject : null );
         this.setChildBtObj( this.transform.Find("level").gameObject);
        
         // LV PLUS BUTTON
@@ -51,7 +52,7 @@ public class LAPSkillBt : Button {
         
 
         // LV MINUS BUTTON
-        this._minusSkill = this.transform.Find("minusBt").GetComponent<LAPPlusSkillBt>();
+        this._minusSkill = minusTr != null ? minusTr.GetComponent<LAPPlusSkillBt>() : null;
         // The minus button is optional; without it only the plus button is wired.
         if( this._minusSkill != null )
         {

@@ -464,9 +464,8 @@ public class LAPSkillControl:Singleton<LAPSkillControl>
 		int maxRow	= Singleton<DiamondControl>.instance.maxRow;
 		int maxCol	= Singleton<DiamondControl>.instance.maxCol;
 
-		// These bounds checks let row+1 reach maxRow and col+1 reach maxCol, so getGemInList must
-		// cope with an index one past the grid.
-		if(row < maxRow)//1
+		// Only neighbours inside the grid are taken: row+1 stops at maxRow-1 and col+1 at maxCol-1.
+		if(row < maxRow - 1)//1
 		{
 			setObj(row+1,col);
 			setgemToList(colorStr);
@@ -477,7 +476,7 @@ public class LAPSkillControl:Singleton<LAPSkillControl>
 				setgemToList(colorStr);
 			}
 
-			if(col < maxCol)
+			if(col < maxCol - 1)
 			{//3
 				setObj(row+1,col+1);
 				setgemToList(colorStr);
@@ -495,14 +494,14 @@ public class LAPSkillControl:Singleton<LAPSkillControl>
 				setgemToList(colorStr);
 			}
 			
-			if(col < maxCol)
+			if(col < maxCol - 1)
 			{//3
 				setObj(row-1,col+1);
 				setgemToList(colorStr);
 			}
 		}
 
-		if(col < maxCol)
+		if(col < maxCol - 1)
 		{
 			setObj(row,col+1);
 			setgemToList(colorStr);

@@ -148,6 +148,8 @@ public class LAPSoundController : Singleton<LAPSoundController> {
             _isMuteSFX = true;
             Singleton<LAPSaveGameManager>.instance.setIntPlayerPref(LAPSaveGameManager.MUTESFX, 1);
         }
+        // The hurry-up sound plays on this object's own source, so its volume follows at once.
+        gameObject.audio.volume = _soundsfxVolume;
     }
     
     public void volumeBGMSound (bool isUp = true) {
@@ -160,7 +162,8 @@ public class LAPSoundController : Singleton<LAPSoundController> {
             _isMuteBGM = true;
             Singleton<LAPSaveGameManager>.instance.setIntPlayerPref(LAPSaveGameManager.MUTEBGM, 1);
         }
-        // Music volume is applied right away; effects volume only reaches sounds started later.
+        // Music volume is applied right away; effects volume only reaches the hurry-up source and
+        // sounds started later.
         if(_mainBGMObj.audio.volume != _soundBGMVolume) {
             _mainBGMObj.audio.volume = _soundBGMVolume;
         }
@@ -173,9 +176,9 @@ public class LAPSoundController : Singleton<LAPSoundController> {
     }
 
     public void chageToNormalBGM () {
-        // While music is muted the clip is not swapped, so unmuting keeps the clip that was
-        // already loaded.
-        if(_isMute || _isMuteBGM) return;
+        // The clip is swapped while music is muted too (at volume 0), so unmuting plays this
+        // screen's music.
+        if(_isMute) return;
         // Playback restarts only when the clip actually changes, so repeated calls do not restart
         // the track.
         if(_mainBGMObj.audio.clip != mainBGM) {
@@ -196,7 +199,7 @@ public class LAPSoundController : Singleton<LAPSoundController> {
     }
     
     public void changeToPlayNormalBGM () {
-        if(_isMute || _isMuteBGM) return;
+        if(_isMute) return;
         if(_mainBGMObj.audio.clip != gamePlayBGM) {
             _mainBGMObj.audio.clip = gamePlayBGM;
             _mainBGMObj.audio.Play();

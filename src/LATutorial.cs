@@ -75,7 +75,8 @@ public class LATutorial : Singleton<LATutorial>
 
     public void checkShowNewTutorial()
     {
-        // Cleared first, so if the loop finds nothing the tip object is destroyed below.
+        // Cleared first, so if the loop finds nothing the tip object is destroyed below and the
+        // showing flag cleared 0.2 s later.
         _currentTutorial = null;
         if (_tipsList == null)
             return;
@@ -139,6 +140,7 @@ public class LATutorial : Singleton<LATutorial>
         {
             Destroy(_tutorialObj.gameObject);
             _tutorialObj = null;
+            this.Invoke("invokeResetCurrentTutorial", 0.2f);
         }
     }
 

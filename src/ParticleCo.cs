@@ -336,7 +336,13 @@ public class ParticleCo :MonoBehaviour {
 		}
 		else if(_clipNameParticle == SORTCOLORPARTICLE)
 		{
+			// As in playAnim: the pending hide is cancelled and the effect drawn raised.
+			if(IsInvoking("inviParticle"))
+			{
+				CancelInvoke("inviParticle");
+			}
 			_animSprTime = 0.66f;
+			_particleSpr.offset = new Vector2(0,20);
 			
 			if(_colorStr == DiamondControl.BLUE)
 			{

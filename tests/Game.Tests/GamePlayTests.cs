@@ -172,12 +172,17 @@ public class GamePlayTests : GameTest
 	}
 
 	// With no pair on the board, the 5 s check recolours two neighbours of one gem to its colour: a group of three,
-	// not a ready-made UFO.
-	[Fact]
-	public void WithNoPairTheCheckRecoloursTwoNeighboursOfAGem()
+	// not a ready-made UFO; a pick on a UFO steps on to a plain gem (here all UFOs off the top row and left column but
+	// for row 1, columns 1 and 2).
+	[Theory]
+	[InlineData(false)]
+	[InlineData(true)]
+	public void WithNoPairTheCheckRecoloursTwoNeighboursOfAGem(bool ufos)
 	{
 		StartRound();
 		Paint();
+		foreach (LAPDiamond gem in AllGems().Where(g => ufos && g.row > 0 && g.col > 0 && (g.row > 1 || g.col > 2)))
+			gem.setColor(DiamondControl.BOMB);
 		string[] before = AllGems().Select(g => g.color).ToArray();
 		WaitFor(() => AllGems().Select(g => g.color).Where((c, i) => c != before[i]).Any(), 5.5f);
 		GamePlayer.Wait(0.1f);
@@ -274,6 +279,20 @@ public class GamePlayTests : GameTest
 		Assert.True(Find("resultSetGroup/resultSet/backBT").collider.enabled);
 	}
 
+	// A guest's round after the ranking's global and friends tabs (which clear the friend lists) ends as usual, its
+	// high score saved.
+	[Fact]
+	public void RoundAfterTheRankingTabsEndsAndSavesTheHighScore()
+	{
+		ToSkillScreen(false, "globalRankingBT", "friendRankingBT");
+		Play();
+		Clear(3);
+		EndRoundNow();
+		Assert.True(Shown("resultSetGroup"));
+		Assert.Equal(15, PlayerPrefs.GetInt(LAPSaveGameManager.HIGHSCORE));
+		AssertNoExceptions();
+	}
+
 	// Job 36: logged in, after a new high score (its popup closed) sharedScoreBT posts the score to the feed.
 	[Fact]
 	public void SharingTheScorePostsItToTheFeed()
@@ -316,7 +335,8 @@ public class GamePlayTests : GameTest
 
 	// Board rules: only edge neighbours of one colour link (a bend links, a diagonal does not); four clear with no UFO,
 	// six leave a bomb UFO and eight a colour UFO on the tapped gem; a UFO fires alone: a bomb clears the 3x3 around
-	// it, a colour UFO every gem of one colour; upgraded (UFO upgrade 2) a bomb blasts again where it fell.
+	// it, a colour UFO every gem of one colour; upgraded (UFO upgrade 2) a bomb blasts again where it fell. The bomb
+	// skill's 3x3 (LAPSkillControl.bombGem) keeps to the board on the last row and column.
 	[Fact]
 	public void GroupShapeAndSizeDecideTheClearAndTheUfo()
 	{
@@ -359,6 +379,11 @@ public class GamePlayTests : GameTest
 		GamePlayer.Wait(1.2f);
 		Assert.Equal(score + (6 + 9) * 5, Info.score);
 		Assert.DoesNotContain(AllGems(), gem => gem.isUFOColor);
+
+		LAPSkillControl skills = The<LAPSkillControl>();
+		Assert.Equal(5, skills.bombGem(Gem(7, 3).gameObject).Count);
+		Assert.Equal(5, skills.bombGem(Gem(3, 6).gameObject).Count);
+		Assert.Equal(3, skills.bombGem(Gem(7, 6).gameObject).Count);
 		AssertNoExceptions();
 	}
 
@@ -408,8 +433,8 @@ public class GamePlayTests : GameTest
 
 	// EXP and level-up rules (LAPPlayerInfo.addExp at the end of a round): EXP = score / 50 * 2 (integer division
 	// first); a level-up only above 1438 x (shown level)^2, several at once, each adding its bonus by the new shown
-	// level (500 / 750 from 5 / 1000 from 15 / 2500 from 50); no EXP at the top level; crystals score / 10000 x
-	// (best chain / 3 clamped to 1..20, + 1), at least 10.
+	// level (500 / 750 from 5 / 1000 from 15 / 2500 from 50), none past the top level; no EXP at the top level;
+	// crystals score / 10000 x (best chain / 3 clamped to 1..20, + 1), at least 10.
 	[Theory]
 	[InlineData(1000, 0, 0, 0, 40, 40, 0, 0, 10)]
 	[InlineData(49, 0, 0, 0, 0, 0, 0, 0, 10)]
@@ -419,6 +444,7 @@ public class GamePlayTests : GameTest
 	[InlineData(1000, 0, 23000, 3, 40, 23040, 4, 750, 760)]
 	[InlineData(1000, 0, 281810, 13, 40, 281850, 14, 1000, 1010)]
 	[InlineData(1000, 0, 3452600, 48, 40, 3452640, 49, 2500, 2510)]
+	[InlineData(1000, 0, 3595000, 48, 40, 3595040, 49, 2500, 2510)]
 	[InlineData(1000, 0, 5, 49, 0, 5, 49, 0, 10)]
 	[InlineData(45000, 9, 0, 10, 1800, 1800, 10, 0, 16)]
 	[InlineData(45000, 60, 0, 10, 1800, 1800, 10, 0, 84)]
@@ -527,9 +553,9 @@ public class GamePlayTests : GameTest
 		}
 	}
 
-	// Intro (playBT as a guest, FacebookBT logged in) -> RankingScreen (its loading ends after 6 s) ->
-	// SelectSkillScreen.
-	private static void ToSkillScreen(bool logIn)
+	// Intro (playBT as a guest, FacebookBT logged in) -> RankingScreen (its loading ends after 6 s; the ranking
+	// tabs named tapped) -> SelectSkillScreen.
+	private static void ToSkillScreen(bool logIn, params string[] tabs)
 	{
 		GamePlayer.Boot();
 		GamePlayer.Wait(1);
@@ -537,6 +563,11 @@ public class GamePlayTests : GameTest
 		WaitFor(() => Application.loadedLevelName == LAPScreenControl.RANKINGSCREEN, 5);
 		GamePlayer.Wait(0.1f);
 		WaitFor(() => Find("rankingScreenSet/playBT").collider.enabled, 10);
+		foreach (string tab in tabs)
+		{
+			Assert.True(GamePlayer.Tap(tab));
+			WaitFor(() => Find("rankingScreenSet/playBT").collider.enabled, 10);
+		}
 		Assert.True(GamePlayer.Tap("playBT"));
 		GamePlayer.Wait(1);
 	}
