@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using Parse;
 using Facebook;
 
-public class LAPAvatarRewardPopup : Singleton<LAPInfoSkillPopup>
+public class LAPAvatarRewardPopup : Singleton<LAPAvatarRewardPopup>
 {
     exAtlas _uiAtlas;
 
@@ -90,8 +90,8 @@ public class LAPAvatarRewardPopup : Singleton<LAPInfoSkillPopup>
     }
 
     /// <summary>
-    /// Trophy counts go through the shared player info object, so calling this overwrites the gold,
-    /// silver and bronze values held there. Without a "Trophy" key every count shows 0.
+    /// Shows the friend's "gold,silver,bronze" trophy counts; the player's own counts are left as
+    /// they are. Without a "Trophy" key every count shows 0.
     /// </summary>
     public void ShowTrophy(ParseObject friendData)
     {
@@ -99,11 +99,11 @@ public class LAPAvatarRewardPopup : Singleton<LAPInfoSkillPopup>
 
         if(friendData.ContainsKey("Trophy"))
         {
-            LAPPlayerInfo.instance.setTrophy(friendData.Get<string>("Trophy"));
+            string[] trophy = friendData.Get<string>("Trophy").Split(',');
 
-            _goldSprFnt.text = LAPPlayerInfo.instance.gTrophy.ToString();
-            _silverSprFnt.text = LAPPlayerInfo.instance.sTrophy.ToString();
-            _bronzeSprFnt.text = LAPPlayerInfo.instance.bTrophy.ToString();
+            _goldSprFnt.text = trophy[0];
+            _silverSprFnt.text = trophy[1];
+            _bronzeSprFnt.text = trophy[2];
 
         }
 
@@ -167,10 +167,13 @@ public class LAPAvatarRewardPopup : Singleton<LAPInfoSkillPopup>
 		if(!LANetWork.instance.isConnectedToInternet)
 			return;
 		
-		// The response is expected to contain a "name" field; a response without it throws a
-		// KeyNotFoundException.
+		// A failed request, a reply without a "name" field or one for a friend no longer shown
+		// sets no name.
+		string id = _userId;
 		FB.API(_userId+"?fields=name",Facebook.HttpMethod.GET,delegate (FBResult r){
 		var dict2 = Facebook.MiniJSON.Json.Deserialize(r.Text) as Dictionary<string, object>;
+		if(dict2 == null || !dict2.ContainsKey("name") || id != _userId)
+			return;
 		
 		var fbNameObj = dict2["name"];
 		var fbNameStr = fbNameObj.ToString();

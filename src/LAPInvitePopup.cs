@@ -90,15 +90,16 @@ public class LAPInvitePopup : PopUp
                 if (t.phase == TouchPhase.Began)
                 {
                     // A touch between a quarter and two thirds of the screen height stops any
-                    // running snap tween, so the finger can take over the list.
+                    // running snap tween, so the finger can take over the list, and marks the
+                    // touch as in the area.
                     if(t.position.y>Screen.height/4f)
                     {
                         if (t.position.y < Screen.height - Screen.height / 3f)
                         {
                             iTween.Stop(_invitePanSet);     // - limit s that can tap in safety area
+                            _isTouchInArea = true;
                         }
                     }
-                    _isTouchInArea = true;
                 }
             }
         }
@@ -223,8 +224,8 @@ public class LAPInvitePopup : PopUp
 
 
             // && binds tighter than ||, so a touch below a quarter of the height is always
-            // ignored, and a touch in the top third is ignored only if no touch began this
-            // session.
+            // ignored, and a touch in the top third is ignored only if it did not begin in the
+            // area.
             if (Input.touches[0].position.y < Screen.height / 4f || Input.touches[0].position.y > Screen.height - Screen.height / 3f && !_isTouchInArea)      // in area - Condition is |a&b| ... always listen if move first click below the line
             {
                 return;

@@ -140,6 +140,8 @@ public class LAPInviteSelectSlot : MonoBehaviour {
     		FB.API(_userId + "?fields=name", Facebook.HttpMethod.GET, delegate(FBResult r) 
 			{
 				var result = Json.Deserialize(r.Text) as Dictionary<string, object>;
+				if(result == null || !result.ContainsKey("name"))
+					return;
 				string fetchedName = result["name"].ToString();
 				username = fetchedName;
 				
@@ -214,7 +216,7 @@ public class LAPInviteSelectSlot : MonoBehaviour {
     {
         if (!_inviteBT)
         {
-            _inviteBT = GameObject.Find("inviteBT").GetComponent<LAPSimpleBt>();     // Use by name
+            _inviteBT = GetComponentInChildren<LAPSimpleBt>();     // this slot's own button
         }
         _inviteBT.gameObject.SetActive(false);
     }
@@ -247,7 +249,7 @@ public class LAPInviteSelectSlot : MonoBehaviour {
     {
         if (!_inviteBT)
         {
-            _inviteBT = GameObject.Find("inviteBT").GetComponent<LAPSimpleBt>();     // Use by name
+            _inviteBT = GetComponentInChildren<LAPSimpleBt>();     // this slot's own button
         }
         // Inactive buttons, such as the player's own row, are left alone.
         if (_inviteBT.gameObject.activeInHierarchy)	// false is continue, true is hide
@@ -259,7 +261,7 @@ public class LAPInviteSelectSlot : MonoBehaviour {
     {
         if (!_inviteBT)
         {
-            _inviteBT = GameObject.Find("inviteBT").GetComponent<LAPSimpleBt>();     // Use by name
+            _inviteBT = GetComponentInChildren<LAPSimpleBt>();     // this slot's own button
         }
         if (_inviteBT.gameObject.activeInHierarchy)	// false is continue, true is show
         {

@@ -330,6 +330,7 @@ public GameObject slotMsgPF;
             _nomailTxtObj.SetActive(true);
             _closeMsgNoMailBTObj.SetActive(true);
             _closeMsgHasMailBTObj.SetActive(false);
+            _scrollerObj.SetActive(false);
         }
     }
 
@@ -354,6 +355,18 @@ public GameObject slotMsgPF;
                 _appReqToShowDic.Remove(show.appReqId);
             }
 		}
+        clearAppReqSelectedList();
+        findMaxY();
+
+        // Every request is gone: switch to the empty-inbox layout.
+        _panForeground.SetActive(false);
+        _acceptAllBTObj.SetActive(false);
+        _acceptSelectBTObj.SetActive(false);
+        _nomailCharIconObj.SetActive(true);
+        _nomailTxtObj.SetActive(true);
+        _closeMsgNoMailBTObj.SetActive(true);
+        _closeMsgHasMailBTObj.SetActive(false);
+        _scrollerObj.SetActive(false);
     }
 
     /// <summary>
@@ -397,6 +410,7 @@ public GameObject slotMsgPF;
             _nomailTxtObj.SetActive(true);
             _closeMsgNoMailBTObj.SetActive(true);
             _closeMsgHasMailBTObj.SetActive(false);
+            _scrollerObj.SetActive(false);
         }
     }
 
@@ -452,11 +466,11 @@ public GameObject slotMsgPF;
 					if(t.position.y > Screen.height/4f){
 						if(t.position.y < Screen.height - Screen.height/3f){
 							iTween.Stop(_slotMsgSetObj);
+							// Set only for a touch that begins in the list's band, so a pan that
+							// starts near the top is left to onPan's area check.
+							_isTouchInArea = true;
 						}
 					}
-					// Set for any began touch, so a pan starting near the top is still accepted
-					// once in area.
-					_isTouchInArea = true;
 				}
 			}
 		}
@@ -518,11 +532,13 @@ public GameObject slotMsgPF;
     }
 
     /// <summary>
-    /// E.g. 5 slots: |100 - 110*5| = 450. With two or fewer the earlier value stays.
+    /// E.g. 5 slots: |100 - 110*5| = 450. With two or fewer it is the starting 170.
     /// </summary>
     void findMaxY(){
         if(_msgToShowList.Count > 2){
             _maxY = Mathf.Abs(_startY - _gap*_msgToShowList.Count);
+        } else {
+            _maxY = 170;
         }
         
     }

@@ -182,6 +182,8 @@ public class LAPRankingSlotController : Singleton<LAPRankingSlotController> {
 		{
 			Destroy(avatarSlotCo.gameObject);
 		}
+		_avatarSlotList.Clear();
+		_userIdToAvatarSlotDic.Clear();
 	}
 	
 	/// <summary>
@@ -204,7 +206,8 @@ public class LAPRankingSlotController : Singleton<LAPRankingSlotController> {
 			{
 				if(LAPPlayerInfo.instance.friendIdList != null)
 				{
-					if(_delayLoadParseAgain > 0 && _availableReloadRanking > 0)
+					// A count run out while offline goes on once the device is online again.
+					if((_delayLoadParseAgain > 0 || Singleton<LANetWork>.instance.isConnectedToInternet) && _availableReloadRanking > 0)
 					{
 						_delayLoadParseAgain--;
 						if(_delayLoadParseAgain <= 0 && Singleton<LANetWork>.instance.isConnectedToInternet)
@@ -234,7 +237,8 @@ public class LAPRankingSlotController : Singleton<LAPRankingSlotController> {
 			
 			
 			Debug.Log(" LAPPlayerInfo.instance.friendIdList is null ");
-			if(_delayLoadFriendAgainList > 0)
+			// A count run out while offline goes on once the device is online again.
+			if(_delayLoadFriendAgainList > 0 || Singleton<LANetWork>.instance.isConnectedToInternet)
 			{
 				_delayLoadFriendAgainList--;
 				if(_delayLoadFriendAgainList <= 0 && Singleton<LANetWork>.instance.isConnectedToInternet)

@@ -730,8 +730,6 @@ public class LAParse : Singleton<LAParse>
 		if(_isLoadFriendFinish && !_isfinishSetFriendData)
 		{
 			_isfinishSetFriendData = true;
-			if(_friendDataPObj.ContainsKey("Trophy"))
-				Singleton<LAPPlayerInfo>.instance.setTrophy(_friendDataPObj.Get<string>("Trophy"));
 			Singleton<RankingScreen>.instance.SetAvatarRewardG (_friendDataPObj);
 		}
 

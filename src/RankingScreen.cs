@@ -290,9 +290,9 @@ public class RankingScreen : Singleton<RankingScreen>
 		int dayCount = nowTime.Day;
 		int hourCount = 24 - nowTime.Hour;
 		int min = 60 - nowTime.Minute;
-		// On an exact hour the minutes would read 60, so they are shown as 00 and the hour stays
-		// one too high. For example, 10:00 shows 14H:00M.
-		if( min == 60 ) { min = 0; }
+		// On an exact hour the minutes would read 60, so they are shown as 00; otherwise the part
+		// hour is in the minutes. For example, 10:00 shows 14H:00M and 10:30 shows 13H:30M.
+		if( min == 60 ) { min = 0; } else { hourCount--; }
 		
 		int day = DateTime.DaysInMonth(nowTime.Year, nowTime.Month);
 		
@@ -650,8 +650,8 @@ public class RankingScreen : Singleton<RankingScreen>
 		showLoading();
 		
 		Singleton< LAPFacebook >.instance.loginFB();
-		// The timeout is set for 30 seconds, but the call to timeOutLoginFB below runs at once and
-		// cancels it. So if the login hasn't finished yet, loading closes straight away.
+		// The timeout is set for 30 seconds; a login that has already finished cancels it at once,
+		// and one still open is left to it.
 		if( Singleton< LANetWork >.instance.isConnectedToInternet )
 		{
 			Invoke( "timeOutLoginFB", 30f );
@@ -661,7 +661,10 @@ public class RankingScreen : Singleton<RankingScreen>
 			timeOutLoginFB();
 		}
 		
-		timeOutLoginFB();
+		if( Singleton< LAPFacebook >.instance.isLoggedIn() )
+		{
+			timeOutLoginFB();
+		}
 	}
 	
 	/// <summary>

@@ -83,6 +83,24 @@ public class IntroAndRankingTests : GameTest
 		AssertNoExceptions();
 	}
 
+	// Ranking load: with no friend list yet the ranking asks Facebook again every 120 frames; offline at that
+	// frame, it asks once the device is back online.
+	[Fact]
+	public void FriendListIsAskedAgainOnceBackOnline()
+	{
+		GamePlayer.Boot();
+		GamePlayer.Wait(0.5f);
+		GamePlayer.Tap("FacebookBT");
+		GamePlayer.Wait(0.5f);
+		Assert.Null(The<LAPPlayerInfo>().friendIdList);
+		Application.internetReachability = NetworkReachability.NotReachable;
+		GamePlayer.Wait(3f);
+		Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+		GamePlayer.Wait(1f);
+		Assert.NotNull(The<LAPPlayerInfo>().friendIdList);
+		AssertNoExceptions();
+	}
+
 	// Job 4: the global tab lists this season's Parse rows, highest score first, trophies for ranks 1-3.
 	[Fact]
 	public void GlobalRankingListsThisSeasonsRowsHighestFirst()
@@ -199,6 +217,15 @@ public class IntroAndRankingTests : GameTest
 		Assert.False(SendHeartButton("1000101").activeSelf);
 		GamePlayer.Wait(7f);
 		Assert.True(SendHeartButton("1000101").activeSelf);
+
+		// After a refresh the update over the slot list reaches the new slots, each once.
+		GamePlayer.Tap("globalRankingBT");
+		GamePlayer.Wait(1f);
+		GamePlayer.Tap("friendRankingBT");
+		GamePlayer.Wait(1f);
+		LAPRankingSlotController ranking = The<LAPRankingSlotController>();
+		ranking.findToSetSendHeartBTInList();
+		Assert.Equal(Slots(), (List<LAPFacebookData>)Field(ranking, "_avatarSlotList"));
 		AssertNoExceptions();
 	}
 
@@ -266,8 +293,14 @@ public class IntroAndRankingTests : GameTest
 		The<LAPPlayerInfo>().heartCount = 2;
 		GamePlayer.Tap("mailBT");
 		GamePlayer.Wait(0.5f);
+		Assert.True(GamePlayer.TapAt(-200, GameObject.Find("slotMsgSet").GetComponentsInChildren<LAPAppReqShow>().Max(r => r.transform.position.y)));
 		Assert.True(GamePlayer.Tap("acceptAllBT"));
 		GamePlayer.Wait(0.5f);
+		Assert.Equal(3, The<LAPPlayerInfo>().heartCount);
+		// The inbox is empty now: its layout shows, with no accept button and nothing left ticked.
+		Assert.False(GamePlayer.Tap("acceptSelectBT"));
+		Assert.False(Shown("acceptAllBT"));
+		Assert.True(Shown("closeMsgBT") && Shown("nomailText"));
 		Assert.Equal(3, The<LAPPlayerInfo>().heartCount);
 		FBStandIn.Request reply = Assert.Single(FBStandIn.Requests);
 		Assert.Equal("1000102", reply.To);

@@ -36,6 +36,7 @@ public class RankingExtrasTests : GameTest
 	[Fact]
 	public void RewardButtonShowsAFriendsTrophies()
 	{
+		SaveUserData("1000001", SlugWeeksAgo(0), 3000, "Trophy", "1,0,2");
 		SaveUserData("1000101", SlugWeeksAgo(0), 4200, "Trophy", "3,1,0");
 		LogInToRanking();
 
@@ -48,6 +49,8 @@ public class RankingExtrasTests : GameTest
 		Assert.Equal("1", Text("avatarRewardGroup/silverRewardFnt"));
 		Assert.Equal("0", Text("avatarRewardGroup/bronzeRewardFnt"));
 		Assert.Equal("Mira", Text("avatarRewardGroup/avatarName"));
+		LAPPlayerInfo info = The<LAPPlayerInfo>();
+		Assert.Equal("1,0,2", info.gTrophy + "," + info.sTrophy + "," + info.bTrophy);
 		GamePlayer.Tap("closeAvatarRewardBT");
 		Assert.False(Shown("avatarRewardGroup"));
 		AssertNoExceptions();
