@@ -157,9 +157,8 @@ public class LAPInvitePopup : PopUp
         slotList = new List<GameObject>();
 
         Debug.Log("instantiate inviteslot");
-        // Indexes friendNotInstalledIdList by i, so that list must hold at least
-        // INVITE_LIST_NUMBER ids.
-        for (int i = 0; i < LAPSetting.INVITE_LIST_NUMBER; i++)
+        // Up to INVITE_LIST_NUMBER slots, one per id in friendNotInstalledIdList.
+        for (int i = 0; i < LAPSetting.INVITE_LIST_NUMBER && i < LAPPlayerInfo.instance.friendNotInstalledIdList.Count; i++)
         {
             GameObject obj = Instantiate(randInviteSlotObj, new Vector3(_xInvitePos, yInviteStartPos - (_inviteGap * i), -1), Quaternion.identity) as GameObject;
             slotList.Add(obj);

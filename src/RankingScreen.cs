@@ -298,7 +298,7 @@ public class RankingScreen : Singleton<RankingScreen>
 		
 		int weekCount = ((dayCount - 1) / 7) + 1;
 		string timeStr = hourCount.ToString("00")+ "H:" + min.ToString("00") + "M";
-		if(weekCount <= 4)
+		if(weekCount < 4)
 		{
 			if(dayCount%7 != 0)
 			{
@@ -312,9 +312,9 @@ public class RankingScreen : Singleton<RankingScreen>
 		}
 		else
 		{
-			// In a 31-day month on day 29, 7 + (31 - 29) = 9 days are shown; the extra 7 seems to
-			// cover the days left after the fourth week.
-			_seasonCountText.text = (7+(day-dayCount)).ToString("00")+ "D:" + timeStr;
+			// The last week runs to the end of the month: in a 31-day month on day 29, 31 - 29 = 2
+			// days are shown.
+			_seasonCountText.text = (day-dayCount).ToString("00")+ "D:" + timeStr;
 		}
 		
 		InvokeRepeating( "setSeasonCount", 60.0f, 60.0f );

@@ -345,6 +345,22 @@ public class IntroAndRankingTests : GameTest
 		AssertNoExceptions();
 	}
 
+	// Job 10 with fewer friends without the game than the popup's ten: it lists the three there are.
+	[Fact]
+	public void InvitePopupListsFewerThanTenFriends()
+	{
+		PlayerPrefs.SetString(LAPSaveGameManager.LAST_TIME_INVITE_SHOW, DateTime.Now.AddDays(-LAPSetting.INVITE_NOTIF_DAYS).ToString());
+		LoginWithFriendRows();
+		The<LAPPlayerInfo>().friendNotInstalledIdList.RemoveRange(3, 7);
+		CheckSeasonAgain();
+		Assert.True(Shown("inviteGroupPF"));
+		Assert.Equal(3, GameObject.Find("invitePanSet").GetComponentsInChildren<LAPInviteSelectSlot>().Length);
+		Assert.True(GamePlayer.Tap("inviteAllBT"));
+		GamePlayer.Wait(1f);
+		Assert.False(Shown("inviteGroupPF"));
+		AssertNoExceptions();
+	}
+
 	// Job 11: RATE_NOTIF_DAYS after the last rate-us popup (invite popup not due) it shows; yes opens the page,
 	// yes and no are remembered, later is not.
 	[Theory]
