@@ -285,7 +285,8 @@ public class IntroAndRankingTests : GameTest
 	}
 
 	// Mail accept rule: "type:send" is a heart for the player; "type:sendback" is a friend asking, answered
-	// with a heart ("type:send") to that friend and no heart for the player. Both are deleted.
+	// with a heart ("type:send") to that friend and no heart for the player. Both are deleted, a ticked one too,
+	// and the inbox shows empty.
 	[Fact]
 	public void AcceptAllGivesAHeartForSendAndAnswersSendbackWithAHeart()
 	{

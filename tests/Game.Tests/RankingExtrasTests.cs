@@ -32,7 +32,8 @@ public class RankingExtrasTests : GameTest
 		AssertNoExceptions();
 	}
 
-	// Job 13: rewardBT on a friend's row loads the friend's Parse row and shows the trophy counts; closeAvatarRewardBT hides it.
+	// Job 13: rewardBT on a friend's row loads the friend's Parse row and shows the trophy counts (the player's own stay);
+	// closeAvatarRewardBT hides it.
 	[Fact]
 	public void RewardButtonShowsAFriendsTrophies()
 	{
