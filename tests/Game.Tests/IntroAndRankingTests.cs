@@ -83,6 +83,24 @@ public class IntroAndRankingTests : GameTest
 		AssertNoExceptions();
 	}
 
+	// Ranking load: with no friend list yet the ranking asks Facebook again every 120 frames; offline at that
+	// frame, it asks once the device is back online.
+	[Fact]
+	public void FriendListIsAskedAgainOnceBackOnline()
+	{
+		GamePlayer.Boot();
+		GamePlayer.Wait(0.5f);
+		GamePlayer.Tap("FacebookBT");
+		GamePlayer.Wait(0.5f);
+		Assert.Null(The<LAPPlayerInfo>().friendIdList);
+		Application.internetReachability = NetworkReachability.NotReachable;
+		GamePlayer.Wait(3f);
+		Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+		GamePlayer.Wait(1f);
+		Assert.NotNull(The<LAPPlayerInfo>().friendIdList);
+		AssertNoExceptions();
+	}
+
 	// Job 4: the global tab lists this season's Parse rows, highest score first, trophies for ranks 1-3.
 	[Fact]
 	public void GlobalRankingListsThisSeasonsRowsHighestFirst()
@@ -207,6 +225,15 @@ public class IntroAndRankingTests : GameTest
 		Assert.False(SendHeartButton("1000101").activeSelf);
 		GamePlayer.Wait(7f);
 		Assert.True(SendHeartButton("1000101").activeSelf);
+
+		// After a refresh the update over the slot list reaches the new slots, each once.
+		GamePlayer.Tap("globalRankingBT");
+		GamePlayer.Wait(1f);
+		GamePlayer.Tap("friendRankingBT");
+		GamePlayer.Wait(1f);
+		LAPRankingSlotController ranking = The<LAPRankingSlotController>();
+		ranking.findToSetSendHeartBTInList();
+		Assert.Equal(Slots(), (List<LAPFacebookData>)Field(ranking, "_avatarSlotList"));
 		AssertNoExceptions();
 	}
 
@@ -272,7 +299,8 @@ public class IntroAndRankingTests : GameTest
 	}
 
 	// Mail accept rule: "type:send" is a heart for the player; "type:sendback" is a friend asking, answered
-	// with a heart ("type:send") to that friend and no heart for the player. Both are deleted.
+	// with a heart ("type:send") to that friend and no heart for the player. Both are deleted, a ticked one too,
+	// and the inbox shows empty.
 	[Fact]
 	public void AcceptAllGivesAHeartForSendAndAnswersSendbackWithAHeart()
 	{
@@ -280,8 +308,14 @@ public class IntroAndRankingTests : GameTest
 		The<LAPPlayerInfo>().heartCount = 2;
 		GamePlayer.Tap("mailBT");
 		GamePlayer.Wait(0.5f);
+		Assert.True(GamePlayer.TapAt(-200, GameObject.Find("slotMsgSet").GetComponentsInChildren<LAPAppReqShow>().Max(r => r.transform.position.y)));
 		Assert.True(GamePlayer.Tap("acceptAllBT"));
 		GamePlayer.Wait(0.5f);
+		Assert.Equal(3, The<LAPPlayerInfo>().heartCount);
+		// The inbox is empty now: its layout shows, with no accept button and nothing left ticked.
+		Assert.False(GamePlayer.Tap("acceptSelectBT"));
+		Assert.False(Shown("acceptAllBT"));
+		Assert.True(Shown("closeMsgBT") && Shown("nomailText"));
 		Assert.Equal(3, The<LAPPlayerInfo>().heartCount);
 		FBStandIn.Request reply = Assert.Single(FBStandIn.Requests);
 		Assert.Equal("1000102", reply.To);
@@ -330,6 +364,22 @@ public class IntroAndRankingTests : GameTest
 		Assert.True(MyRow().Get<bool>("FirstTimeInvite"));
 		GamePlayer.Tap("inviteBT");
 		Assert.Equal(crystals + 2 * LAPSetting.INVITE_CRYSTAL_BONUS, The<LAPPlayerInfo>().myCrystal);
+		AssertNoExceptions();
+	}
+
+	// Job 10 with fewer friends without the game than the popup's ten: it lists the three there are.
+	[Fact]
+	public void InvitePopupListsFewerThanTenFriends()
+	{
+		PlayerPrefs.SetString(LAPSaveGameManager.LAST_TIME_INVITE_SHOW, DateTime.Now.AddDays(-LAPSetting.INVITE_NOTIF_DAYS).ToString());
+		LoginWithFriendRows();
+		The<LAPPlayerInfo>().friendNotInstalledIdList.RemoveRange(3, 7);
+		CheckSeasonAgain();
+		Assert.True(Shown("inviteGroupPF"));
+		Assert.Equal(3, GameObject.Find("invitePanSet").GetComponentsInChildren<LAPInviteSelectSlot>().Length);
+		Assert.True(GamePlayer.Tap("inviteAllBT"));
+		GamePlayer.Wait(1f);
+		Assert.False(Shown("inviteGroupPF"));
 		AssertNoExceptions();
 	}
 
