@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 
-public class LAPInfoPopup : Singleton<LAPInfoSkillPopup>
+public class LAPInfoPopup : Singleton<LAPInfoPopup>
 {
 
     exSprite _iconSpr;

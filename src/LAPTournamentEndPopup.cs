@@ -99,9 +99,9 @@ public class LAPTournamentEndPopup : PopUp {
 				// asynchronously and cache it in friendIdToName.
 				if(Singleton<LAPPlayerInfo>.instance.friendIdToName.ContainsKey(topRankId))
 				{
-					if(lastWeekTopRankNameList.Count > cnt)
+					if(lastWeekTopRankNameList != null && lastWeekTopRankNameList.Count > cnt)
 					{
-						if(lastWeekTopRankNameList[cnt] != string.Empty)
+						if(!string.IsNullOrEmpty(lastWeekTopRankNameList[cnt]))
 						{
 							avatarSlotCo.setName(lastWeekTopRankNameList[cnt]);
 						}
