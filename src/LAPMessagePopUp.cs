@@ -358,14 +358,8 @@ public GameObject slotMsgPF;
         clearAppReqSelectedList();
         findMaxY();
 
-        // Every request is gone: switch to the empty-inbox layout.
-        _panForeground.SetActive(false);
-        _acceptAllBTObj.SetActive(false);
-        _acceptSelectBTObj.SetActive(false);
-        _nomailCharIconObj.SetActive(true);
-        _nomailTxtObj.SetActive(true);
-        _closeMsgNoMailBTObj.SetActive(true);
-        _closeMsgHasMailBTObj.SetActive(false);
+        // Every request is gone: switch to the empty-inbox layout (the one the load timeout shows).
+        invokeMessageTimeOut();
         _scrollerObj.SetActive(false);
     }
 
