@@ -2426,7 +2426,7 @@ public class DiamondControl : Singleton <DiamondControl>
             return;
         }
 
-        bool flag = false;
+        bool hintFound = false;
         List<LAPDiamond> hintList = new List<LAPDiamond>();
 
         //find from below row for hint
@@ -2446,17 +2446,17 @@ public class DiamondControl : Singleton <DiamondControl>
 
                 if (hintList.Count > 2)
                 {
-                    flag = true;
+                    hintFound = true;
                     break;
                 }
             }
-            if (flag)
+            if (hintFound)
             {
                 break;
             }
         }
 
-        if (flag)
+        if (hintFound)
         {
             foreach (LAPDiamond hintCO in hintList)
             {
@@ -2505,7 +2505,7 @@ public class DiamondControl : Singleton <DiamondControl>
             return;
         }
 
-        bool flag = false;
+        bool pairFound = false;
         List<LAPDiamond> hintList = new List<LAPDiamond>();
 
         for (int row = maxRow - 1; row > _maxRowCheck; row--)
@@ -2524,20 +2524,20 @@ public class DiamondControl : Singleton <DiamondControl>
                 if (hintList.Count == 2)
                 {
 
-                    flag = true;
+                    pairFound = true;
                     break;
                 }
             }
 
 
-            if (flag)
+            if (pairFound)
             {
                 break;
             }
 
         }
 
-        if (flag)
+        if (pairFound)
         {
             //check for color gem change
             int _rowHint1 = hintList[0].row;
