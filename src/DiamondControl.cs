@@ -154,8 +154,8 @@ public class DiamondControl : Singleton <DiamondControl>
     /// </summary>
     public GameObject getGemInList(int row, int col)
     {
-        int _row = (int) row;
-        int _col = (int) col;
+        int _row = row;
+        int _col = col;
 
         if (_gemList.Count > _row)
             if (_gemList[_row].Count > _col)
@@ -240,7 +240,7 @@ public class DiamondControl : Singleton <DiamondControl>
 
     public HashSet<LAPDiamond> getGemCoHsListFromRow(int row)
     {
-        int _row = (int)row;
+        int _row = row;
         HashSet<LAPDiamond> outList = new HashSet<LAPDiamond>();
 
         if (_gemCoList.Count > _row)
@@ -260,7 +260,7 @@ public class DiamondControl : Singleton <DiamondControl>
 
     public HashSet<LAPDiamond> getGemCoHsListFromCol(int col)
     {
-        int _col = (int)col;
+        int _col = col;
 
         if (_gemCoList[0].Count <= col)
         {
