@@ -534,18 +534,18 @@ public class DiamondControl : Singleton <DiamondControl>
         {
             List<GameObject> gemRowList = new List<GameObject>();
             List<ParticleCo> particleRowList = new List<ParticleCo>();
-            List<LAPDiamond> GemCoRowList = new List<LAPDiamond>();
+            List<LAPDiamond> gemCoRowList = new List<LAPDiamond>();
 
             for (int col = 0; col < _maxCol; col++)
             {
                 gemRowList.Add(createGem(row, col));
-                GemCoRowList.Add(getObjToCo(gemRowList[col]));
+                gemCoRowList.Add(getObjToCo(gemRowList[col]));
 
                 particleRowList.Add(createParticle(row, col));
             }
 
             _gemList.Add(gemRowList);
-            _gemCoList.Add(GemCoRowList);
+            _gemCoList.Add(gemCoRowList);
             _particleList.Add(particleRowList);
         }
 
@@ -754,7 +754,7 @@ public class DiamondControl : Singleton <DiamondControl>
     /// rowToshift 2 gives 8. setColor receives this value.
     /// </summary>
     private void setDataToShift(
-      LAPDiamond diaMondCo,
+      LAPDiamond diamondCO,
       int row,
       int col,
       string color,
@@ -762,10 +762,10 @@ public class DiamondControl : Singleton <DiamondControl>
       int rowToshift = 0
     )
     {
-        _objToCo[diaMondCo.gameObject] = diaMondCo;
-        diaMondCo.name = "Row " + row + "_ Col " + col;
-        diaMondCo.row = row;
-        diaMondCo.col = col;
+        _objToCo[diamondCO.gameObject] = diamondCO;
+        diamondCO.name = "Row " + row + "_ Col " + col;
+        diamondCO.row = row;
+        diamondCO.col = col;
 
         int rowY = 0;
 
@@ -774,8 +774,8 @@ public class DiamondControl : Singleton <DiamondControl>
             rowY = _maxRow - rowToshift + 2;
         }
 
-        diaMondCo.setColor(color, skillSlug, rowY);
-        setColorDic(color, diaMondCo);
+        diamondCO.setColor(color, skillSlug, rowY);
+        setColorDic(color, diamondCO);
     }
 
     /// <summary>
@@ -2048,15 +2048,15 @@ public class DiamondControl : Singleton <DiamondControl>
                             if (changeCO != null)
                                 setMoreRowToFall(changeCO, moreRow);
 
-                            LAPDiamond changeCOB = _gemCoList[_row + moreRow][_col];
+                            LAPDiamond destroyedCO = _gemCoList[_row + moreRow][_col];
 
                             // The entries are swapped, not overwritten, so the destroyed object
                             // moves up and stays available for reuse in the refill loop.
                             _gemCoList[_row + moreRow][_col] = changeCO;
                             _gemList[_row + moreRow][_col] = changeCO.gameObject;
 
-                            _gemCoList[_row][_col] = changeCOB;
-                            _gemList[_row][_col] = changeCOB.gameObject;
+                            _gemCoList[_row][_col] = destroyedCO;
+                            _gemList[_row][_col] = destroyedCO.gameObject;
                         }
                     }
                 }
