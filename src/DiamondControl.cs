@@ -2307,7 +2307,7 @@ public class DiamondControl : Singleton <DiamondControl>
             }
 
             // Under the upgrade levels, a bomb UFO already held back for upgrade is added
-            // directly, so destroyDCurrentList sees it again and skips it.
+            // directly, so destroyCurrentList sees it again and skips it.
             if (Singleton<LAPPlayerInfo>.instance.upgradeUFO == 2
                || Singleton<LAPPlayerInfo>.instance.upgradeUFO > 3)
             {
