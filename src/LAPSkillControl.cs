@@ -111,51 +111,51 @@ public class LAPSkillControl:Singleton<LAPSkillControl>
 			tgList.Add(diamondCO);
 		}
 		
-		string str = Singleton<DiamondControl>.instance.randomColor();
+		string firstColor = Singleton<DiamondControl>.instance.randomColor();
 
 		// The chosen colours pile up in _colorStrList until clearBombColorList or resetColor
 		// empties it, so earlier colours are cleared again on later calls.
-		_colorStrList.Add(str);
+		_colorStrList.Add(firstColor);
 		
 		if(LAPPlayerInfo.instance.upgradeUFO > 4)
 		{
-			string str2 =  Singleton<DiamondControl>.instance.randomColor();
+			string secondColor =  Singleton<DiamondControl>.instance.randomColor();
 			
 			// Rerolls until the second colour differs; if randomColor can only return one colour
 			// this loop never ends.
-			while(str2 == str)
+			while(secondColor == firstColor)
 			{
-				str2 =  Singleton<DiamondControl>.instance.randomColor();
+				secondColor =  Singleton<DiamondControl>.instance.randomColor();
 			}
 			
-			_colorStrList.Add(str2);
+			_colorStrList.Add(secondColor);
 		}
 
-		LAPDiamond diamondCO2;
+		LAPDiamond gemCO;
 		for(int row = 0; row < Singleton<DiamondControl>.instance.maxRow; row ++)
 		{
 			for(int col = 0; col < Singleton<DiamondControl>.instance.maxCol; col ++)
 			{
-				diamondCO2 = Singleton<DiamondControl>.instance.getGemCoList(row,col);
-				if(_colorStrList.Contains(diamondCO2.color))
+				gemCO = Singleton<DiamondControl>.instance.getGemCoList(row,col);
+				if(_colorStrList.Contains(gemCO.color))
 				{
 					// Special gems caught in the blast are queued so their own skills fire later
 					// instead of simply disappearing.
-					if(diamondCO2.skillSlug !=string.Empty)
+					if(gemCO.skillSlug !=string.Empty)
 					{
-						if(diamondCO2.skillSlug == LAPPlayerInfo.BOMBSKILL)
+						if(gemCO.skillSlug == LAPPlayerInfo.BOMBSKILL)
 						{
-							Singleton<DiamondControl>.instance.addBombSkillList(diamondCO2);
+							Singleton<DiamondControl>.instance.addBombSkillList(gemCO);
 						}
-						else if(diamondCO2.skillSlug == LAPPlayerInfo.SORTCOLORSKILL)
+						else if(gemCO.skillSlug == LAPPlayerInfo.SORTCOLORSKILL)
 						{
-							Singleton<DiamondControl>.instance.addColorSkillList(diamondCO2);
+							Singleton<DiamondControl>.instance.addColorSkillList(gemCO);
 						}
 					}
 
-					if(!tgList.Contains(diamondCO2))
+					if(!tgList.Contains(gemCO))
 					{
-						tgList.Add(diamondCO2);
+						tgList.Add(gemCO);
 					}
 				}
 			}
@@ -531,9 +531,9 @@ public class LAPSkillControl:Singleton<LAPSkillControl>
 
 		if(LAPPlayerInfo.instance.upgradeUFO > 0)
 		{
-			HashSet<LAPDiamond> tem1 = Singleton<DiamondControl>.instance.getGemCoHsListFromCol(col);
-			Debug.Log("col count = " + tem1.Count);
-			foreach (LAPDiamond item in tem1)
+			HashSet<LAPDiamond> colGems = Singleton<DiamondControl>.instance.getGemCoHsListFromCol(col);
+			Debug.Log("col count = " + colGems.Count);
+			foreach (LAPDiamond item in colGems)
 			{
 				forBombDelete.Add(item);
 			}
@@ -544,8 +544,8 @@ public class LAPSkillControl:Singleton<LAPSkillControl>
 			if(col > 0)
 			{
 				int col2 = col-1;
-				HashSet<LAPDiamond> tem1 = Singleton<DiamondControl>.instance.getGemCoHsListFromCol(col2);
-				foreach (LAPDiamond item in tem1)
+				HashSet<LAPDiamond> colGems = Singleton<DiamondControl>.instance.getGemCoHsListFromCol(col2);
+				foreach (LAPDiamond item in colGems)
 				{
 					forBombDelete.Add(item);
 				}
@@ -554,8 +554,8 @@ public class LAPSkillControl:Singleton<LAPSkillControl>
 			if (col < Singleton<DiamondControl>.instance.maxCol-1)
 			{
 				int col2 = col+1;
-				HashSet<LAPDiamond> tem1 = Singleton<DiamondControl>.instance.getGemCoHsListFromCol(col2);
-				foreach (LAPDiamond item in tem1)
+				HashSet<LAPDiamond> colGems = Singleton<DiamondControl>.instance.getGemCoHsListFromCol(col2);
+				foreach (LAPDiamond item in colGems)
 				{
 					forBombDelete.Add(item);
 				}
@@ -564,8 +564,8 @@ public class LAPSkillControl:Singleton<LAPSkillControl>
 			if(row > 0)
 			{
 				int row2 = row-1;
-				HashSet<LAPDiamond> tem2 = Singleton<DiamondControl>.instance.getGemCoHsListFromRow(row2);
-				foreach (LAPDiamond item in tem2)
+				HashSet<LAPDiamond> rowGems = Singleton<DiamondControl>.instance.getGemCoHsListFromRow(row2);
+				foreach (LAPDiamond item in rowGems)
 				{
 					forBombDelete.Add(item);
 				}
@@ -574,8 +574,8 @@ public class LAPSkillControl:Singleton<LAPSkillControl>
 			if(row < Singleton<DiamondControl>.instance.maxRow-1)
 			{
 				int row2 = row+1;
-				HashSet<LAPDiamond> tem2 = Singleton<DiamondControl>.instance.getGemCoHsListFromRow(row2);
-				foreach (LAPDiamond item in tem2)
+				HashSet<LAPDiamond> rowGems = Singleton<DiamondControl>.instance.getGemCoHsListFromRow(row2);
+				foreach (LAPDiamond item in rowGems)
 				{
 					forBombDelete.Add(item);
 				}
@@ -590,11 +590,11 @@ public class LAPSkillControl:Singleton<LAPSkillControl>
 	/// </summary>
 	public HashSet<LAPDiamond> bombColorGem(LAPDiamond obj)
 	{
-		string str = Singleton<DiamondControl>.instance.randomColor();
-		_colorStr = str;
-		HashSet<LAPDiamond> forBombDelete = Singleton<DiamondControl>.instance.getColorGemCoListFromDic(str);
+		string color = Singleton<DiamondControl>.instance.randomColor();
+		_colorStr = color;
+		HashSet<LAPDiamond> forBombDelete = Singleton<DiamondControl>.instance.getColorGemCoListFromDic(color);
 
-		Debug.Log("bombColor is = " + str);
+		Debug.Log("bombColor is = " + color);
 
 		return forBombDelete;
 	}
@@ -605,29 +605,29 @@ public class LAPSkillControl:Singleton<LAPSkillControl>
 	/// </summary>
 	public HashSet<LAPDiamond> bombColorGem(int colornum  = 1)
 	{
-		string str = Singleton<DiamondControl>.instance.randomColor();
-		HashSet<LAPDiamond> forBombDelete = Singleton<DiamondControl>.instance.getColorGemCoListFromDic(str);
-		addBombColorStrList(str);
+		string firstColor = Singleton<DiamondControl>.instance.randomColor();
+		HashSet<LAPDiamond> forBombDelete = Singleton<DiamondControl>.instance.getColorGemCoListFromDic(firstColor);
+		addBombColorStrList(firstColor);
 		
 		if(LAPPlayerInfo.instance.upgradeUFO > 4)
 		{
-			string str2 =  Singleton<DiamondControl>.instance.randomColor();
+			string secondColor =  Singleton<DiamondControl>.instance.randomColor();
 			
-			while(str == str2)
+			while(firstColor == secondColor)
 			{
-				str2 =  Singleton<DiamondControl>.instance.randomColor();
+				secondColor =  Singleton<DiamondControl>.instance.randomColor();
 			}
 			
-			addBombColorStrList(str2);
+			addBombColorStrList(secondColor);
 			
-			HashSet<LAPDiamond> forBombDelete2 = Singleton<DiamondControl>.instance.getColorGemCoListFromDic(str2);
+			HashSet<LAPDiamond> forBombDelete2 = Singleton<DiamondControl>.instance.getColorGemCoListFromDic(secondColor);
 
 			foreach (LAPDiamond item in forBombDelete2)
 			{
 				forBombDelete.Add(item);
 			}
 			
-			Debug.Log("in bombColor ; color1 = " + str + " ; color2 = " + str2 );
+			Debug.Log("in bombColor ; color1 = " + firstColor + " ; color2 = " + secondColor );
 		}
 
 		return forBombDelete;
