@@ -35,7 +35,7 @@ public class LAPDiamond : Button {
     private exSprite _sprAnimSkillSpr;
     private exSpriteAnimation _particleAnim;
     private exSpriteAnimation _ufoParticleAnim;
-    private int _random;
+    private int _idleAnimDelay;
     
     private bool _hasBombInList;
     
@@ -290,8 +290,8 @@ public class LAPDiamond : Button {
         base.Start();
         // Idle animations start after 3 to 8 whole seconds, since Range with ints excludes the
         // maximum. This keeps the gems from blinking in step.
-        _random = UnityEngine.Random.Range(3,9);
-        Invoke("playSprAnim",(float)_random);
+        _idleAnimDelay = UnityEngine.Random.Range(3,9);
+        Invoke("playSprAnim",(float)_idleAnimDelay);
 	}
     
     void playSprAnim() {
@@ -306,8 +306,8 @@ public class LAPDiamond : Button {
             }
         }
         // Schedules itself again every 4 to 8 seconds for as long as the object lives.
-        _random = UnityEngine.Random.Range(4,9);
-        Invoke("playSprAnim",(float)_random);
+        _idleAnimDelay = UnityEngine.Random.Range(4,9);
+        Invoke("playSprAnim",(float)_idleAnimDelay);
     }
     
     public void playIdleAnim() {
