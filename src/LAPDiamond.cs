@@ -291,7 +291,7 @@ public class LAPDiamond : Button {
         // Idle animations start after 3 to 8 whole seconds, since Range with ints excludes the
         // maximum. This keeps the gems from blinking in step.
         _idleAnimDelay = UnityEngine.Random.Range(3,9);
-        Invoke("playSprAnim",(float)_idleAnimDelay);
+        Invoke("playSprAnim",_idleAnimDelay);
 	}
     
     void playSprAnim() {
@@ -307,7 +307,7 @@ public class LAPDiamond : Button {
         }
         // Schedules itself again every 4 to 8 seconds for as long as the object lives.
         _idleAnimDelay = UnityEngine.Random.Range(4,9);
-        Invoke("playSprAnim",(float)_idleAnimDelay);
+        Invoke("playSprAnim",_idleAnimDelay);
     }
     
     public void playIdleAnim() {
