@@ -2723,17 +2723,17 @@ public class DiamondControl : Singleton <DiamondControl>
 
         if (colorList.Count > 2)
         {
-            int start = 0;
+            int changedCount = 0;
             foreach (LAPDiamond changeGemToColor in colorList)
             {
-                if (start == 2)
+                if (changedCount == 2)
                 {
                     return;
                 }
                 changeColorDiamond(changeGemToColor,
                     changeGemToColor.row, changeGemToColor.col,
                     changeGemCO.color);
-                start++;
+                changedCount++;
             }
         }
         else
