@@ -294,7 +294,7 @@ public class RankingScreen : Singleton<RankingScreen>
 		// hour is in the minutes. For example, 10:00 shows 14H:00M and 10:30 shows 13H:30M.
 		if( min == 60 ) { min = 0; } else { hourCount--; }
 		
-		int day = DateTime.DaysInMonth(nowTime.Year, nowTime.Month);
+		int daysInMonth = DateTime.DaysInMonth(nowTime.Year, nowTime.Month);
 		
 		int weekCount = ((dayCount - 1) / 7) + 1;
 		string timeStr = hourCount.ToString("00")+ "H:" + min.ToString("00") + "M";
@@ -314,7 +314,7 @@ public class RankingScreen : Singleton<RankingScreen>
 		{
 			// The last week runs to the end of the month: in a 31-day month on day 29, 31 - 29 = 2
 			// days are shown.
-			_seasonCountText.text = (day-dayCount).ToString("00")+ "D:" + timeStr;
+			_seasonCountText.text = (daysInMonth-dayCount).ToString("00")+ "D:" + timeStr;
 		}
 		
 		InvokeRepeating( "setSeasonCount", 60.0f, 60.0f );
@@ -369,13 +369,13 @@ public class RankingScreen : Singleton<RankingScreen>
 	/// </summary>
 	public void setFriendScore()
 	{
-		int startIndex = 0;
+		int slotIndex = 0;
 		foreach( string id in Singleton<LAPPlayerInfo>.instance.friendIdSortedList )
 		{
 			if( Singleton<LAPPlayerInfo>.instance.friendIdToScoreDic.ContainsKey( id ) )
 			{
-				_slotAvatarArr[ startIndex ].score = Singleton<LAPPlayerInfo>.instance.friendIdToScoreDic[ id ];
-				startIndex ++;
+				_slotAvatarArr[ slotIndex ].score = Singleton<LAPPlayerInfo>.instance.friendIdToScoreDic[ id ];
+				slotIndex ++;
 			}
 		}
 	}
