@@ -86,11 +86,11 @@ public class LAPRankingSlotController : Singleton<LAPRankingSlotController> {
 	public void setupPanAble()
 	{
 		// Disable input pan when inviteGroupPF is running.
-		GameObject checker = GameObject.Find("inviteGroupPF");
-		if(checker != null)
+		GameObject invitePopupObj = GameObject.Find("inviteGroupPF");
+		if(invitePopupObj != null)
 		{
-			LAPInvitePopup checkerCo = checker.GetComponent<LAPInvitePopup>();
-			if(checkerCo.isPopupAlreadySet)
+			LAPInvitePopup invitePopupCo = invitePopupObj.GetComponent<LAPInvitePopup>();
+			if(invitePopupCo.isPopupAlreadySet)
 			{
 				Debug.Log("found invite popup setupPanable abort");
 				return;
