@@ -441,7 +441,7 @@ public GameObject slotMsgPF;
 
 		if (Input.touchCount == 0) {
 			if (_panInertia != 0){
-				moveRanking(new Vector3(0, _panInertia,0));
+				moveMsgSet(new Vector3(0, _panInertia,0));
 				_panInertia -= _panInertia * 0.1f;
 			}
 			
@@ -493,15 +493,15 @@ public GameObject slotMsgPF;
 			}
 		}
 
-        moveRanking((Vector3)diffDistance * -1);
+        moveMsgSet((Vector3)diffDistance * -1);
         _panInertia = -diffDistance.y * 0.8f;
     }
 
     /// <summary>
-    /// Moving past half a slot beyond either end snaps back with a tween; moveRanking runs every
+    /// Moving past half a slot beyond either end snaps back with a tween; moveMsgSet runs every
     /// frame while inertia is nonzero.
     /// </summary>
-    void moveRanking(Vector3 movePos){
+    void moveMsgSet(Vector3 movePos){
         _slotMsgSetObj.transform.localPosition += new Vector3(0, movePos.y, 0);
         // Together with the decay in Update, inertia shrinks about 19% per frame while untouched.
         _panInertia -= _panInertia *0.1f;
