@@ -133,9 +133,9 @@ public class LAPInvitePopup : PopUp
     public override void hideSetObj()
     {
         base.hideSetObj();
-        foreach (GameObject obj in slotList)
+        foreach (GameObject slotObj in slotList)
         {
-            Destroy(obj);
+            Destroy(slotObj);
         }
         _invitePanSet.SetActive(false);
         _isShowing = false;
@@ -160,10 +160,10 @@ public class LAPInvitePopup : PopUp
         // Up to INVITE_LIST_NUMBER slots, one per id in friendNotInstalledIdList.
         for (int i = 0; i < LAPSetting.INVITE_LIST_NUMBER && i < LAPPlayerInfo.instance.friendNotInstalledIdList.Count; i++)
         {
-            GameObject obj = Instantiate(randInviteSlotObj, new Vector3(_xInvitePos, yInviteStartPos - (_inviteGap * i), -1), Quaternion.identity) as GameObject;
-            slotList.Add(obj);
+            GameObject slotObj = Instantiate(randInviteSlotObj, new Vector3(_xInvitePos, yInviteStartPos - (_inviteGap * i), -1), Quaternion.identity) as GameObject;
+            slotList.Add(slotObj);
 
-            LAPInviteSelectSlot slot = obj.GetComponent<LAPInviteSelectSlot>();
+            LAPInviteSelectSlot slot = slotObj.GetComponent<LAPInviteSelectSlot>();
             slot.userId = LAPPlayerInfo.instance.friendNotInstalledIdList[i];
             if (LAPPlayerInfo.instance.friendIdToName.ContainsKey(slot.userId))
             {
@@ -179,9 +179,9 @@ public class LAPInvitePopup : PopUp
 
             // Slots are parented to the pan set and their local position is set again, so they
             // move with it when it is panned.
-            obj.transform.parent = _invitePanSet.transform;
+            slotObj.transform.parent = _invitePanSet.transform;
 
-            obj.transform.localPosition = new Vector3(_xInvitePos, yInviteStartPos - (_inviteGap * i), -1);
+            slotObj.transform.localPosition = new Vector3(_xInvitePos, yInviteStartPos - (_inviteGap * i), -1);
 
         }
         _isPopupAlreadySet = true;	// stop set

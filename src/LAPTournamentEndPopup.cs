@@ -91,9 +91,9 @@ public class LAPTournamentEndPopup : PopUp {
 			{
 				// Slots stack downward 147 units apart at x=170; e.g. the third entry (cnt 2) sits
 				// 294 below rankSet.
-				GameObject obj = (GameObject)Instantiate(avatarObj, new Vector3(170, avatarsObj.transform.position.y-(_gap*cnt), avatarsObj.transform.position.z), Quaternion.identity);
-				LAPEndSeasonSlot avatarSlotCo = obj.GetComponent<LAPEndSeasonSlot>();
-				obj.transform.parent = avatarsObj.transform;
+				GameObject slotObj = (GameObject)Instantiate(avatarObj, new Vector3(170, avatarsObj.transform.position.y-(_gap*cnt), avatarsObj.transform.position.z), Quaternion.identity);
+				LAPEndSeasonSlot avatarSlotCo = slotObj.GetComponent<LAPEndSeasonSlot>();
+				slotObj.transform.parent = avatarsObj.transform;
 				
 				// Known friends take the name from the passed list; unknown ids fetch the name
 				// asynchronously and cache it in friendIdToName.
