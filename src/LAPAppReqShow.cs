@@ -13,8 +13,8 @@ public class LAPAppReqShow : MonoBehaviour
 			// Names over 7 characters keep only the first space-separated word, so a single long
 			// word stays whole; empty names pass through unchanged.
 			if(_userName.Length > 7){
-				string[] name = _userName.Split(' ');
-				_userName = name[0];
+				string[] nameParts = _userName.Split(' ');
+				_userName = nameParts[0];
 			}
 		}
 	}

@@ -39,12 +39,12 @@ public class LAPAvatarRewardPopup : Singleton<LAPAvatarRewardPopup>
             // plus "..", e.g. "Christopher" becomes "Christop..".
             if (_userName.Length > 0)
             {
-                string[] _avatarArray = _userName.Split(' ');
+                string[] nameParts = _userName.Split(' ');
 
-                if(_avatarArray[0].Length < 10)
-                _avatarName.text = _avatarArray[0];
+                if(nameParts[0].Length < 10)
+                _avatarName.text = nameParts[0];
                 else
-                    _avatarName.text = _avatarArray[0].Substring(0,8) +"..";
+                    _avatarName.text = nameParts[0].Substring(0,8) +"..";
             }
         }
     }

@@ -12,12 +12,12 @@ public class LAPEndSeasonSlot : MonoBehaviour {
 			// becomes its first 8 characters plus "..", e.g. "Maximiliano Cruz" gives
 			// "Maximili..".
 			if(_username.Length > 10){
-				string[] name = _username.Split(' ');
-				if(name[0].Length < 10){
-					_username = name[0];	
+				string[] nameParts = _username.Split(' ');
+				if(nameParts[0].Length < 10){
+					_username = nameParts[0];	
 				}
 				else{					
-					_username = name[0].Substring(0, 8) + "..";
+					_username = nameParts[0].Substring(0, 8) + "..";
 				}
 			}
 			// Before findSpr runs the text is only stored, not drawn.
