@@ -131,7 +131,7 @@ public class LAPAppReqShow : MonoBehaviour
 		}	
 	}
 
-	void bv(Texture t){
+	void onTextureLoaded(Texture t){
 		texture = t;
 	}
 }
