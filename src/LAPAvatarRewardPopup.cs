@@ -171,14 +171,11 @@ public class LAPAvatarRewardPopup : Singleton<LAPAvatarRewardPopup>
 		// sets no name.
 		string id = _userId;
 		FB.API(_userId+"?fields=name",Facebook.HttpMethod.GET,delegate (FBResult r){
-		var dict2 = Facebook.MiniJSON.Json.Deserialize(r.Text) as Dictionary<string, object>;
-		if(dict2 == null || !dict2.ContainsKey("name") || id != _userId)
+		var result = Facebook.MiniJSON.Json.Deserialize(r.Text) as Dictionary<string, object>;
+		if(result == null || !result.ContainsKey("name") || id != _userId)
 			return;
 		
-		var fbNameObj = dict2["name"];
-		var fbNameStr = fbNameObj.ToString();
-			
-		setAvatarName(fbNameStr);
+		setAvatarName(result["name"].ToString());
 		
 	    });
 	}

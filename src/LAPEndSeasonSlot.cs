@@ -52,8 +52,7 @@ public class LAPEndSeasonSlot : MonoBehaviour {
 		if(name == string.Empty){
 			FB.API(_userId + "?fields=name", Facebook.HttpMethod.GET, delegate(FBResult r){
 				Dictionary<string, object> dic = Facebook.MiniJSON.Json.Deserialize(r.Text) as Dictionary<string, object>;	
-				string getName = dic["name"].ToString();				
-				username = getName;
+				username = dic["name"].ToString();
 			});
 		}
 		else{
