@@ -55,9 +55,9 @@ public class LAPAvatarRewardPopup : Singleton<LAPAvatarRewardPopup>
         {
             _userTexture = value;
 
-            GameObject _avatarCard = transform.Find("avatarSlotPF").gameObject;
-            GameObject _avatarPicObj = _avatarCard.transform.Find("avatarPic").gameObject;
-            _avatarPicObj.renderer.material.mainTexture = _userTexture;
+            GameObject avatarCard = transform.Find("avatarSlotPF").gameObject;
+            GameObject avatarPicObj = avatarCard.transform.Find("avatarPic").gameObject;
+            avatarPicObj.renderer.material.mainTexture = _userTexture;
         }
 
         get { return _userTexture; }
@@ -124,7 +124,7 @@ public class LAPAvatarRewardPopup : Singleton<LAPAvatarRewardPopup>
     {
         _userId = id;
         
-        FBUtil.TextureCallback _textureCallback = delegate(Texture t)
+        FBUtil.TextureCallback textureCallback = delegate(Texture t)
         {
             userTexture = t;
         };
@@ -134,7 +134,7 @@ public class LAPAvatarRewardPopup : Singleton<LAPAvatarRewardPopup>
 		// and applied when the callback runs.
 		if(!LAPPlayerInfo.instance.fbIdToTextureDic.ContainsKey(id))
 		{
-        	StartCoroutine(FBUtil.GetPictureTexture(id, 128, 128, null, true, _textureCallback));
+        	StartCoroutine(FBUtil.GetPictureTexture(id, 128, 128, null, true, textureCallback));
 		}
 		else
 		{
