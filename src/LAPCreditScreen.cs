@@ -56,10 +56,10 @@ public class LAPCreditScreen : Singleton<LAPCreditScreen> {
 		{
            	// Converts the scroll height into a page number, with every 50 units counting as one
            	// page; the offset of 4 places y=200 at page 0.
-           	int rPage = Mathf.RoundToInt(_creditTextGObj.transform.position.y / PAGE_SIZE) - 4;
-			if(page != rPage )
+           	int pageAtPos = Mathf.RoundToInt(_creditTextGObj.transform.position.y / PAGE_SIZE) - 4;
+			if(page != pageAtPos )
 			{
-				_page = rPage;
+				_page = pageAtPos;
 			}
 			
 			if(_panInertia != 0f)
@@ -77,17 +77,17 @@ public class LAPCreditScreen : Singleton<LAPCreditScreen> {
 		}
 		else if(Input.touchCount > 0)
 		{
-			foreach(Touch _t in Input.touches)
+			foreach(Touch t in Input.touches)
 			{
-				if(_t.phase == TouchPhase.Began)
+				if(t.phase == TouchPhase.Began)
 				{
 					iTween.Stop(_creditTextGObj);
 					
 					// Only touches that start between the bottom quarter and the top third of the
 					// screen set _isTouchInArea.
-					if(_t.position.y > Screen.height /4f)
+					if(t.position.y > Screen.height /4f)
 					{
-						if(_t.position.y < Screen.height - Screen.height/3f)
+						if(t.position.y < Screen.height - Screen.height/3f)
 						{
 							_isTouchInArea = true;
 						}
@@ -184,15 +184,15 @@ public class LAPCreditScreen : Singleton<LAPCreditScreen> {
 	{
 		// The target is clamped to _startY..500, e.g. page 5 gives _startY+250 but never more than
 		// 500.
-		float _moveY = _startY + page*PAGE_SIZE;
+		float moveY = _startY + page*PAGE_SIZE;
 		
-		if(_moveY < _startY)
-			_moveY = _startY;
+		if(moveY < _startY)
+			moveY = _startY;
 		
-		if(_moveY > _maxY)
-			_moveY = _maxY;
+		if(moveY > _maxY)
+			moveY = _maxY;
 		
-		iTween.MoveTo(_creditTextGObj, new Vector3(0,_moveY,0), 1f);
+		iTween.MoveTo(_creditTextGObj, new Vector3(0,moveY,0), 1f);
 	}
 	
 	public static int layerSorter(RaycastHit ObjA, RaycastHit ObjB) {
