@@ -20,13 +20,13 @@ public class LAPMoveRankingBT : Button {
             return;
 
         if (isUp) {
-            if (Singleton<LAPRankingSlotController>.instance.numCount == 0)
+            if (Singleton<LAPRankingSlotController>.instance.topRowIndex == 0)
                 return;
         }
         else {
-            // The window shows three slots, so scrolling down stops once numCount + 3 would pass
+            // The window shows three slots, so scrolling down stops once topRowIndex + 3 would pass
             // maxIndex. With maxIndex 10 the last allowed start is 7.
-            if (Singleton<LAPRankingSlotController>.instance.numCount + 3 > Singleton<LAPRankingSlotController>.instance.maxIndex)
+            if (Singleton<LAPRankingSlotController>.instance.topRowIndex + 3 > Singleton<LAPRankingSlotController>.instance.maxIndex)
                 return;
         }
 
@@ -38,22 +38,22 @@ public class LAPMoveRankingBT : Button {
             return;
 
         if (isUp) {
-            if (Singleton<LAPRankingSlotController>.instance.numCount == 0)
+            if (Singleton<LAPRankingSlotController>.instance.topRowIndex == 0)
                 return;
         }
         else {
-            if (Singleton<LAPRankingSlotController>.instance.numCount + 3 > Singleton<LAPRankingSlotController>.instance.maxIndex)
+            if (Singleton<LAPRankingSlotController>.instance.topRowIndex + 3 > Singleton<LAPRankingSlotController>.instance.maxIndex)
                 return;
         }
 
         base.OnMouseUp();
 
-        // The step is exactly one slot either way; the checks above keep numCount - 1 at zero or
-        // above and numCount + 4 at or under maxIndex.
+        // The step is exactly one slot either way; the checks above keep topRowIndex - 1 at zero or
+        // above and topRowIndex + 4 at or under maxIndex.
         if (isUp)
-            Singleton<LAPRankingSlotController>.instance.tweenToIndex(Singleton<LAPRankingSlotController>.instance.numCount-1);
+            Singleton<LAPRankingSlotController>.instance.tweenToIndex(Singleton<LAPRankingSlotController>.instance.topRowIndex-1);
         else
-            Singleton<LAPRankingSlotController>.instance.tweenToIndex(Singleton<LAPRankingSlotController>.instance.numCount+1);
+            Singleton<LAPRankingSlotController>.instance.tweenToIndex(Singleton<LAPRankingSlotController>.instance.topRowIndex+1);
     }
 
 }

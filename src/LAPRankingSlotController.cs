@@ -22,7 +22,7 @@ public class LAPRankingSlotController : Singleton<LAPRankingSlotController> {
 	private GameObject _avatarSlotSetObj;
 	
 	private int _maxIndex;
-	private int _numCount;
+	private int _topRowIndex;
 
 	
 	private float _panInertia;
@@ -63,9 +63,9 @@ public class LAPRankingSlotController : Singleton<LAPRankingSlotController> {
 		get { return _maxIndex; }
 	}
 
-	public int numCount
+	public int topRowIndex
 	{
-		get { return _numCount; }
+		get { return _topRowIndex; }
 	}
 
 	public int page
@@ -542,7 +542,7 @@ public class LAPRankingSlotController : Singleton<LAPRankingSlotController> {
 		}
 		
 		float moveY = GAP * index + _startY;
-		_numCount = index;
+		_topRowIndex = index;
 		
 		iTween.MoveTo(_avatarSlotSetObj, new Vector3(_avatarSlotSetObj.transform.position.x, moveY, _avatarSlotSetObj.transform.position.z), 0.5f);
 	}
