@@ -39,12 +39,12 @@ public class LAPAvatarRewardPopup : Singleton<LAPAvatarRewardPopup>
             // plus "..", e.g. "Christopher" becomes "Christop..".
             if (_userName.Length > 0)
             {
-                string[] _avatarArray = _userName.Split(' ');
+                string[] nameParts = _userName.Split(' ');
 
-                if(_avatarArray[0].Length < 10)
-                _avatarName.text = _avatarArray[0];
+                if(nameParts[0].Length < 10)
+                _avatarName.text = nameParts[0];
                 else
-                    _avatarName.text = _avatarArray[0].Substring(0,8) +"..";
+                    _avatarName.text = nameParts[0].Substring(0,8) +"..";
             }
         }
     }
@@ -55,9 +55,9 @@ public class LAPAvatarRewardPopup : Singleton<LAPAvatarRewardPopup>
         {
             _userTexture = value;
 
-            GameObject _avatarCard = transform.Find("avatarSlotPF").gameObject;
-            GameObject _avatarPicObj = _avatarCard.transform.Find("avatarPic").gameObject;
-            _avatarPicObj.renderer.material.mainTexture = _userTexture;
+            GameObject avatarCard = transform.Find("avatarSlotPF").gameObject;
+            GameObject avatarPicObj = avatarCard.transform.Find("avatarPic").gameObject;
+            avatarPicObj.renderer.material.mainTexture = _userTexture;
         }
 
         get { return _userTexture; }
@@ -124,7 +124,7 @@ public class LAPAvatarRewardPopup : Singleton<LAPAvatarRewardPopup>
     {
         _userId = id;
         
-        FBUtil.TextureCallback _textureCallback = delegate(Texture t)
+        FBUtil.TextureCallback textureCallback = delegate(Texture t)
         {
             userTexture = t;
         };
@@ -134,7 +134,7 @@ public class LAPAvatarRewardPopup : Singleton<LAPAvatarRewardPopup>
 		// and applied when the callback runs.
 		if(!LAPPlayerInfo.instance.fbIdToTextureDic.ContainsKey(id))
 		{
-        	StartCoroutine(FBUtil.GetPictureTexture(id, 128, 128, null, true, _textureCallback));
+        	StartCoroutine(FBUtil.GetPictureTexture(id, 128, 128, null, true, textureCallback));
 		}
 		else
 		{
@@ -171,14 +171,11 @@ public class LAPAvatarRewardPopup : Singleton<LAPAvatarRewardPopup>
 		// sets no name.
 		string id = _userId;
 		FB.API(_userId+"?fields=name",Facebook.HttpMethod.GET,delegate (FBResult r){
-		var dict2 = Facebook.MiniJSON.Json.Deserialize(r.Text) as Dictionary<string, object>;
-		if(dict2 == null || !dict2.ContainsKey("name") || id != _userId)
+		var result = Facebook.MiniJSON.Json.Deserialize(r.Text) as Dictionary<string, object>;
+		if(result == null || !result.ContainsKey("name") || id != _userId)
 			return;
 		
-		var fbNameObj = dict2["name"];
-		var fbNameStr = fbNameObj.ToString();
-			
-		setAvatarName(fbNameStr);
+		setAvatarName(result["name"].ToString());
 		
 	    });
 	}

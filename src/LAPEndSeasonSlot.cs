@@ -12,12 +12,12 @@ public class LAPEndSeasonSlot : MonoBehaviour {
 			// becomes its first 8 characters plus "..", e.g. "Maximiliano Cruz" gives
 			// "Maximili..".
 			if(_username.Length > 10){
-				string[] name = _username.Split(' ');
-				if(name[0].Length < 10){
-					_username = name[0];	
+				string[] nameParts = _username.Split(' ');
+				if(nameParts[0].Length < 10){
+					_username = nameParts[0];	
 				}
 				else{					
-					_username = name[0].Substring(0, 8) + "..";
+					_username = nameParts[0].Substring(0, 8) + "..";
 				}
 			}
 			// Before findSpr runs the text is only stored, not drawn.
@@ -52,8 +52,7 @@ public class LAPEndSeasonSlot : MonoBehaviour {
 		if(name == string.Empty){
 			FB.API(_userId + "?fields=name", Facebook.HttpMethod.GET, delegate(FBResult r){
 				Dictionary<string, object> dic = Facebook.MiniJSON.Json.Deserialize(r.Text) as Dictionary<string, object>;	
-				string getName = dic["name"].ToString();				
-				username = getName;
+				username = dic["name"].ToString();
 			});
 		}
 		else{

@@ -22,7 +22,7 @@ public class LAPRankingSlotController : Singleton<LAPRankingSlotController> {
 	private GameObject _avatarSlotSetObj;
 	
 	private int _maxIndex;
-	private int _numCount;
+	private int _topRowIndex;
 
 	
 	private float _panInertia;
@@ -63,9 +63,9 @@ public class LAPRankingSlotController : Singleton<LAPRankingSlotController> {
 		get { return _maxIndex; }
 	}
 
-	public int numCount
+	public int topRowIndex
 	{
-		get { return _numCount; }
+		get { return _topRowIndex; }
 	}
 
 	public int page
@@ -86,11 +86,11 @@ public class LAPRankingSlotController : Singleton<LAPRankingSlotController> {
 	public void setupPanAble()
 	{
 		// Disable input pan when inviteGroupPF is running.
-		GameObject checker = GameObject.Find("inviteGroupPF");
-		if(checker != null)
+		GameObject invitePopupObj = GameObject.Find("inviteGroupPF");
+		if(invitePopupObj != null)
 		{
-			LAPInvitePopup checkerCo = checker.GetComponent<LAPInvitePopup>();
-			if(checkerCo.isPopupAlreadySet)
+			LAPInvitePopup invitePopupCo = invitePopupObj.GetComponent<LAPInvitePopup>();
+			if(invitePopupCo.isPopupAlreadySet)
 			{
 				Debug.Log("found invite popup setupPanable abort");
 				return;
@@ -542,7 +542,7 @@ public class LAPRankingSlotController : Singleton<LAPRankingSlotController> {
 		}
 		
 		float moveY = GAP * index + _startY;
-		_numCount = index;
+		_topRowIndex = index;
 		
 		iTween.MoveTo(_avatarSlotSetObj, new Vector3(_avatarSlotSetObj.transform.position.x, moveY, _avatarSlotSetObj.transform.position.z), 0.5f);
 	}
