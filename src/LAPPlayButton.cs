@@ -24,7 +24,7 @@ public class LAPPlayButton : Button {
         
         base.OnMouseDown();
         if (Singleton<LAPScreenControl>.instance.currentScreen == LAPScreenControl.INTROSCREEN) {
-            (_btSpr as exSpriteBase).scale = new Vector2(0.4f, 0.4f);
+            _btSpr.scale = new Vector2(0.4f, 0.4f);
         }
     }
 
@@ -36,7 +36,7 @@ public class LAPPlayButton : Button {
 
         base.OnMouseUp();
         if (Singleton<LAPScreenControl>.instance.currentScreen == LAPScreenControl.INTROSCREEN) {
-            (_btSpr as exSpriteBase).scale = new Vector2(0.5f, 0.5f);
+            _btSpr.scale = new Vector2(0.5f, 0.5f);
             // Guest play is only entered after any Facebook session is closed, so the ranking
             // screen does not load under a previous account.
             if(Singleton<LAPFacebook>.instance.isLoggedIn())

@@ -97,11 +97,11 @@ public class LAPSimpleBt : Button {
                 return;
         }
         if (buttonName == "sendHeartBT")
-            (_arrSpr as exPlane).offset = new Vector2(0, 2);
+            _arrSpr.offset = new Vector2(0, 2);
         if (buttonName == "sendHeartBackBT") {
             if (_msgPopup.everPan)
                 return;
-            (_arrSpr as exPlane).offset = new Vector2(0, 2);
+            _arrSpr.offset = new Vector2(0, 2);
         }
         // The ranking tabs skip base press handling so they show no pressed sprite; their logic
         // runs on release only.
@@ -113,11 +113,11 @@ public class LAPSimpleBt : Button {
         // Buttons without a down sprite show feedback by scaling, and the release branches set
         // them back to their normal scale.
         if (buttonName == "FacebookBT")
-            (_btSpr as exSpriteBase).scale = new Vector2(0.95f, 0.95f); 
+            _btSpr.scale = new Vector2(0.95f, 0.95f); 
         else if(buttonName == "continueAdsBT")
-            (_btSpr as exSpriteBase).scale = new Vector2(0.95f, 0.95f);
+            _btSpr.scale = new Vector2(0.95f, 0.95f);
         else if (buttonName == "plusHeartShopBT")
-            (_btSpr as exSpriteBase).scale = new Vector2(1.45f, 1.45f);
+            _btSpr.scale = new Vector2(1.45f, 1.45f);
     }
 
     protected override void OnMouseUp() {
@@ -171,7 +171,7 @@ public class LAPSimpleBt : Button {
         }
         //============================ [ RANKINGSCREEN ]
         else if (buttonName == "FacebookBT") {
-            (_btSpr as exSpriteBase).scale = new Vector2(1.0f, 1.0f);
+            _btSpr.scale = new Vector2(1.0f, 1.0f);
             if (Singleton<LANetWork>.instance.isConnectedToInternet) {
                 GameObject playBT = GameObject.Find("playBT");
                 // Play is hidden during login so a guest session cannot start before the Facebook
@@ -212,7 +212,7 @@ public class LAPSimpleBt : Button {
         else if (buttonName == "sendHeartBT") {
             // A heart is sent only when the tap was not the end of a list pan, so dragging the
             // list does not fire requests; the arrow goes back up either way.
-            (_arrSpr as exPlane).offset = new Vector2(0, 0);
+            _arrSpr.offset = new Vector2(0, 0);
             if (Singleton<LAPPlayerInfo>.instance.isAvatarRewardEnable && !Singleton<LAPRankingSlotController>.instance.everPan) {
                 Singleton<LAPFacebook>.instance.callFBToSendReq(_id, _fbDataCo);
             }
@@ -270,7 +270,7 @@ public class LAPSimpleBt : Button {
             if (Singleton<LATutorial>.instance.hasAnyShowingTutorial())
                 return;
             // The release restores the normal scale; the heart shop is opened only below 5 hearts.
-            (_btSpr as exSpriteBase).scale = new Vector2(1.5f, 1.5f);
+            _btSpr.scale = new Vector2(1.5f, 1.5f);
             if(Singleton<LAPPlayerInfo>.instance.heartCount < 5){
                 Singleton<LAPMainControl>.instance.googleTrack("openHeartShop");
                 Singleton<LAPFacebook>.instance.callFBToFindFriendSendReq();
@@ -350,7 +350,7 @@ public class LAPSimpleBt : Button {
             Singleton<DiamondControl>.instance.hideAds();
         }
         else if (buttonName == "continueAdsBT") {
-            (_btSpr as exSpriteBase).scale = new Vector2(1.0f, 1.0f);
+            _btSpr.scale = new Vector2(1.0f, 1.0f);
             if (Singleton<LAPScreenControl>.instance.currentScreen == LAPScreenControl.GAMEPLAYSCREEN) {
                 Singleton<LAPScreenControl>.instance.changeScreen(LAPScreenControl.RANKINGSCREEN);
             }
