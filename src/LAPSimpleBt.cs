@@ -11,7 +11,7 @@ public class LAPSimpleBt : Button {
     private string _id;
     private LAPMessagePopUp _msgPopup;
     private LAPFacebookData _fbDataCo;
-    private exSprite _arrSpr;
+    private exSprite _arrowSpr;
 
     public string id {
         get { return _id; }
@@ -50,7 +50,7 @@ public class LAPSimpleBt : Button {
             setSpr("sendHeartUpBT", "sendHeartDownBT");
             // The send-heart buttons need a child named "arrow"; it is nudged down 2 units on
             // press and reset on release.
-            _arrSpr = transform.Find("arrow").GetComponent<exSprite>();
+            _arrowSpr = transform.Find("arrow").GetComponent<exSprite>();
         }
         else if (buttonName == "mailBT")
             setSpr("mailUpBT", "mailDownBT");
@@ -97,11 +97,11 @@ public class LAPSimpleBt : Button {
                 return;
         }
         if (buttonName == "sendHeartBT")
-            _arrSpr.offset = new Vector2(0, 2);
+            _arrowSpr.offset = new Vector2(0, 2);
         if (buttonName == "sendHeartBackBT") {
             if (_msgPopup.everPan)
                 return;
-            _arrSpr.offset = new Vector2(0, 2);
+            _arrowSpr.offset = new Vector2(0, 2);
         }
         // The ranking tabs skip base press handling so they show no pressed sprite; their logic
         // runs on release only.
@@ -212,7 +212,7 @@ public class LAPSimpleBt : Button {
         else if (buttonName == "sendHeartBT") {
             // A heart is sent only when the tap was not the end of a list pan, so dragging the
             // list does not fire requests; the arrow goes back up either way.
-            _arrSpr.offset = new Vector2(0, 0);
+            _arrowSpr.offset = new Vector2(0, 0);
             if (Singleton<LAPPlayerInfo>.instance.isAvatarRewardEnable && !Singleton<LAPRankingSlotController>.instance.everPan) {
                 Singleton<LAPFacebook>.instance.callFBToSendReq(_id, _fbDataCo);
             }
