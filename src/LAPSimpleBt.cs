@@ -269,9 +269,9 @@ public class LAPSimpleBt : Button {
         else if (buttonName == "plusHeartShopBT") {
             if (Singleton<LATutorial>.instance.hasAnyShowingTutorial())
                 return;
-            // The release restores the normal scale; the heart shop is opened only below 5 hearts.
+            // The release restores the normal scale; the heart shop is opened only below maxHeart.
             _btSpr.scale = new Vector2(1.5f, 1.5f);
-            if(Singleton<LAPPlayerInfo>.instance.heartCount < 5){
+            if(Singleton<LAPPlayerInfo>.instance.heartCount < Singleton<LAPPlayerInfo>.instance.maxHeart){
                 Singleton<LAPMainControl>.instance.googleTrack("openHeartShop");
                 Singleton<LAPFacebook>.instance.callFBToFindFriendSendReq();
             }

@@ -39,8 +39,8 @@ public class LAPSkillBt : Button {
         this._plusSkill.level      = Singleton<LAPPlayerInfo>.instance.getLevelSkillFromSlug(this.buttonName);
         this._plusSkill.skillBTCo  = this;
 
-        // Level 5 or more hides the plus button, so 5 acts as the highest level here.
-        if( this._plusSkill.level >= 5 )
+        // Level MAX_SKILLPOINT or more hides the plus button, as that is the highest level.
+        if( this._plusSkill.level >= LAPSetting.MAX_SKILLPOINT )
         {
             this._plusSkill.gameObject.SetActive(false);
         }

@@ -32,9 +32,9 @@ public class LAPSkillPackPopup : PopUp {
 	
 	public void setPopup()
 	{
-		// At 5 or more bonus skill points both pack buy buttons are hidden; they are never
+		// At the maximum of bonus skill points both pack buy buttons are hidden; they are never
 		// re-shown here.
-		if(Singleton<LAPPlayerInfo>.instance.currentBonusSkillPoint >= 5)
+		if(Singleton<LAPPlayerInfo>.instance.currentBonusSkillPoint >= LAPSetting.MAX_BONUS_SKILL_POINT)
 		{
 			_skillPack01BT.SetActive(false);
 			_skillPack02BT.SetActive(false);

@@ -142,9 +142,9 @@ public class SelectSkillScreen : Singleton<SelectSkillScreen> {
             }
         }
 
-        // The bonus plus button is hidden once five bonus points have been used, and is never
+        // The bonus plus button is hidden at the bonus point maximum, and is never
         // shown again here.
-        if ((Singleton<LAPPlayerInfo>.instance.currentBonusSkillPoint >= 5)
+        if ((Singleton<LAPPlayerInfo>.instance.currentBonusSkillPoint >= LAPSetting.MAX_BONUS_SKILL_POINT)
              && (bool)_bonusSkillPlusObj) {
             _bonusSkillPlusObj.SetActive(false);
         }
