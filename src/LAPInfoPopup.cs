@@ -11,7 +11,7 @@ public class LAPInfoPopup : Singleton<LAPInfoPopup>
     int _lastIndex = -1;
 
     string _resetSkillStr = "Reset all skill point.";
-    string _skillPoint = "Show Skill Point.\n can use to upgrade powerup";
+    string _skillPointStr = "Show Skill Point.\n can use to upgrade powerup";
 
     Dictionary<string, int> _skillSlugToSpriteIndexDic = new Dictionary<string, int>();
     Dictionary<string, string> _skillSlugToStringTextDic = new Dictionary<string, string>();
@@ -28,30 +28,30 @@ public class LAPInfoPopup : Singleton<LAPInfoPopup>
         if (_lastIndex == -1)
             _lastIndex = _uiAtlas.GetIndexByName("item_bomb");
         
-        int _spriteIndex = -1;
-        string _string= string.Empty;
-        string _spriteStr = string.Empty;
+        int spriteIndex = -1;
+        string detailText= string.Empty;
+        string spriteName = string.Empty;
 
         if (slug == LAPPlayerInfo.RESETSKILL)
         {
-            _spriteStr = "re-skill-tiem";
-            _string = _resetSkillStr;
+            spriteName = "re-skill-tiem";
+            detailText = _resetSkillStr;
         }
         else if (slug == LAPPlayerInfo.SKILLPOINT)
         {
-            _spriteStr = "Star10001";
-            _string = _skillPoint;
+            spriteName = "Star10001";
+            detailText = _skillPointStr;
         }
-        _spriteIndex = _uiAtlas.GetIndexByName(_spriteStr);
-        _skillSlugToSpriteIndexDic[slug] = _spriteIndex;
-        _skillSlugToStringTextDic[slug] = _string;
+        spriteIndex = _uiAtlas.GetIndexByName(spriteName);
+        _skillSlugToSpriteIndexDic[slug] = spriteIndex;
+        _skillSlugToStringTextDic[slug] = detailText;
 
-        if (_lastIndex == _spriteIndex)
+        if (_lastIndex == spriteIndex)
             return;
 
-        _lastIndex = _spriteIndex;
-        _iconSpr.SetSprite(_uiAtlas, _spriteIndex);
-        _textDetailSprFnt.text = _string;
+        _lastIndex = spriteIndex;
+        _iconSpr.SetSprite(_uiAtlas, spriteIndex);
+        _textDetailSprFnt.text = detailText;
     }   
 
     public void SearchComponent()

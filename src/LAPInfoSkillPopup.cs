@@ -26,7 +26,7 @@ public class LAPInfoSkillPopup : Singleton<LAPInfoSkillPopup>
     private readonly string _upgradeUFOTextStr = "Increase power of UFO item. More \n powerful UFO for higher level.";
     private readonly string _comboTextStr = "Make combo easier and increase \n Combo Time. Make combo easier \n and increase Combo Time for \n higher level.";
 	private readonly string _resetSkillStr = "Reset all skill point. \n All of your skills will reset \n to level 0";
-	private readonly string _skillPoint = "show skill points available. \n you can spend skill point to \n upgrade skills.";
+	private readonly string _skillPointStr = "show skill points available. \n you can spend skill point to \n upgrade skills.";
 	
     private string _headerText = "SKILL INFO";
     #endregion
@@ -99,7 +99,7 @@ public class LAPInfoSkillPopup : Singleton<LAPInfoSkillPopup>
             }else if(skillSlug == LAPPlayerInfo.SKILLPOINT)
             {
                 spriteName = "Star10001";
-                textStr = _skillPoint;
+                textStr = _skillPointStr;
             }
             
             index = _uiAtlas.GetIndexByName(spriteName);
