@@ -41,10 +41,10 @@ public class LAPMainControl : Singleton<LAPMainControl>
         _pauseTime = DateTime.Now;
         for (int i = 0; i < _gemKeys.Length; i++)
         {
-            string _key = _gemKeys[i];
+            string gemKey = _gemKeys[i];
             // The gem sprite indexes are cached once at Awake; the atlas must already be assigned
             // at that point.
-            _cacheAtlasIndex[_key] = Singleton<LAPMainControl>.instance.puzzleAtlas.GetIndexByName(_key);
+            _cacheAtlasIndex[gemKey] = Singleton<LAPMainControl>.instance.puzzleAtlas.GetIndexByName(gemKey);
         }
     }
 
