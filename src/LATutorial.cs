@@ -36,7 +36,7 @@ public class LATutorial : Singleton<LATutorial>
     private List<LATutorialData> _tipsList;
     private Dictionary<string, bool> _doneTutorial;
     private LATutorialData _currentTutorial;
-    private bool _fixIsShowingTutorial = false;
+    private bool _isShowingTutorial = false;
     private bool _everClick;
 
     public LATutorial()
@@ -52,7 +52,7 @@ public class LATutorial : Singleton<LATutorial>
 
     public bool hasAnyShowingTutorial()
     {
-       return _fixIsShowingTutorial;
+       return _isShowingTutorial;
     }
 
     void Start()
@@ -67,9 +67,9 @@ public class LATutorial : Singleton<LATutorial>
     {
         if (_tipsList == null)
             return;
-        foreach (LATutorialData _data in _tipsList)
+        foreach (LATutorialData tutorialData in _tipsList)
         {
-            Singleton<LAPSaveGameManager>.instance.setBoolPlayerPref(_data.slug, false);
+            Singleton<LAPSaveGameManager>.instance.setBoolPlayerPref(tutorialData.slug, false);
         }
     }
 
@@ -81,23 +81,23 @@ public class LATutorial : Singleton<LATutorial>
         if (_tipsList == null)
             return;
 
-        foreach (LATutorialData _data in _tipsList)
+        foreach (LATutorialData tutorialData in _tipsList)
         {
-            if (everDoneTutorial(_data.slug))
+            if (everDoneTutorial(tutorialData.slug))
             {
                 continue;
             }
-            if (canShowTutorial(_data))
+            if (canShowTutorial(tutorialData))
             {
                 if (_tutorialObj == null)
                 {
                     // The tip object is created once and only moved for later tips; z always comes
                     // from the prefab.
-                    _tutorialObj = Instantiate(tutorialPF, new Vector3(_data.showPoint.x, _data.showPoint.y, tutorialPF.transform.localPosition.z), Quaternion.identity) as GameObject;
+                    _tutorialObj = Instantiate(tutorialPF, new Vector3(tutorialData.showPoint.x, tutorialData.showPoint.y, tutorialPF.transform.localPosition.z), Quaternion.identity) as GameObject;
                 }
                 else
                 {
-                    _tutorialObj.transform.localPosition = new Vector3(_data.showPoint.x, _data.showPoint.y, tutorialPF.transform.localPosition.z);
+                    _tutorialObj.transform.localPosition = new Vector3(tutorialData.showPoint.x, tutorialData.showPoint.y, tutorialPF.transform.localPosition.z);
                 }
                 if (!_tutorialMsgSpr)
                 {
@@ -105,8 +105,8 @@ public class LATutorial : Singleton<LATutorial>
                     {
                         // The text sprite is looked up once and kept, because the tip object is
                         // reused.
-                        Transform _targetChild = _tutorialObj.transform.Find("textSprFnt");
-                        _tutorialMsgSpr = _targetChild.GetComponentInChildren<exSpriteFont>();
+                        Transform textSprFntTr = _tutorialObj.transform.Find("textSprFnt");
+                        _tutorialMsgSpr = textSprFntTr.GetComponentInChildren<exSpriteFont>();
                     }
                     else
                     {
@@ -115,9 +115,9 @@ public class LATutorial : Singleton<LATutorial>
                 }
                 if (_tutorialMsgSpr)
                 {
-                    _tutorialMsgSpr.text = _data.msg;
-                    _currentTutorial = _data;
-                    _fixIsShowingTutorial = true;
+                    _tutorialMsgSpr.text = tutorialData.msg;
+                    _currentTutorial = tutorialData;
+                    _isShowingTutorial = true;
                 }
                 else
                 {
@@ -146,7 +146,7 @@ public class LATutorial : Singleton<LATutorial>
 
     private void invokeResetCurrentTutorial()
     {
-        _fixIsShowingTutorial = false;
+        _isShowingTutorial = false;
     }
 
     private bool everDoneTutorial(string tutorialSlug)
