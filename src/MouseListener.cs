@@ -17,7 +17,7 @@ public class MouseListener : MonoBehaviour {
     private bool _isDraging;
     private bool _isDown;
     
-    private bool tmpBlocked;
+    private bool _blockedBeforeDisable;
     
     private float _doubleClickDistance = 20f;
     
@@ -71,11 +71,11 @@ public class MouseListener : MonoBehaviour {
         _selfEnabled = true;
         // Restores the blocked value saved by disable; enabling without an earlier disable sets
         // blocked to false.
-        blocked = tmpBlocked;
+        blocked = _blockedBeforeDisable;
     }
     
     public void disable () {
-        tmpBlocked = blocked;
+        _blockedBeforeDisable = blocked;
         _selfEnabled = false;
     }
     
@@ -138,9 +138,9 @@ public class MouseListener : MonoBehaviour {
         #region doubleclick
         // A second click within doubleClickDelay seconds and within 20 units on both axes of the
         // first counts as a double-click. The time is reset so a third click starts a new pair.
-        float d = Time.realtimeSinceStartup - _lastClickTime;
+        float sinceLastClick = Time.realtimeSinceStartup - _lastClickTime;
         
-        if(d < doubleClickDelay && mouseDoubleClickFunc != null) {
+        if(sinceLastClick < doubleClickDelay && mouseDoubleClickFunc != null) {
             if(Mathf.Abs(_lastPos.x - startPos.x) <= _doubleClickDistance &&
                 Mathf.Abs(_lastPos.y - startPos.y) <= _doubleClickDistance) {
                 _isDoubleClick = true;
