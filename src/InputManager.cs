@@ -23,12 +23,12 @@ internal class InputTracker
 		foreach(RaycastHit hit in hits)
 		{
             GameObject obj = hit.collider.gameObject;
-			MouseListener ul = obj.GetComponent<MouseListener>();
-			if(ul != null)
+			MouseListener listener = obj.GetComponent<MouseListener>();
+			if(listener != null)
 			{
-				start.Add(ul);
-				ul.mouseDown(hit.point);
-				if(ul.blocked)
+				start.Add(listener);
+				listener.mouseDown(hit.point);
+				if(listener.blocked)
 					break;
 			}
 		}
@@ -47,39 +47,39 @@ internal class InputTracker
         foreach (RaycastHit hit in hits)
 		{
 			GameObject obj = hit.collider.gameObject;
-			MouseListener ul = obj.GetComponent<MouseListener>();
-			if(ul != null)
+			MouseListener listener = obj.GetComponent<MouseListener>();
+			if(listener != null)
 			{
-				dict[ul] = hit;
-				if(ul.blocked)
+				dict[listener] = hit;
+				if(listener.blocked)
 					break;
 			}
 		}
 		
-		foreach(MouseListener ul in current)
+		foreach(MouseListener listener in current)
 		{
-			if(!dict.ContainsKey(ul))
+			if(!dict.ContainsKey(listener))
 			{
-				ul.mouseOut();
-				if(!outList.Contains(ul))
-					outList.Add(ul);
+				listener.mouseOut();
+				if(!outList.Contains(listener))
+					outList.Add(listener);
 
 				// A listener the finger leaves drops out of start, so it gets no click on release.
-				if(start.Exists(delegate(MouseListener obj){ return obj == ul; }))
-					start.Remove(ul);
+				if(start.Exists(delegate(MouseListener obj){ return obj == listener; }))
+					start.Remove(listener);
 			}
 		}
 		
 		foreach(KeyValuePair<MouseListener, RaycastHit> pair in dict)
 		{
-			MouseListener ul = pair.Key;
-			if(!current.Exists(delegate(MouseListener obj){ return obj == ul; }))
+			MouseListener listener = pair.Key;
+			if(!current.Exists(delegate(MouseListener obj){ return obj == listener; }))
 			{
-				ul.mouseIn();
+				listener.mouseIn();
 			}
 			else
 			{
-				ul.mouseMove(pair.Value.point);
+				listener.mouseMove(pair.Value.point);
 			}
 		}
 		
@@ -158,10 +158,10 @@ public class InputManager : Singleton<InputManager>
     /// <summary>
     /// Sorts hits by ascending world z, so the nearest objects (smaller z) get events first.
     /// </summary>
-    static int layerSorter(RaycastHit ObjA, RaycastHit ObjB)
+    static int layerSorter(RaycastHit hitA, RaycastHit hitB)
     {
-		float a = ObjA.collider.transform.position.z;
-		float b = ObjB.collider.transform.position.z;
+		float a = hitA.collider.transform.position.z;
+		float b = hitB.collider.transform.position.z;
 		if (a < b)
 			return -1;
 		if (a > b)
@@ -263,12 +263,12 @@ public class InputManager : Singleton<InputManager>
 			}
 		}
         List<int> removeKeys = new List<int>();
-		foreach(KeyValuePair<int, InputTracker> riffRaff in trackers)
+		foreach(KeyValuePair<int, InputTracker> pair in trackers)
 		{
-			if(riffRaff.Value.dirty == false)
+			if(pair.Value.dirty == false)
 			{
-				riffRaff.Value.end();
-                removeKeys.Add(riffRaff.Key);
+				pair.Value.end();
+                removeKeys.Add(pair.Key);
 			}
 		}
         foreach (int key in removeKeys)
