@@ -220,13 +220,13 @@ public class LAPUpMain : Singleton<LAPUpMain> {
 		}
 		// Plays the animation of the last visible heart, then spends the heart 0.3 s later so the
 		// animation shows first.
-		int cnt = _hasHeartList.Count-1;
-		if(_hasHeartList.Count > cnt && cnt >= 0)
+		int lastHeartIndex = _hasHeartList.Count-1;
+		if(_hasHeartList.Count > lastHeartIndex && lastHeartIndex >= 0)
 		{
-			exSpriteAnimation spr = _hasHeartList[cnt];
-			if(spr != null)
+			exSpriteAnimation lastHeartSprAnim = _hasHeartList[lastHeartIndex];
+			if(lastHeartSprAnim != null)
 			{
-				spr.PlayDefault();
+				lastHeartSprAnim.PlayDefault();
 			}
 		}
 		Invoke("removeHeartCount", 0.3f);
