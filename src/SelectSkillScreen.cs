@@ -203,10 +203,10 @@ public class SelectSkillScreen : Singleton<SelectSkillScreen> {
             // Slot 4 is overwritten when full: the displaced skill is unmapped, deselected and
             // toggled off in the player's list, with no refund.
             if (_numToSlotItemBtDic[4].skillStr != string.Empty) {
-                string tmpStr = _numToSlotItemBtDic[4].skillStr;
-                _nameSkillToSlotItemBtDic[tmpStr] = null;
-                _nameSkillToSkillBt[tmpStr].deSelected();
-                Singleton<LAPPlayerInfo>.instance.setSkillUse(tmpStr);
+                string displacedSkillStr = _numToSlotItemBtDic[4].skillStr;
+                _nameSkillToSlotItemBtDic[displacedSkillStr] = null;
+                _nameSkillToSkillBt[displacedSkillStr].deSelected();
+                Singleton<LAPPlayerInfo>.instance.setSkillUse(displacedSkillStr);
             }
             _numToSlotItemBtDic[4].setSlotItem(skillStr);
             _nameSkillToSlotItemBtDic[skillStr] = _numToSlotItemBtDic[4];
