@@ -15,7 +15,7 @@ public class LAPLVUpPopup : Singleton<LAPLVUpPopup>
 
 	private exSpriteAnimation _bonusIconSprAnim;
 	private exSpriteAnimation _starIconSprAnim;
-	private exSpriteAnimation _nextStartIconSprAnim;
+	private exSpriteAnimation _nextStarIconSprAnim;
 	
     #endregion
 
@@ -50,9 +50,9 @@ public class LAPLVUpPopup : Singleton<LAPLVUpPopup>
 		{
 			_nextStarLvFnt = transform.Find("nextStarLvFnt").GetComponent<exSpriteFont>();
 		}
-		if(!_nextStartIconSprAnim)
+		if(!_nextStarIconSprAnim)
 		{
-			_nextStartIconSprAnim = transform.Find("nextStarIconSprAnim").GetComponent<exSpriteAnimation>();
+			_nextStarIconSprAnim = transform.Find("nextStarIconSprAnim").GetComponent<exSpriteAnimation>();
 		}
 		
 		// level is offset by START_LV for display, but the star rule below uses this displayed
@@ -74,12 +74,12 @@ public class LAPLVUpPopup : Singleton<LAPLVUpPopup>
 				_nextStarLvFnt.text = next.ToString();
 				_nextStarFnt.gameObject.SetActive(true);
 				_nextStarLvFnt.gameObject.SetActive(true);
-				_nextStartIconSprAnim.gameObject.SetActive(true);
+				_nextStarIconSprAnim.gameObject.SetActive(true);
 			}else
 			{
 				_nextStarFnt.gameObject.SetActive(false);
 				_nextStarLvFnt.gameObject.SetActive(false);
-				_nextStartIconSprAnim.gameObject.SetActive(false);
+				_nextStarIconSprAnim.gameObject.SetActive(false);
 			}
 			_starIconSprAnim.Play("StarIcon");
 		}else
@@ -92,7 +92,7 @@ public class LAPLVUpPopup : Singleton<LAPLVUpPopup>
 			_starIconSprAnim.Play("StarIcon");
 			_nextStarFnt.gameObject.SetActive(false);
 			_nextStarLvFnt.gameObject.SetActive(false);
-			_nextStartIconSprAnim.gameObject.SetActive(false);
+			_nextStarIconSprAnim.gameObject.SetActive(false);
 		}
 		
 	}
