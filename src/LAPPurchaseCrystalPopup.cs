@@ -8,8 +8,8 @@ public class LAPPurchaseCrystalPopup : PopUp {
     GameObject _inviteGroup;
 
     void Awake(){
-        Transform purchaseSetGObj = transform.Find("purchaseSet");
-        _inviteGroup = purchaseSetGObj.Find("inviteSlotPF").gameObject;
+        Transform purchaseSetTr = transform.Find("purchaseSet");
+        _inviteGroup = purchaseSetTr.Find("inviteSlotPF").gameObject;
         // Find returning null makes .gameObject throw before this check runs.
         if(!_inviteGroup){
             Debug.LogError("cannot found invite group");
@@ -32,8 +32,8 @@ public class LAPPurchaseCrystalPopup : PopUp {
     public void CheckInviteCrystalPopup(){
 
         if(!_inviteGroup){
-            Transform purchaseSetGObj = transform.Find("purchaseSet");
-            _inviteGroup = purchaseSetGObj.Find("inviteSlotPF").gameObject;
+            Transform purchaseSetTr = transform.Find("purchaseSet");
+            _inviteGroup = purchaseSetTr.Find("inviteSlotPF").gameObject;
             if(!_inviteGroup){
                 Debug.LogError("cannot found invite group");
             }
