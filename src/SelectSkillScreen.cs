@@ -40,7 +40,7 @@ public class SelectSkillScreen : Singleton<SelectSkillScreen> {
     /// </summary>
     private void Awake() {
         _plusSkillBtArr = GameObject.Find("SelectSkillScreen").GetComponentsInChildren<LAPPlusSkillBt>();
-        _skillpackPopup = (GameObject.Find("SkillPackGroupPF")).GetComponent<LAPSkillPackPopup>();
+        _skillpackPopup = GameObject.Find("SkillPackGroupPF").GetComponent<LAPSkillPackPopup>();
         _loadingIcon = GameObject.Find("loadingUi");
 
     }
@@ -61,12 +61,12 @@ public class SelectSkillScreen : Singleton<SelectSkillScreen> {
         // return inactive objects.
         _ruSureSetGObj.SetActive(false);
 
-        _upgradeConfirm = (GameObject.Find("confirmPopupPf")).GetComponent<LAPConfirmPopup>();
+        _upgradeConfirm = GameObject.Find("confirmPopupPf").GetComponent<LAPConfirmPopup>();
         _upgradeConfirm.gameObject.SetActive(false);
 
         _bonusSkillPlusObj = GameObject.Find("plusBonusSkillBt");
 
-        if ((bool)_skillpackPopup) {
+        if (_skillpackPopup) {
             _skillpackPopup.gameObject.SetActive(false);
         }
 
@@ -77,7 +77,7 @@ public class SelectSkillScreen : Singleton<SelectSkillScreen> {
         _infoSetGObj = GameObject.Find("InfoSetGroup");
         _infoSetGObj.SetActive(false);
 
-        _purchaseSuccessPopup = (GameObject.Find("PurchaseSuccessPF")).GetComponent<PurchaseSuccessPopup>();
+        _purchaseSuccessPopup = GameObject.Find("PurchaseSuccessPF").GetComponent<PurchaseSuccessPopup>();
         _purchaseSuccessPopup.gameObject.SetActive(false);
 
         Singleton<LAPSoundController>.instance.chageToNormalBGM();
@@ -145,7 +145,7 @@ public class SelectSkillScreen : Singleton<SelectSkillScreen> {
         // The bonus plus button is hidden at the bonus point maximum, and is never
         // shown again here.
         if ((Singleton<LAPPlayerInfo>.instance.currentBonusSkillPoint >= LAPSetting.MAX_BONUS_SKILL_POINT)
-             && (bool)_bonusSkillPlusObj) {
+             && _bonusSkillPlusObj) {
             _bonusSkillPlusObj.SetActive(false);
         }
     }
