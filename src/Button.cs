@@ -25,8 +25,8 @@ public class Button : MonoBehaviour {
     private exSpriteAnimation[] _btSprAnimArr = new exSpriteAnimation[0];
     public bool isStopAnim;
     
-    private int _downInt;
-    private int _upInt;
+    private int _downIndex;
+    private int _upIndex;
     
     private System.Collections.Generic.List<GameObject> _childBtSprList 
         = new System.Collections.Generic.List<GameObject>();
@@ -174,7 +174,7 @@ public class Button : MonoBehaviour {
                                                          transform.position.z);
                     }
                     
-                    _btSpr.SetSprite(_btAtlas, _upInt, false);
+                    _btSpr.SetSprite(_btAtlas, _upIndex, false);
                     // Clears the down offset the press applied.
                     _btSpr.offset = Vector2.zero;
                 }
@@ -201,7 +201,7 @@ public class Button : MonoBehaviour {
             if(_btSpr != null) {
                 if(Singleton<LAPMainControl>.instance.UIAtlas != null
                     || Singleton<LAPMainControl>.instance.UIAtlas2 != null) {
-                    _btSpr.SetSprite(_btAtlas, _downInt, false);
+                    _btSpr.SetSprite(_btAtlas, _downIndex, false);
                     if(isUpOnHit) {
                         _btSpr.offset = _downBtOffset;        
                     }
@@ -256,14 +256,14 @@ public class Button : MonoBehaviour {
             || Singleton<LAPMainControl>.instance.UIAtlas2 != null) {
             _btAtlas = Singleton<LAPMainControl>.instance.UIAtlas;
             // A missing first atlas counts as the down name not found there.
-            _downInt = _btAtlas != null ? _btAtlas.GetIndexByName(_downStr) : -1;
-            _upInt = _btAtlas != null ? _btAtlas.GetIndexByName(_upStr) : -1;
+            _downIndex = _btAtlas != null ? _btAtlas.GetIndexByName(_downStr) : -1;
+            _upIndex = _btAtlas != null ? _btAtlas.GetIndexByName(_upStr) : -1;
             // Only the down name is checked, so an up name missing from the first atlas keeps
             // index -1; without a second atlas the first one stays.
-            if(_downInt == -1 && Singleton<LAPMainControl>.instance.UIAtlas2 != null) {
+            if(_downIndex == -1 && Singleton<LAPMainControl>.instance.UIAtlas2 != null) {
                 _btAtlas = Singleton<LAPMainControl>.instance.UIAtlas2;
-                _downInt = _btAtlas.GetIndexByName(_downStr);
-                _upInt = _btAtlas.GetIndexByName(_upStr); 
+                _downIndex = _btAtlas.GetIndexByName(_downStr);
+                _upIndex = _btAtlas.GetIndexByName(_upStr); 
             }
         }
         else {
