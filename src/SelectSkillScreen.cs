@@ -40,7 +40,7 @@ public class SelectSkillScreen : Singleton<SelectSkillScreen> {
     /// </summary>
     private void Awake() {
         _plusSkillBtArr = GameObject.Find("SelectSkillScreen").GetComponentsInChildren<LAPPlusSkillBt>();
-        _skillpackPopup = (GameObject.Find("SkillPackGroupPF")).GetComponent<LAPSkillPackPopup>();
+        _skillpackPopup = GameObject.Find("SkillPackGroupPF").GetComponent<LAPSkillPackPopup>();
         _loadingIcon = GameObject.Find("loadingUi");
 
     }
@@ -61,12 +61,12 @@ public class SelectSkillScreen : Singleton<SelectSkillScreen> {
         // return inactive objects.
         _ruSureSetGObj.SetActive(false);
 
-        _upgradeConfirm = (GameObject.Find("confirmPopupPf")).GetComponent<LAPConfirmPopup>();
+        _upgradeConfirm = GameObject.Find("confirmPopupPf").GetComponent<LAPConfirmPopup>();
         _upgradeConfirm.gameObject.SetActive(false);
 
         _bonusSkillPlusObj = GameObject.Find("plusBonusSkillBt");
 
-        if ((bool)_skillpackPopup) {
+        if (_skillpackPopup) {
             _skillpackPopup.gameObject.SetActive(false);
         }
 
@@ -77,7 +77,7 @@ public class SelectSkillScreen : Singleton<SelectSkillScreen> {
         _infoSetGObj = GameObject.Find("InfoSetGroup");
         _infoSetGObj.SetActive(false);
 
-        _purchaseSuccessPopup = (GameObject.Find("PurchaseSuccessPF")).GetComponent<PurchaseSuccessPopup>();
+        _purchaseSuccessPopup = GameObject.Find("PurchaseSuccessPF").GetComponent<PurchaseSuccessPopup>();
         _purchaseSuccessPopup.gameObject.SetActive(false);
 
         Singleton<LAPSoundController>.instance.chageToNormalBGM();
@@ -142,10 +142,10 @@ public class SelectSkillScreen : Singleton<SelectSkillScreen> {
             }
         }
 
-        // The bonus plus button is hidden once five bonus points have been used, and is never
+        // The bonus plus button is hidden at the bonus point maximum, and is never
         // shown again here.
-        if ((Singleton<LAPPlayerInfo>.instance.currentBonusSkillPoint >= 5)
-             && (bool)_bonusSkillPlusObj) {
+        if ((Singleton<LAPPlayerInfo>.instance.currentBonusSkillPoint >= LAPSetting.MAX_BONUS_SKILL_POINT)
+             && _bonusSkillPlusObj) {
             _bonusSkillPlusObj.SetActive(false);
         }
     }
@@ -203,10 +203,10 @@ public class SelectSkillScreen : Singleton<SelectSkillScreen> {
             // Slot 4 is overwritten when full: the displaced skill is unmapped, deselected and
             // toggled off in the player's list, with no refund.
             if (_numToSlotItemBtDic[4].skillStr != string.Empty) {
-                string tmpStr = _numToSlotItemBtDic[4].skillStr;
-                _nameSkillToSlotItemBtDic[tmpStr] = null;
-                _nameSkillToSkillBt[tmpStr].deSelected();
-                Singleton<LAPPlayerInfo>.instance.setSkillUse(tmpStr);
+                string displacedSkillStr = _numToSlotItemBtDic[4].skillStr;
+                _nameSkillToSlotItemBtDic[displacedSkillStr] = null;
+                _nameSkillToSkillBt[displacedSkillStr].deSelected();
+                Singleton<LAPPlayerInfo>.instance.setSkillUse(displacedSkillStr);
             }
             _numToSlotItemBtDic[4].setSlotItem(skillStr);
             _nameSkillToSlotItemBtDic[skillStr] = _numToSlotItemBtDic[4];
