@@ -34,7 +34,7 @@ public class LAPPlayerInfo : Singleton<LAPPlayerInfo>
 	
 	#region skill
 	//skill//
-	private float _comboCancelTime = 1;
+	private float _comboCancelTime = LAPSetting.COMBO_CANCEL_TIME;
 	
 	public float comboCancelTime {
 		get {
@@ -150,7 +150,7 @@ public class LAPPlayerInfo : Singleton<LAPPlayerInfo>
 		_plusCountToScore = 1;
 		_bonusCombo = 0;
 		_maxBonusCombo = 0;
-		_timeCountPlay = 60;
+		_timeCountPlay = LAPSetting.PLAY_TIME;
 		setSprFont();
 	}
 
@@ -268,7 +268,7 @@ public class LAPPlayerInfo : Singleton<LAPPlayerInfo>
 
 	#region trophy and tournament 
 
-	private int _timeCountPlay = 60;
+	private int _timeCountPlay = LAPSetting.PLAY_TIME;
 
 	private bool _isAvatarRewardEnable;
 
@@ -1537,7 +1537,7 @@ public class LAPPlayerInfo : Singleton<LAPPlayerInfo>
 				}
 				else{
 					_friendIdSortedList.Add(friendUserId);
-					if(_friendIdSortedList.Count>100){
+					if(_friendIdSortedList.Count>LAPSetting.MAX_RANKING_LIST){
 						break;
 					}
 				}
