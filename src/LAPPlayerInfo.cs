@@ -758,7 +758,7 @@ public class LAPPlayerInfo : Singleton<LAPPlayerInfo>
 		}
 		// Integer division happens before the *2, so scores below MAX_LV + START_LV give 0 base
 		// exp, and only HARDCODE_EXP is added.
-		_lastExp = (int)_score/( (LAPSetting.MAX_LV + LAPSetting.START_LV)) *2;
+		_lastExp = _score/( (LAPSetting.MAX_LV + LAPSetting.START_LV)) *2;
 		myExp+=_lastExp*LAPSetting.EXP_MULT+LAPSetting.HARDCODE_EXP;
 		bool lvUp = false;
 		_lastBonusLvUp = 0;
@@ -837,8 +837,8 @@ public class LAPPlayerInfo : Singleton<LAPPlayerInfo>
 		// one. Example: a peak of 9 and a score of 45000 gives 45000/10000 = 4, times 4, which is
 		// 16; anything at or below 10 becomes 10.
 		int saveOne =_maxBonusCombo/3;
-		int multiple =(int) Mathf.Clamp(saveOne,1,20);
-		_lastCrystal = (int)_score/10000*(multiple+1);
+		int multiple = Mathf.Clamp(saveOne,1,20);
+		_lastCrystal = _score/10000*(multiple+1);
 		if(_lastCrystal<=10){
 			_lastCrystal = 10;
 		}
@@ -1116,7 +1116,7 @@ public class LAPPlayerInfo : Singleton<LAPPlayerInfo>
 		get {
 			// Available points are (shown level / SKILL_POINT_MULT) + START_SKILL_POINT + bonus,
 			// less the points spent in skillUsed.
-			int val =  (int)((level+LAPSetting.START_LV)/LAPSetting.SKILL_POINT_MULT)+LAPSetting.START_SKILL_POINT +_currentBonusSkillPoint;
+			int val =  (level+LAPSetting.START_LV)/LAPSetting.SKILL_POINT_MULT+LAPSetting.START_SKILL_POINT +_currentBonusSkillPoint;
 			return val - getAllSkillLvForCheckSkillPoint();
 		}
 	}
