@@ -560,30 +560,30 @@ public class LAPPlayerInfo : Singleton<LAPPlayerInfo>
 					return;
 				}
 				TimeSpan totalSpan = new TimeSpan(0,_countTimeMinuteToAddHeart,_countTimeSecondToAddHeart);
-				TimeSpan cur = totalSpan - span;
-				// cur is the time still left on the saved countdown after the elapsed span; only
+				TimeSpan timeLeft = totalSpan - span;
+				// timeLeft is the time still left on the saved countdown after the elapsed span; only
 				// its minute and second parts are used, so a span over an hour would wrap, which
 				// the earlier returns keep out.
-				int _timepast = cur.Minutes*60+cur.Seconds;
-				Debug.Log("time past = "+cur+" _timepast = "+_timepast);
+				int secondsLeft = timeLeft.Minutes*60+timeLeft.Seconds;
+				Debug.Log("time past = "+timeLeft+" _timepast = "+secondsLeft);
 				int plusHeartCount = 0;
 				// Each pass grants one heart and adds a full refill period, until more than a
 				// minute remains. Example with a refill period of 5 minutes: 4:00 left and 7:30
 				// elapsed gives -3:30, so -210; one pass gives 90, so one heart and 1:30 to the
 				// next.
-				while(_timepast<=60){
+				while(secondsLeft<=60){
 					plusHeartCount+=1;
-					_timepast+=(LAPSetting.ADD_HEART_TIME_MINUTE*60);
+					secondsLeft+=(LAPSetting.ADD_HEART_TIME_MINUTE*60);
 				}
 				if(plusHeartCount ==0){
-					_countTimeMinuteToAddHeart  = _timepast/60;
-					_countTimeSecondToAddHeart  = _timepast%60;
+					_countTimeMinuteToAddHeart  = secondsLeft/60;
+					_countTimeSecondToAddHeart  = secondsLeft%60;
 					setCountTimeToAddHeart(_countTimeMinuteToAddHeart,_countTimeSecondToAddHeart);
 				}
 				else{
 					heartCount+=plusHeartCount;
-					_countTimeMinuteToAddHeart  = _timepast/60;
-					_countTimeSecondToAddHeart  = _timepast%60;
+					_countTimeMinuteToAddHeart  = secondsLeft/60;
+					_countTimeSecondToAddHeart  = secondsLeft%60;
 					setCountTimeToAddHeart(_countTimeMinuteToAddHeart,_countTimeSecondToAddHeart);
 				}
 			}
@@ -635,22 +635,22 @@ public class LAPPlayerInfo : Singleton<LAPPlayerInfo>
 			return;
 		}
 		TimeSpan totalSpan = new TimeSpan(0,_countTimeMinuteToAddHeart,_countTimeSecondToAddHeart);
-		TimeSpan cur = totalSpan - span;
-		int _timepast = cur.Minutes*60+cur.Seconds;
+		TimeSpan timeLeft = totalSpan - span;
+		int secondsLeft = timeLeft.Minutes*60+timeLeft.Seconds;
 		int plusHeartCount = 0;
-		while(_timepast<=60){
+		while(secondsLeft<=60){
 			plusHeartCount+=1;
-			_timepast+=(LAPSetting.ADD_HEART_TIME_MINUTE*60);
+			secondsLeft+=(LAPSetting.ADD_HEART_TIME_MINUTE*60);
 		}
 		if(plusHeartCount ==0){
-			_countTimeMinuteToAddHeart  = _timepast/60;
-			_countTimeSecondToAddHeart  = _timepast%60;
+			_countTimeMinuteToAddHeart  = secondsLeft/60;
+			_countTimeSecondToAddHeart  = secondsLeft%60;
 			setCountTimeToAddHeart(_countTimeMinuteToAddHeart,_countTimeSecondToAddHeart);
 		}
 		else{
 			heartCount+=plusHeartCount;
-			_countTimeMinuteToAddHeart  = _timepast/60;
-			_countTimeSecondToAddHeart  = _timepast%60;
+			_countTimeMinuteToAddHeart  = secondsLeft/60;
+			_countTimeSecondToAddHeart  = secondsLeft%60;
 			setCountTimeToAddHeart(_countTimeMinuteToAddHeart,_countTimeSecondToAddHeart);
 		}
 	}
@@ -760,17 +760,17 @@ public class LAPPlayerInfo : Singleton<LAPPlayerInfo>
 		// exp, and only HARDCODE_EXP is added.
 		_lastExp = _score/( (LAPSetting.MAX_LV + LAPSetting.START_LV)) *2;
 		myExp+=_lastExp*LAPSetting.EXP_MULT+LAPSetting.HARDCODE_EXP;
-		bool lvUp = false;
+		bool leveledUp = false;
 		_lastBonusLvUp = 0;
 		// Loops so that one large gain can raise several levels, up to MAX_LV; each lvUp adds its own
 		// crystal bonus, and _lastBonusLvUp keeps only the last one.
 		while(_level<LAPSetting.MAX_LV && _myExp>getexpToNextLv()){
-			lvUp = true; 
+			leveledUp = true; 
 			this.lvUp();
 		}
 		checkAchievment();
 		addMoney();
-		return lvUp;
+		return leveledUp;
 	}
 	
 	#endregion //end of exp and level
@@ -836,8 +836,8 @@ public class LAPPlayerInfo : Singleton<LAPPlayerInfo>
 		// The crystal multiplier is one per three combo peak, clamped to 1 through 20, then plus
 		// one. Example: a peak of 9 and a score of 45000 gives 45000/10000 = 4, times 4, which is
 		// 16; anything at or below 10 becomes 10.
-		int saveOne =_maxBonusCombo/3;
-		int multiple = Mathf.Clamp(saveOne,1,20);
+		int comboPeakThirds =_maxBonusCombo/3;
+		int multiple = Mathf.Clamp(comboPeakThirds,1,20);
 		_lastCrystal = _score/10000*(multiple+1);
 		if(_lastCrystal<=10){
 			_lastCrystal = 10;
@@ -1457,9 +1457,9 @@ public class LAPPlayerInfo : Singleton<LAPPlayerInfo>
 				_scoreFriendToFriendIdListDic[friendScore].Add(userId);
 		}
 		else{
-			List<string> _temp = new List<string>();
-			_temp.Add(userId);
-			_scoreFriendToFriendIdListDic.Add(friendScore,_temp);
+			List<string> idList = new List<string>();
+			idList.Add(userId);
+			_scoreFriendToFriendIdListDic.Add(friendScore,idList);
 		}
 		_scoreFriendList.Add(friendScore);
 	}
@@ -1472,11 +1472,11 @@ public class LAPPlayerInfo : Singleton<LAPPlayerInfo>
 		if(_friendIdToScoreDic.ContainsKey(userId)){
 			friendLastScore = _friendIdToScoreDic[userId];
 			if(_scoreFriendToFriendIdListDic.ContainsKey(friendLastScore)){
-				List<string> _temp = _scoreFriendToFriendIdListDic[friendLastScore];
-				for(int i =0;i<_temp.Count;i++){
-					if(_temp[i]==userId){
-						_temp.RemoveAt(i);
-						_scoreFriendToFriendIdListDic[friendLastScore] = _temp;
+				List<string> idList = _scoreFriendToFriendIdListDic[friendLastScore];
+				for(int i =0;i<idList.Count;i++){
+					if(idList[i]==userId){
+						idList.RemoveAt(i);
+						_scoreFriendToFriendIdListDic[friendLastScore] = idList;
 					}
 				}
 				// Removing by index while moving forward skips the element right after each one
@@ -1496,9 +1496,9 @@ public class LAPPlayerInfo : Singleton<LAPPlayerInfo>
 				_scoreFriendToFriendIdListDic[hScore].Add(userId);
 		}
 		else{
-			List<string> _temp = new List<string>();
-			_temp.Add(userId);
-			_scoreFriendToFriendIdListDic.Add(hScore,_temp);
+			List<string> idList = new List<string>();
+			idList.Add(userId);
+			_scoreFriendToFriendIdListDic.Add(hScore,idList);
 		}
 		if(!_scoreFriendList.Contains(hScore)){
 			_scoreFriendList.Add(hScore);
