@@ -59,7 +59,7 @@ public class LAParse : Singleton<LAParse>
 				userDataIns.Add("FBId", userId);
 				userDataIns.SaveAsync();
 			}
-			callbackFnc(userDataIns);
+			userDataCallBack(userDataIns);
 		});
 	}
 
@@ -88,7 +88,7 @@ public class LAParse : Singleton<LAParse>
 
 
 	//Parse
-	private void callbackFnc(ParseObject userDataIns)
+	private void userDataCallBack(ParseObject userDataIns)
 	{
 		_userDataPObj = userDataIns;
 
@@ -211,14 +211,14 @@ public class LAParse : Singleton<LAParse>
 	private void setupAdsList()
 	{
 		_isSetAdsFinish = true;
-		foreach(ParseObject obj in _adsList)
+		foreach(ParseObject adData in _adsList)
 		{
 			string picUrl = string.Empty;
 			string url = string.Empty;
-			if(obj.ContainsKey("AdPic"))
-				picUrl = obj.Get<string>("AdPic");
-			if(obj.ContainsKey("AdLink"))
-				url = obj.Get<string>("AdLink");
+			if(adData.ContainsKey("AdPic"))
+				picUrl = adData.Get<string>("AdPic");
+			if(adData.ContainsKey("AdLink"))
+				url = adData.Get<string>("AdLink");
 
 			Singleton<Ads>.instance.addUrlAdsList(picUrl, url);
 		}
@@ -683,15 +683,15 @@ public class LAParse : Singleton<LAParse>
 		{
 			_isSetFriendsScoreFinish = true;
 			int oldRank = Singleton<LAPPlayerInfo>.instance.rank;
-			foreach(ParseObject obj in _friendsParseObjList)
+			foreach(ParseObject userData in _friendsParseObjList)
 			{
 				int score = 0;
 				string fbId = string.Empty;
 
-				if(obj.ContainsKey("Score"))
-					score = obj.Get<int>("Score");
-				if(obj.ContainsKey("FBId"))
-					fbId = obj.Get<string>("FBId");
+				if(userData.ContainsKey("Score"))
+					score = userData.Get<int>("Score");
+				if(userData.ContainsKey("FBId"))
+					fbId = userData.Get<string>("FBId");
 				
 				if(fbId != string.Empty){
 					if(Singleton<LAPPlayerInfo>.instance.friendIdList != null)
@@ -866,10 +866,10 @@ public class LAParse : Singleton<LAParse>
         }
         Singleton<LAPPlayerInfo>.instance.everInvite = data;
 
-        GameObject obj = GameObject.Find("PurchaseCrystalGroup");
-        if(obj)
+        GameObject purchaseCrystalGroup = GameObject.Find("PurchaseCrystalGroup");
+        if(purchaseCrystalGroup)
         {
-            obj.GetComponent<LAPPurchaseCrystalPopup>().CheckInviteCrystalPopup();
+            purchaseCrystalGroup.GetComponent<LAPPurchaseCrystalPopup>().CheckInviteCrystalPopup();
         }
     }
 }
