@@ -446,7 +446,7 @@ public class LAPFacebook : Singleton<LAPFacebook> {
 			// Add throws on a repeated id, and that stops the rest of the list. int.Parse throws
 			// if "score" is not an integer string.
 			_scoresDic.Add((string)user["id"], res);
-			string id = (string)user["id"].ToString();
+			string id = user["id"].ToString();
 			
 			Singleton<LAPPlayerInfo>.instance.addFriendIdList(id);
 			Singleton<LAPPlayerInfo>.instance.addFriendIdToName(id,user["name"].ToString());
@@ -810,7 +810,7 @@ public class LAPFacebook : Singleton<LAPFacebook> {
 			//if data json
 			if(reqDict.ContainsKey("data")) {	
 				string[] dataArr=null;
-				string dataStr = (string)reqDict["data"].ToString();
+				string dataStr = reqDict["data"].ToString();
 				// Request data is built as "type:<kind>,obj:<object>". Only the first field is
 				// read, and only the kinds "send" and "sendback" are kept.
 				dataArr = dataStr.Split(',');
