@@ -341,7 +341,7 @@ public class LAPFacebook : Singleton<LAPFacebook> {
 		foreach(int score in _friendScoreList) {
 			// The check runs before adding, so the list can grow to 101 entries, or more when one
 			// score holds several ids. Only the first three are used below.
-			if(resList.Count > 100) {
+			if(resList.Count > LAPSetting.MAX_RANKING_LIST) {
 				break;
 			}
 			
@@ -370,7 +370,7 @@ public class LAPFacebook : Singleton<LAPFacebook> {
 				}
 				
 				resList.Add(id);
-				if(resList.Count > 100) {
+				if(resList.Count > LAPSetting.MAX_RANKING_LIST) {
 					break;
 				}		
 			}
@@ -704,7 +704,7 @@ public class LAPFacebook : Singleton<LAPFacebook> {
 		
 		Singleton<LAPPlayerInfo>.instance.checkDay();
 		Singleton<LAParse>.instance.loadMyUserData();
-		getFriendNotInstalled(10,true);
+		getFriendNotInstalled(LAPSetting.INVITE_LIST_NUMBER,true);
 	}
 	
 	void loginCallback(FBResult result) {
