@@ -122,18 +122,17 @@ public class LAPFacebook : Singleton<LAPFacebook> {
 		if(!instance.isLoggedIn()) {
 			return;
 		}
-		string[] userId = new string[0];
+		string[] userIdList = new string[0];
 		// This copies the send-heart list into an array. The ids go in the sixth argument, not the
 		// recipient list, so the dialog opens with these friends as the candidates to pick from.
 		if(Singleton<LAPSendHeartControl>.instance.userIdSendHeartList.Count > 0) {
-			userId = new string[Singleton<LAPSendHeartControl>.instance.userIdSendHeartList.Count];
+			userIdList = new string[Singleton<LAPSendHeartControl>.instance.userIdSendHeartList.Count];
 			int count = 0;
 			foreach(string id in Singleton<LAPSendHeartControl>.instance.userIdSendHeartList) {
-				userId[count] = id;
+				userIdList[count] = id;
 				count++;
 			}
 		}
-		string[] userIdList = userId;
 		FB.AppRequest("Request Heart", null, string.Empty, userIdList, null, "type:sendback,obj:heart",string.Empty, delegate(FBResult r) {
 				if(r.Text != string.Empty) {
 					Debug.Log("in r.Text != null r.Text ="+r.Text);
@@ -158,13 +157,13 @@ public class LAPFacebook : Singleton<LAPFacebook> {
 	
 	public void callFBToSendReq(string userId) {
 		string[] userIdList = new string[]{userId};
-		Facebook.FacebookDelegate callback = callbackFC;
+		Facebook.FacebookDelegate callback = logAppRequestResult;
 		FB.AppRequest("title",userIdList,string.Empty,null,null,"type:send,obj:heart",string.Empty,callback);
 	}
 
 	public void callFBToSendReqBack(string userId) {
 		string[] userIdList = new string[]{userId};
-		Facebook.FacebookDelegate callback = callbackFC;
+		Facebook.FacebookDelegate callback = logAppRequestResult;
 		FB.AppRequest("sendback",userIdList,string.Empty,null,null,"type:sendback,obj:heart",string.Empty,callback);
 	}
 
@@ -183,12 +182,12 @@ public class LAPFacebook : Singleton<LAPFacebook> {
 			count++;
 		}
 		Facebook.FacebookDelegate callback = delegate(FBResult r) {
-			callbackFC(r);
+			logAppRequestResult(r);
 		};
 		FB.AppRequest("sendback",newUserIdList,string.Empty,null,null,"type:sendback,obj:heart",string.Empty,callback);
 	}
 
-	private void callbackFC(FBResult r) {
+	private void logAppRequestResult(FBResult r) {
 		Debug.Log("[r]: "+r);
 		Debug.Log("[Text]: "+r.Text);
 		Debug.Log("[Error]: "+r.Error);
@@ -318,9 +317,9 @@ public class LAPFacebook : Singleton<LAPFacebook> {
 				if(_scoreFriendToFriendIdListDic.ContainsKey(parseScore)) {
 					_scoreFriendToFriendIdListDic[parseScore].Add(parseFBId);
 				} else {
-					List<string> lisString = new List<string>();
-					lisString.Add(parseFBId);
-					_scoreFriendToFriendIdListDic.Add(parseScore,lisString);
+					List<string> idList = new List<string>();
+					idList.Add(parseFBId);
+					_scoreFriendToFriendIdListDic.Add(parseScore,idList);
 				}	
 				
 				// A score is added once per row, so repeated scores stay in the list. Each copy
@@ -393,23 +392,23 @@ public class LAPFacebook : Singleton<LAPFacebook> {
 		}
 		
 		if(newRankIdList.Count > 0) {
-			string rids = string.Empty;
+			string rankIdsStr = string.Empty;
 			foreach(string s in newRankIdList) {
-				if(rids != string.Empty) {
-					rids += ",";
+				if(rankIdsStr != string.Empty) {
+					rankIdsStr += ",";
 				}
-				rids += s;
+				rankIdsStr += s;
 			}
 			
-			string ranames = string.Empty;
+			string rankNamesStr = string.Empty;
 			foreach(string s in newRankNameList) {
-				if(ranames != string.Empty) {
-					ranames += ",";
+				if(rankNamesStr != string.Empty) {
+					rankNamesStr += ",";
 				}
-				ranames += s;
+				rankNamesStr += s;
 			}
 			Debug.Log("SAVE RANK FROM SAVERANK()");
-			Singleton<LAParse>.instance.saveTopRank(rids+";"+ranames);
+			Singleton<LAParse>.instance.saveTopRank(rankIdsStr+";"+rankNamesStr);
 		}
 	}
 	void Update() {
@@ -692,7 +691,7 @@ public class LAPFacebook : Singleton<LAPFacebook> {
 		// This appends on every call, so the string grows if login runs more than once.
 		userIdStr += myUserId;
 		
-		FB.API(FBUtil.GetPictureURL(myUserId, 100, 100), Facebook.HttpMethod.GET, logCallback);
+		FB.API(FBUtil.GetPictureURL(myUserId, 100, 100), Facebook.HttpMethod.GET, profilePictureCallback);
 		
 		FB.API("/" + myUserId + "?fields=name" + accessTokenReq, Facebook.HttpMethod.GET, delegate(FBResult r) {
 			var json = Json.Deserialize(r.Text) as Dictionary<string, object>;
@@ -837,7 +836,7 @@ public class LAPFacebook : Singleton<LAPFacebook> {
 
 	}
 
-	void logCallback(FBResult response) {
+	void profilePictureCallback(FBResult response) {
 		if(response.Error != null)
 		{
 			Debug.Log(response.Error);
