@@ -85,8 +85,8 @@ public class LAPAppRequestsController : Singleton<LAPAppRequestsController>
 	/// </summary>
 	public void removeReq (string appReq) {
 		if (appReqIdList.Contains(appReq)) {
-            Dictionary<string, object> userIdDic = (Dictionary<string, object>)appReqIdToObjDic[appReq];
-            Dictionary<string, object> userFromDic = (Dictionary<string, object>)userIdDic["from"];
+            Dictionary<string, object> requestDic = (Dictionary<string, object>)appReqIdToObjDic[appReq];
+            Dictionary<string, object> userFromDic = (Dictionary<string, object>)requestDic["from"];
             string idStr = userFromDic["id"].ToString();
             Debug.Log ("[remove userId]: " + idStr );
 
@@ -107,8 +107,8 @@ public class LAPAppRequestsController : Singleton<LAPAppRequestsController>
 		// The parameter hides the appReqIdList property; callers must pass a separate list, since
 		// removeAppReqIdSend changes the property's list.
 		foreach (string key in appReqIdList) {
-            Dictionary<string, object> userIdDic = (Dictionary<string, object>)appReqIdToObjDic[key];
-            Dictionary<string, object> userFromDic = (Dictionary<string, object>)userIdDic["from"];
+            Dictionary<string, object> requestDic = (Dictionary<string, object>)appReqIdToObjDic[key];
+            Dictionary<string, object> userFromDic = (Dictionary<string, object>)requestDic["from"];
             string idStr = userFromDic["id"].ToString();
             Debug.Log ("[remove userId]: " + idStr );
             sendToInviteIdList.Add(idStr);
@@ -119,13 +119,13 @@ public class LAPAppRequestsController : Singleton<LAPAppRequestsController>
             string dataStr;
             string appReqTypeStr = string.Empty;
 
-            if (userIdDic.ContainsKey("data")) {
-                dataStr = userIdDic["data"].ToString();
+            if (requestDic.ContainsKey("data")) {
+                dataStr = requestDic["data"].ToString();
                 dataSplit = dataStr.Split(',');
-                string tmpStr1 = dataSplit[0];
-                string tmpHeader1 = "type:";
-                if (tmpStr1.StartsWith(tmpHeader1)) {
-                    appReqTypeStr = tmpStr1.Substring(tmpHeader1.Length);
+                string typeField = dataSplit[0];
+                string typePrefix = "type:";
+                if (typeField.StartsWith(typePrefix)) {
+                    appReqTypeStr = typeField.Substring(typePrefix.Length);
                 }
             } else {
                 Debug.LogError("message type not founded.");
