@@ -6,7 +6,7 @@ using System;
 public class LAPSendHeartControl : Singleton<LAPSendHeartControl>
 {
     bool _isResetDay;
-    TimeSpan _timeSpan = new TimeSpan(1,0,0,0,0);
+    TimeSpan _oneDay = new TimeSpan(1,0,0,0,0);
     List<string> _userIdSendHeartList = new List<string>();
 
     void Start()
@@ -29,20 +29,20 @@ public class LAPSendHeartControl : Singleton<LAPSendHeartControl>
         if (date == string.Empty)
             return;
 
-        DateTime _date;
+        DateTime savedDate;
 
-        _date = DateTime.Parse(date);
+        savedDate = DateTime.Parse(date);
 
-        TimeSpan _difTime = DateTime.Now - _date;
+        TimeSpan elapsed = DateTime.Now - savedDate;
 
-        if (_difTime > _timeSpan)
+        if (elapsed > _oneDay)
             _isResetDay = true;
         else
         {
             // Catches a calendar-day change within 24 hours, e.g. stored at 23:00 and checked at
             // 01:00. Only the day number is compared, so the same day in another month also counts
             // as unchanged.
-            if (DateTime.Now.Day != _date.Day)
+            if (DateTime.Now.Day != savedDate.Day)
                 _isResetDay = true;
             else
                 _isResetDay = false;
@@ -115,18 +115,18 @@ public class LAPSendHeartControl : Singleton<LAPSendHeartControl>
         if (textStr == string.Empty)
             return;
 
-        string[] _gText = textStr.Split('&');
-        string _textAddHeart = string.Empty;
-        foreach (string _str in _gText)
+        string[] parts = textStr.Split('&');
+        string joinedIds = string.Empty;
+        foreach (string part in parts)
         {
-            if (!_str.StartsWith("to"))
+            if (!part.StartsWith("to"))
                 continue;
-            string[] _toIdList = _str.Split('=');
+            string[] toPair = part.Split('=');
             // Assumes every "to" part contains '='; a part without it has no index 1 and throws.
-            if (!_userIdSendHeartList.Contains(_toIdList[1]))
+            if (!_userIdSendHeartList.Contains(toPair[1]))
             {
-                _userIdSendHeartList.Add(_toIdList[1]);
-                LAPRankingSlotController.instance.hideSendHeartBT(_toIdList[1]);
+                _userIdSendHeartList.Add(toPair[1]);
+                LAPRankingSlotController.instance.hideSendHeartBT(toPair[1]);
             }
         }
 
@@ -134,14 +134,14 @@ public class LAPSendHeartControl : Singleton<LAPSendHeartControl>
         {
             foreach (string id in _userIdSendHeartList)
             {
-                if (_textAddHeart != string.Empty)
-                    _textAddHeart += ";";
-                _textAddHeart += id;
+                if (joinedIds != string.Empty)
+                    joinedIds += ";";
+                joinedIds += id;
             }
         }
 
         // Nothing is saved when the list ends up empty.
-        if (_textAddHeart != string.Empty)
-        LAParse.instance.saveSendHeart(_textAddHeart);
+        if (joinedIds != string.Empty)
+        LAParse.instance.saveSendHeart(joinedIds);
     }
 }
