@@ -94,10 +94,10 @@ public class Ads : Singleton<Ads>
 
         _lastRandomLoadedUrl = rndIndex;
 
-        int _index = rndIndex > 0 ? rndIndex - 1 : 0;
-        print("-- rndIndex " + _index);
-        if (_urlAdsLoadedList.Count > _index && _index >= 0)
-            return _urlAdsLoadedList[_index];
+        int listIndex = rndIndex > 0 ? rndIndex - 1 : 0;
+        print("-- rndIndex " + listIndex);
+        if (_urlAdsLoadedList.Count > listIndex && listIndex >= 0)
+            return _urlAdsLoadedList[listIndex];
         else
             return _urlAdsLoadedList[0];
     }
@@ -130,9 +130,9 @@ public class Ads : Singleton<Ads>
 
         _lastRandomUrl = rndIndex;
 
-        int _index = rndIndex > 0 ? rndIndex - 1 : 0;
-        if (_urlAdsList.Count > _index && _index >= 0)
-            return _urlAdsList[_index];
+        int listIndex = rndIndex > 0 ? rndIndex - 1 : 0;
+        if (_urlAdsList.Count > listIndex && listIndex >= 0)
+            return _urlAdsList[listIndex];
         else
             return _urlAdsList[0];
     }
@@ -226,13 +226,13 @@ public class Ads : Singleton<Ads>
         if (_adsCo == null || _adsObj == null)
             return;
 
-        string _keyRnd = randomLoadedUrl();
-        if (_keyRnd != string.Empty && _urlStrToTextureDic.ContainsKey(_keyRnd))
+        string adPicUrl = randomLoadedUrl();
+        if (adPicUrl != string.Empty && _urlStrToTextureDic.ContainsKey(adPicUrl))
         {
-            _adsCo.urlStr = _urlStrToUrlLinkDic[_keyRnd];
-            _adsObj.renderer.material.mainTexture = _urlStrToTextureDic[_keyRnd];
+            _adsCo.urlStr = _urlStrToUrlLinkDic[adPicUrl];
+            _adsObj.renderer.material.mainTexture = _urlStrToTextureDic[adPicUrl];
 
-            LAPMainControl.instance.googleTrack("show Ads : " + _keyRnd);
+            LAPMainControl.instance.googleTrack("show Ads : " + adPicUrl);
         }
         else
         {
