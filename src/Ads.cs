@@ -58,7 +58,7 @@ public class Ads : Singleton<Ads>
         if (!_urlStrToTextureDic.ContainsKey(url) && string.IsNullOrEmpty(www.error))
         {
             _urlAdsLoadedList.Add(url);
-            _urlStrToTextureDic[url] = (Texture)www.texture;
+            _urlStrToTextureDic[url] = www.texture;
         }
     }
 
