@@ -7,7 +7,6 @@ public static class  Extension{
     //-------------------------
     public static string Format(this string str, params string[] param)
     {
-        string tmpStr = string.Format(str, param);
-        return tmpStr;
+        return string.Format(str, param);
     }
 }
