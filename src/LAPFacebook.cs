@@ -256,8 +256,8 @@ public class LAPFacebook : Singleton<LAPFacebook> {
 		_friendsList = FBUtil.DeserializeScores(respones.Text);
 		_rankFriendsIdList.Clear();
 		
-		foreach(object obj in _friendsList) {
-			Dictionary<string, object> response = (Dictionary<string, object>)obj;	
+		foreach(object scoreEntry in _friendsList) {
+			Dictionary<string, object> response = (Dictionary<string, object>)scoreEntry;	
 			Dictionary<string, object> user = (Dictionary<string, object>)response["user"];
 			
 			// Dictionary.Add throws if the response repeats a user id.
@@ -801,9 +801,9 @@ public class LAPFacebook : Singleton<LAPFacebook> {
 			dataList = (List<object>)data;
 		}
 
-		foreach(object obj in dataList) {
+		foreach(object request in dataList) {
 
-			Dictionary<string,object> reqDict = (Dictionary<string,object>)obj;
+			Dictionary<string,object> reqDict = (Dictionary<string,object>)request;
 
 			string id = reqDict["id"].ToString();
 			//if data json
@@ -818,10 +818,10 @@ public class LAPFacebook : Singleton<LAPFacebook> {
 				if(dataObj.StartsWith(prefix)) {
 
 					if(dataObj.Substring(prefix.Length) == "send") {
-						Singleton<LAPAppRequestsController>.instance.addappReqIdSend(id,obj);
+						Singleton<LAPAppRequestsController>.instance.addappReqIdSend(id,request);
 					}
 					else if(dataObj.Substring(prefix.Length) == "sendback") {
-						Singleton<LAPAppRequestsController>.instance.addappReqIdSend(id,obj);
+						Singleton<LAPAppRequestsController>.instance.addappReqIdSend(id,request);
 					}
 				}
 			}
