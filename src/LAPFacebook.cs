@@ -122,18 +122,17 @@ public class LAPFacebook : Singleton<LAPFacebook> {
 		if(!instance.isLoggedIn()) {
 			return;
 		}
-		string[] userId = new string[0];
+		string[] userIdList = new string[0];
 		// This copies the send-heart list into an array. The ids go in the sixth argument, not the
 		// recipient list, so the dialog opens with these friends as the candidates to pick from.
 		if(Singleton<LAPSendHeartControl>.instance.userIdSendHeartList.Count > 0) {
-			userId = new string[Singleton<LAPSendHeartControl>.instance.userIdSendHeartList.Count];
+			userIdList = new string[Singleton<LAPSendHeartControl>.instance.userIdSendHeartList.Count];
 			int count = 0;
 			foreach(string id in Singleton<LAPSendHeartControl>.instance.userIdSendHeartList) {
-				userId[count] = id;
+				userIdList[count] = id;
 				count++;
 			}
 		}
-		string[] userIdList = userId;
 		FB.AppRequest("Request Heart", null, string.Empty, userIdList, null, "type:sendback,obj:heart",string.Empty, delegate(FBResult r) {
 				if(r.Text != string.Empty) {
 					Debug.Log("in r.Text != null r.Text ="+r.Text);
@@ -158,13 +157,13 @@ public class LAPFacebook : Singleton<LAPFacebook> {
 	
 	public void callFBToSendReq(string userId) {
 		string[] userIdList = new string[]{userId};
-		Facebook.FacebookDelegate callback = callbackFC;
+		Facebook.FacebookDelegate callback = logAppRequestResult;
 		FB.AppRequest("title",userIdList,string.Empty,null,null,"type:send,obj:heart",string.Empty,callback);
 	}
 
 	public void callFBToSendReqBack(string userId) {
 		string[] userIdList = new string[]{userId};
-		Facebook.FacebookDelegate callback = callbackFC;
+		Facebook.FacebookDelegate callback = logAppRequestResult;
 		FB.AppRequest("sendback",userIdList,string.Empty,null,null,"type:sendback,obj:heart",string.Empty,callback);
 	}
 
@@ -183,12 +182,12 @@ public class LAPFacebook : Singleton<LAPFacebook> {
 			count++;
 		}
 		Facebook.FacebookDelegate callback = delegate(FBResult r) {
-			callbackFC(r);
+			logAppRequestResult(r);
 		};
 		FB.AppRequest("sendback",newUserIdList,string.Empty,null,null,"type:sendback,obj:heart",string.Empty,callback);
 	}
 
-	private void callbackFC(FBResult r) {
+	private void logAppRequestResult(FBResult r) {
 		Debug.Log("[r]: "+r);
 		Debug.Log("[Text]: "+r.Text);
 		Debug.Log("[Error]: "+r.Error);
@@ -257,8 +256,8 @@ public class LAPFacebook : Singleton<LAPFacebook> {
 		_friendsList = FBUtil.DeserializeScores(respones.Text);
 		_rankFriendsIdList.Clear();
 		
-		foreach(object obj in _friendsList) {
-			Dictionary<string, object> response = (Dictionary<string, object>)obj;	
+		foreach(object scoreEntry in _friendsList) {
+			Dictionary<string, object> response = (Dictionary<string, object>)scoreEntry;	
 			Dictionary<string, object> user = (Dictionary<string, object>)response["user"];
 			
 			// Dictionary.Add throws if the response repeats a user id.
@@ -318,9 +317,9 @@ public class LAPFacebook : Singleton<LAPFacebook> {
 				if(_scoreFriendToFriendIdListDic.ContainsKey(parseScore)) {
 					_scoreFriendToFriendIdListDic[parseScore].Add(parseFBId);
 				} else {
-					List<string> lisString = new List<string>();
-					lisString.Add(parseFBId);
-					_scoreFriendToFriendIdListDic.Add(parseScore,lisString);
+					List<string> idList = new List<string>();
+					idList.Add(parseFBId);
+					_scoreFriendToFriendIdListDic.Add(parseScore,idList);
 				}	
 				
 				// A score is added once per row, so repeated scores stay in the list. Each copy
@@ -341,7 +340,7 @@ public class LAPFacebook : Singleton<LAPFacebook> {
 		foreach(int score in _friendScoreList) {
 			// The check runs before adding, so the list can grow to 101 entries, or more when one
 			// score holds several ids. Only the first three are used below.
-			if(resList.Count > 100) {
+			if(resList.Count > LAPSetting.MAX_RANKING_LIST) {
 				break;
 			}
 			
@@ -370,7 +369,7 @@ public class LAPFacebook : Singleton<LAPFacebook> {
 				}
 				
 				resList.Add(id);
-				if(resList.Count > 100) {
+				if(resList.Count > LAPSetting.MAX_RANKING_LIST) {
 					break;
 				}		
 			}
@@ -393,23 +392,23 @@ public class LAPFacebook : Singleton<LAPFacebook> {
 		}
 		
 		if(newRankIdList.Count > 0) {
-			string rids = string.Empty;
+			string rankIdsStr = string.Empty;
 			foreach(string s in newRankIdList) {
-				if(rids != string.Empty) {
-					rids += ",";
+				if(rankIdsStr != string.Empty) {
+					rankIdsStr += ",";
 				}
-				rids += s;
+				rankIdsStr += s;
 			}
 			
-			string ranames = string.Empty;
+			string rankNamesStr = string.Empty;
 			foreach(string s in newRankNameList) {
-				if(ranames != string.Empty) {
-					ranames += ",";
+				if(rankNamesStr != string.Empty) {
+					rankNamesStr += ",";
 				}
-				ranames += s;
+				rankNamesStr += s;
 			}
 			Debug.Log("SAVE RANK FROM SAVERANK()");
-			Singleton<LAParse>.instance.saveTopRank(rids+";"+ranames);
+			Singleton<LAParse>.instance.saveTopRank(rankIdsStr+";"+rankNamesStr);
 		}
 	}
 	void Update() {
@@ -446,7 +445,7 @@ public class LAPFacebook : Singleton<LAPFacebook> {
 			// Add throws on a repeated id, and that stops the rest of the list. int.Parse throws
 			// if "score" is not an integer string.
 			_scoresDic.Add((string)user["id"], res);
-			string id = (string)user["id"].ToString();
+			string id = user["id"].ToString();
 			
 			Singleton<LAPPlayerInfo>.instance.addFriendIdList(id);
 			Singleton<LAPPlayerInfo>.instance.addFriendIdToName(id,user["name"].ToString());
@@ -692,7 +691,7 @@ public class LAPFacebook : Singleton<LAPFacebook> {
 		// This appends on every call, so the string grows if login runs more than once.
 		userIdStr += myUserId;
 		
-		FB.API(FBUtil.GetPictureURL(myUserId, 100, 100), Facebook.HttpMethod.GET, logCallback);
+		FB.API(FBUtil.GetPictureURL(myUserId, 100, 100), Facebook.HttpMethod.GET, profilePictureCallback);
 		
 		FB.API("/" + myUserId + "?fields=name" + accessTokenReq, Facebook.HttpMethod.GET, delegate(FBResult r) {
 			var json = Json.Deserialize(r.Text) as Dictionary<string, object>;
@@ -704,7 +703,7 @@ public class LAPFacebook : Singleton<LAPFacebook> {
 		
 		Singleton<LAPPlayerInfo>.instance.checkDay();
 		Singleton<LAParse>.instance.loadMyUserData();
-		getFriendNotInstalled(10,true);
+		getFriendNotInstalled(LAPSetting.INVITE_LIST_NUMBER,true);
 	}
 	
 	void loginCallback(FBResult result) {
@@ -802,15 +801,15 @@ public class LAPFacebook : Singleton<LAPFacebook> {
 			dataList = (List<object>)data;
 		}
 
-		foreach(object obj in dataList) {
+		foreach(object request in dataList) {
 
-			Dictionary<string,object> reqDict = (Dictionary<string,object>)obj;
+			Dictionary<string,object> reqDict = (Dictionary<string,object>)request;
 
 			string id = reqDict["id"].ToString();
 			//if data json
 			if(reqDict.ContainsKey("data")) {	
 				string[] dataArr=null;
-				string dataStr = (string)reqDict["data"].ToString();
+				string dataStr = reqDict["data"].ToString();
 				// Request data is built as "type:<kind>,obj:<object>". Only the first field is
 				// read, and only the kinds "send" and "sendback" are kept.
 				dataArr = dataStr.Split(',');
@@ -819,10 +818,10 @@ public class LAPFacebook : Singleton<LAPFacebook> {
 				if(dataObj.StartsWith(prefix)) {
 
 					if(dataObj.Substring(prefix.Length) == "send") {
-						Singleton<LAPAppRequestsController>.instance.addappReqIdSend(id,obj);
+						Singleton<LAPAppRequestsController>.instance.addappReqIdSend(id,request);
 					}
 					else if(dataObj.Substring(prefix.Length) == "sendback") {
-						Singleton<LAPAppRequestsController>.instance.addappReqIdSend(id,obj);
+						Singleton<LAPAppRequestsController>.instance.addappReqIdSend(id,request);
 					}
 				}
 			}
@@ -837,7 +836,7 @@ public class LAPFacebook : Singleton<LAPFacebook> {
 
 	}
 
-	void logCallback(FBResult response) {
+	void profilePictureCallback(FBResult response) {
 		if(response.Error != null)
 		{
 			Debug.Log(response.Error);
