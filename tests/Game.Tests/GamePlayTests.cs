@@ -11,7 +11,7 @@ public class GamePlayTests : GameTest
 {
 	private static readonly string RED = DiamondControl.RED;
 
-	// Job 29: the 8x7 board is built frozen, ready-go starts it, then the 60 s clock and its bar run down.
+	// The 8x7 board is built frozen, ready-go starts it, then the 60 s clock and its bar run down.
 	[Fact]
 	public void RoundStartsWithAFullBoardAfterReadyGoAndASixtySecondClock()
 	{
@@ -39,7 +39,7 @@ public class GamePlayTests : GameTest
 		AssertNoExceptions();
 	}
 
-	// Job 30: three linked gems clear and score, the gems above fall and new ones fill the top; two are a miss; five
+	// Three linked gems clear and score, the gems above fall and new ones fill the top; two are a miss; five
 	// leave a line UFO on the tapped gem, and tapping it clears its row.
 	[Fact]
 	public void TappedGroupsClearAndScoreAPairIsAMissAndFiveMakeALineUfo()
@@ -71,7 +71,7 @@ public class GamePlayTests : GameTest
 		AssertNoExceptions();
 	}
 
-	// Job 31: the equipped skills (levels from the save) act in the round: combo 2 -> meter of 8 and a 1.4 s chain,
+	// The equipped skills (levels from the save) act in the round: combo 2 -> meter of 8 and a 1.4 s chain,
 	// UFO upgrade 1 -> a line UFO clears its row and column, time 2 -> +0.3 s, bomb 1 -> the 3x3 around the bomb gem,
 	// sort colour 1 -> a line of 3 takes the colour of the cleared gem.
 	[Fact]
@@ -124,7 +124,7 @@ public class GamePlayTests : GameTest
 		AssertNoExceptions();
 	}
 
-	// Job 32: nine quick clears fill the combo meter -> combo time (panel up, double score, the ring around a clear
+	// Nine quick clears fill the combo meter -> combo time (panel up, double score, the ring around a clear
 	// goes too) -> it ends after its 9 s.
 	[Fact]
 	public void NineQuickClearsStartComboTimeWhichWidensClearsUntilItEnds()
@@ -152,7 +152,7 @@ public class GamePlayTests : GameTest
 		AssertNoExceptions();
 	}
 
-	// Job 33: with no move on the board, the 5 s check turns the cell beside a pair into its colour and the hint shows
+	// With no move on the board, the 5 s check turns the cell beside a pair into its colour and the hint shows
 	// the new group; after a clear the hint comes back after 2 idle seconds.
 	[Fact]
 	public void NearGroupIsCompletedEveryFiveSecondsAndTheHintShowsAfterTwoIdleSeconds()
@@ -191,7 +191,7 @@ public class GamePlayTests : GameTest
 		Assert.Equal(2, AllGems().Select(g => g.color).Where((c, i) => c != before[i]).Count());
 	}
 
-	// Job 34: pause freezes the round (clock and gems), continue resumes it; restart asks first (no -> back to the
+	// Pause freezes the round (clock and gems), continue resumes it; restart asks first (no -> back to the
 	// pause popup, yes -> SelectSkillScreen); main leaves for RankingScreen.
 	[Fact]
 	public void PauseFreezesTheRoundContinueResumesRestartAsksFirstAndMainGoesToRanking()
@@ -239,7 +239,7 @@ public class GamePlayTests : GameTest
 		AssertNoExceptions();
 	}
 
-	// Job 35: at 60 s the round ends: EXP (score / 50 * 2), a level-up with its 500 crystal bonus, at least 10 crystals,
+	// At 60 s the round ends: EXP (score / 50 * 2), a level-up with its 500 crystal bonus, at least 10 crystals,
 	// best score and play time; the result popup with the level-up popup over it (closeLvUpBT closes it); the high
 	// score saved; logged in, the score posted to Facebook and the user's Parse row saved.
 	[Fact]
@@ -295,7 +295,7 @@ public class GamePlayTests : GameTest
 		AssertNoExceptions();
 	}
 
-	// Job 36: logged in, after a new high score (its popup closed) sharedScoreBT posts the score to the feed.
+	// Logged in, after a new high score (its popup closed) sharedScoreBT posts the score to the feed.
 	[Fact]
 	public void SharingTheScorePostsItToTheFeed()
 	{
@@ -310,7 +310,7 @@ public class GamePlayTests : GameTest
 		Assert.Contains("15", post.LinkName + post.LinkCaption + post.LinkDescription);
 	}
 
-	// Job 37: back from the results -> the loading group with the ad picture; its continue button appears 5 s later
+	// Back from the results -> the loading group with the ad picture; its continue button appears 5 s later
 	// (8 s with no ads) and goes to RankingScreen.
 	[Theory]
 	[InlineData(true)]

@@ -9,7 +9,7 @@ using Xunit;
 
 public class IntroAndRankingTests : GameTest
 {
-	// Job 1: the intro starts with the persistent objects, the Facebook / play buttons and the saved progress.
+	// The intro starts with the persistent objects, the Facebook / play buttons and the saved progress.
 	[Fact]
 	public void LaunchShowsTheIntroButtonsAndRestoresSavedProgress()
 	{
@@ -41,7 +41,7 @@ public class IntroAndRankingTests : GameTest
 		AssertNoExceptions();
 	}
 
-	// Job 2: play as a guest goes from the intro to the ranking screen, logged out.
+	// Play as a guest goes from the intro to the ranking screen, logged out.
 	[Fact]
 	public void PlayAsGuestOpensTheRankingScreen()
 	{
@@ -55,7 +55,7 @@ public class IntroAndRankingTests : GameTest
 		AssertNoExceptions();
 	}
 
-	// Job 3: logging in loads the profile, the app requests and the player's Parse row (a new player gets one and
+	// Logging in loads the profile, the app requests and the player's Parse row (a new player gets one and
 	// the start crystals), then the ranking screen.
 	[Theory]
 	[InlineData(true)]
@@ -101,7 +101,7 @@ public class IntroAndRankingTests : GameTest
 		AssertNoExceptions();
 	}
 
-	// Job 4: the global tab lists this season's Parse rows, highest score first, trophies for ranks 1-3.
+	// The global tab lists this season's Parse rows, highest score first, trophies for ranks 1-3.
 	[Fact]
 	public void GlobalRankingListsThisSeasonsRowsHighestFirst()
 	{
@@ -126,7 +126,7 @@ public class IntroAndRankingTests : GameTest
 		AssertNoExceptions();
 	}
 
-	// Job 5 and the rank rule: the friends tab (saved) orders the player and the friends by their Parse rows (Pia
+	// The rank rule: the friends tab (saved) orders the player and the friends by their Parse rows (Pia
 	// is not a friend, Jonas has no row); the player's rank is the place of the player's score, ties sharing it.
 	[Theory]
 	[InlineData(3000, 3)]
@@ -155,7 +155,7 @@ public class IntroAndRankingTests : GameTest
 		AssertNoExceptions();
 	}
 
-	// Job 6: a pan scrolls the ranking list (the finger's move, then its inertia); past an end it springs back to the
+	// A pan scrolls the ranking list (the finger's move, then its inertia); past an end it springs back to the
 	// last page, and a pan back returns it to the first.
 	[Fact]
 	public void PanningScrollsTheRankingListAndBack()
@@ -177,7 +177,7 @@ public class IntroAndRankingTests : GameTest
 		AssertNoExceptions();
 	}
 
-	// Job 7 and issue 4 item 5: two hearts sent in one run: each an app request "type:send", its button hidden
+	// Two hearts sent in one run: each an app request "type:send", its button hidden
 	// and its time kept, and both friends saved in the player's Parse row.
 	[Fact]
 	public void SendingTwoHeartsRequestsHidesTheButtonsAndSavesBothToParse()
@@ -237,7 +237,7 @@ public class IntroAndRankingTests : GameTest
 		AssertNoExceptions();
 	}
 
-	// Job 8: below 5 hearts plusHeartShopBT asks the friends with the game for hearts ("type:sendback") and
+	// Below 5 hearts plusHeartShopBT asks the friends with the game for hearts ("type:sendback") and
 	// saves them as asked; Play with no heart asks again, leaving out the friends already asked.
 	[Fact]
 	public void AskingForHeartsSendsSendbackRequestsToFriendsNotYetAsked()
@@ -262,7 +262,7 @@ public class IntroAndRankingTests : GameTest
 		AssertNoExceptions();
 	}
 
-	// Job 9: the inbox lists both requests; the selected gift is accepted (a heart), then the heart sent back
+	// The inbox lists both requests; the selected gift is accepted (a heart), then the heart sent back
 	// on the other row (a heart and a reply), each request deleted; closeMsgBT closes the empty inbox. Opened
 	// while the network is down, it lists the requests loaded before.
 	[Theory]
@@ -325,7 +325,7 @@ public class IntroAndRankingTests : GameTest
 		AssertNoExceptions();
 	}
 
-	// Job 10: INVITE_NOTIF_DAYS after the last invite popup it shows ten friends without the game; one is invited
+	// INVITE_NOTIF_DAYS after the last invite popup it shows ten friends without the game; one is invited
 	// by selectFriendInviteBT, all by inviteAllBT (INVITE_CRYSTAL_BONUS); the list's inviteBT is the first
 	// invite: bonus once, saved.
 	[Fact]
@@ -367,7 +367,7 @@ public class IntroAndRankingTests : GameTest
 		AssertNoExceptions();
 	}
 
-	// Job 10 with fewer friends without the game than the popup's ten: it lists the three there are.
+	// The invite popup with fewer friends without the game than the popup's ten: it lists the three there are.
 	[Fact]
 	public void InvitePopupListsFewerThanTenFriends()
 	{
@@ -383,7 +383,7 @@ public class IntroAndRankingTests : GameTest
 		AssertNoExceptions();
 	}
 
-	// Job 11: RATE_NOTIF_DAYS after the last rate-us popup (invite popup not due) it shows; yes opens the page,
+	// RATE_NOTIF_DAYS after the last rate-us popup (invite popup not due) it shows; yes opens the page,
 	// yes and no are remembered, later is not.
 	[Theory]
 	[InlineData("rate_yesBT", true, 1)]
@@ -425,7 +425,7 @@ public class IntroAndRankingTests : GameTest
 		Assert.Equal(3, The<LAPPlayerInfo>().rank);
 	}
 
-	// Job 4's save of the friends' top three (global tab): saved again after a friend's score fell, it follows the
+	// The save of the friends' top three (global tab): saved again after a friend's score fell, it follows the
 	// new scores.
 	[Fact]
 	public void FriendsTopThreeSavedAgainFollowsTheNewScores()

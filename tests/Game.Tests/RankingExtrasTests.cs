@@ -9,7 +9,7 @@ using Xunit;
 
 public class RankingExtrasTests : GameTest
 {
-	// Job 12: rank 1 at the end of last week's season: gold trophy popup, trophies and a zero score saved, score posted as 0.
+	// Rank 1 at the end of last week's season: gold trophy popup, trophies and a zero score saved, score posted as 0.
 	[Fact]
 	public void SeasonEndGivesTheWinnerAGoldTrophyAndResetsTheScore()
 	{
@@ -32,7 +32,7 @@ public class RankingExtrasTests : GameTest
 		AssertNoExceptions();
 	}
 
-	// Job 13: rewardBT on a friend's row loads the friend's Parse row and shows the trophy counts (the player's own stay);
+	// rewardBT on a friend's row loads the friend's Parse row and shows the trophy counts (the player's own stay);
 	// closeAvatarRewardBT hides it.
 	[Fact]
 	public void RewardButtonShowsAFriendsTrophies()
@@ -57,7 +57,7 @@ public class RankingExtrasTests : GameTest
 		AssertNoExceptions();
 	}
 
-	// Job 14: the option popup mutes and unmutes effects and music, kept across a relaunch; closeOptionBT hides it.
+	// The option popup mutes and unmutes effects and music, kept across a relaunch; closeOptionBT hides it.
 	[Fact]
 	public void OptionsMuteSoundAndKeepItAcrossARelaunch()
 	{
@@ -77,7 +77,7 @@ public class RankingExtrasTests : GameTest
 		AssertNoExceptions();
 	}
 
-	// Job 15: credits open from the options, scroll by the down / up buttons and by a pan, and close.
+	// Credits open from the options, scroll by the down / up buttons and by a pan, and close.
 	[Fact]
 	public void CreditsScrollByButtonsAndPanAndClose()
 	{
@@ -106,7 +106,7 @@ public class RankingExtrasTests : GameTest
 		AssertNoExceptions();
 	}
 
-	// Job 16: the top bar shows the hearts, their countdown, the level, the crystals, the EXP bar and the mail count.
+	// The top bar shows the hearts, their countdown, the level, the crystals, the EXP bar and the mail count.
 	[Fact]
 	public void TopBarFollowsThePlayersState()
 	{
@@ -130,7 +130,7 @@ public class RankingExtrasTests : GameTest
 		AssertNoExceptions();
 	}
 
-	// Job 17: one heart per ADD_HEART_TIME_MINUTE while playing, then the time away counts across a pause and a relaunch.
+	// One heart per ADD_HEART_TIME_MINUTE while playing, then the time away counts across a pause and a relaunch.
 	[Fact]
 	public void HeartsRefillOverTimeAcrossAPauseAndARelaunch()
 	{
@@ -159,7 +159,7 @@ public class RankingExtrasTests : GameTest
 		AssertNoExceptions();
 	}
 
-	// Job 18 and issue 4 item 2: too few crystals opens the shop (showShopCrystalG); an unpaid answer frees the shop,
+	// Too few crystals opens the shop (showShopCrystalG); an unpaid answer frees the shop,
 	// a paid one adds the pack's crystals, counts the purchase in Parse and shows the success popup; closeShopBT closes it.
 	[Fact]
 	public void CrystalShopBuysCrystalsOnlyWhenPaid()
@@ -189,7 +189,7 @@ public class RankingExtrasTests : GameTest
 		AssertNoExceptions();
 	}
 
-	// Issue 4 item 1: buyHeartIAPBT asks the store; unpaid leaves the hearts and frees the button, paid fills them.
+	// buyHeartIAPBT asks the store; unpaid leaves the hearts and frees the button, paid fills them.
 	// Gap: nothing opens the heart popup (LAPUpMain.showRequestHeartG is empty), so the test shows it itself.
 	[Fact]
 	public void HeartPurchaseFillsTheHeartsOnlyWhenPaid()
@@ -212,7 +212,7 @@ public class RankingExtrasTests : GameTest
 		AssertNoExceptions();
 	}
 
-	// Job 19: the Parse "Ads" row's picture shows on the loading screen before a round, and a tap opens its link; a
+	// The Parse "Ads" row's picture shows on the loading screen before a round, and a tap opens its link; a
 	// picture that fails to download is not shown.
 	[Theory]
 	[InlineData(true)]
@@ -237,7 +237,7 @@ public class RankingExtrasTests : GameTest
 		AssertNoExceptions();
 	}
 
-	// Job 19's pictures: a second load that starts before the first download ends (a download takes more than a frame
+	// The ad pictures: a second load that starts before the first download ends (a download takes more than a frame
 	// on a device) keeps each picture under its own URL.
 	[Fact]
 	public void AdPicturesLoadedTogetherAreEachKeptUnderTheirOwnUrl()
@@ -256,7 +256,7 @@ public class RankingExtrasTests : GameTest
 		AssertNoExceptions();
 	}
 
-	// Job 20: online, the banner is created and shown and each screen is logged to analytics; offline, no banner.
+	// Online, the banner is created and shown and each screen is logged to analytics; offline, no banner.
 	[Fact]
 	public void BannerShowsOnlineAndScreensAreTracked()
 	{

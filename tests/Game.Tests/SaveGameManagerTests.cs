@@ -4,7 +4,7 @@ using Xunit;
 
 public class SaveGameManagerTests : GameTest
 {
-	// Job 38: crystals and level are written with their check values; a tampered value reads as 0 / the start level.
+	// Crystals and level are written with their check values; a tampered value reads as 0 / the start level.
 	[Fact]
 	public void CheckValuesGuardCrystalsAndLevelAcrossARelaunch()
 	{

@@ -5,7 +5,7 @@ using Store;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The select-skill screen (jobs 21-28): skills, slots, skill points, skill packs, play and back.</summary>
+/// <summary>The select-skill screen: skills, slots, skill points, skill packs, play and back.</summary>
 public class SelectSkillTests : GameTest
 {
 	private static LAPPlayerInfo Info { get { return Singleton<LAPPlayerInfo>.instance; } }
@@ -43,7 +43,7 @@ public class SelectSkillTests : GameTest
 		return go.activeInHierarchy && go.collider.enabled;
 	}
 
-	// Job 21: a skill button pays its level's price and fills the first free slot; tapping it again or its slot
+	// A skill button pays its level's price and fills the first free slot; tapping it again or its slot
 	// removes it and refunds.
 	[Fact]
 	public void EquipPaysAndFillsASlotUnequipRefunds()
@@ -67,7 +67,7 @@ public class SelectSkillTests : GameTest
 		AssertNoExceptions();
 	}
 
-	// Job 22: plus -> confirm popup; no keeps the level, yes spends the point and saves the level.
+	// Plus -> confirm popup; no keeps the level, yes spends the point and saves the level.
 	[Fact]
 	public void UpgradeSpendsASkillPointAndSavesTheLevel()
 	{
@@ -93,7 +93,7 @@ public class SelectSkillTests : GameTest
 		AssertNoExceptions();
 	}
 
-	// Job 23: an info button opens the info popup with its skill's text and header (the bomb's first, on the blank
+	// An info button opens the info popup with its skill's text and header (the bomb's first, on the blank
 	// popup); closeInfoBT closes it.
 	[Fact]
 	public void InfoButtonsShowTheSkillText()
@@ -118,7 +118,7 @@ public class SelectSkillTests : GameTest
 		AssertNoExceptions();
 	}
 
-	// Job 24 (issue 4 item 3): refreshBT -> "are you sure"; no changes nothing, yes (refreshSkill) unequips and
+	// refreshBT -> "are you sure"; no changes nothing, yes (refreshSkill) unequips and
 	// refunds, resets the levels and gives the points back, and the buttons work again.
 	[Fact]
 	public void ResetSkillsRefundsAndGivesThePointsBack()
@@ -147,7 +147,7 @@ public class SelectSkillTests : GameTest
 		AssertNoExceptions();
 	}
 
-	// Job 25 (issue 4 item 1, unpaid): each skill-pack button asks the store; the unpaid answer takes the loading
+	// Each skill-pack button asks the store; the unpaid answer takes the loading
 	// icon down and leaves the screen usable, with no bonus point.
 	[Fact]
 	public void UnpaidSkillPacksLeaveTheScreenUsable()
@@ -172,7 +172,7 @@ public class SelectSkillTests : GameTest
 		AssertNoExceptions();
 	}
 
-	// Job 25 (issue 4 item 1, paid): a paid pack adds a bonus skill point, saved through LAParse.saveSkillPackPurchase;
+	// A paid pack adds a bonus skill point, saved through LAParse.saveSkillPackPurchase;
 	// a restore of the paid max pack gives all five.
 	[Fact]
 	public void PaidSkillPacksSaveTheBonusSkillPoints()
@@ -199,7 +199,7 @@ public class SelectSkillTests : GameTest
 		AssertNoExceptions();
 	}
 
-	// Job 26: play spends a heart, shows the loading group with a tip and an ad, and loads the round after 5 s.
+	// Play spends a heart, shows the loading group with a tip and an ad, and loads the round after 5 s.
 	[Fact]
 	public void PlaySpendsAHeartShowsATipThenLoadsTheRound()
 	{
@@ -220,7 +220,7 @@ public class SelectSkillTests : GameTest
 		AssertNoExceptions();
 	}
 
-	// Job 27: back refunds the equipped skills and returns to the ranking screen.
+	// Back refunds the equipped skills and returns to the ranking screen.
 	[Fact]
 	public void BackRefundsEquippedSkillsAndReturnsToRanking()
 	{
@@ -236,8 +236,8 @@ public class SelectSkillTests : GameTest
 		AssertNoExceptions();
 	}
 
-	// Job 28 (and the rule: a tip needs shown level 3 and a free point, shows once, is remembered): the first-time
-	// tips show one at a time, block the buttons until tapped, and stay done after a relaunch.
+	// The first-time tips show one at a time, block the buttons until tapped, and stay done after a relaunch (the
+	// rule: a tip needs shown level 3 and a free point, shows once, is remembered).
 	[Fact]
 	public void TutorialTipsShowOnceBlockButtonsAndAreRemembered()
 	{
@@ -314,7 +314,7 @@ public class SelectSkillTests : GameTest
 		AssertNoExceptions();
 	}
 
-	// Rule (issue 4 item 6): skill points = shown level / 5 + 1 + bonus (at most 5) - points used, and the points used
+	// Rule: skill points = shown level / 5 + 1 + bonus (at most 5) - points used, and the points used
 	// stay used after a relaunch.
 	[Fact]
 	public void SkillPointsCountLevelBonusAndUsedAcrossARelaunch()

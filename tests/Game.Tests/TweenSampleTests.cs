@@ -4,7 +4,7 @@ using Xunit;
 
 public class TweenSampleTests : GameTest
 {
-	// Job 39: the tween samples move, rock and link on an object that carries them.
+	// The tween samples move, rock and link on an object that carries them.
 	[Fact]
 	public void SamplesMoveRockAndOpenTheirLink()
 	{
