@@ -12,10 +12,8 @@ public class LAPSkillInfoBT : Button {
     protected override void Start()
     {
         base.Start();
-        bool checkPrice = false;
-        checkPrice = true;
 
-        if (this.slug == "skillPoint" && checkPrice)
+        if (this.slug == LAPPlayerInfo.SKILLPOINT)
         {
             this.transform.position = new Vector3(62.77f, this.transform.position.y, this.transform.position.z);
         }
