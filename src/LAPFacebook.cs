@@ -567,11 +567,7 @@ public class LAPFacebook : Singleton<LAPFacebook> {
 			return;
 		}
 		// One slot for each id, repeated ids once, so no slot is left null.
-		List<string> ids = idList.Distinct().ToList();
-		string[] userIdList = new string[ids.Count];
-		foreach(string id in ids) {
-			userIdList[ids.IndexOf(id)] = id;
-		}
+		string[] userIdList = idList.Distinct().ToArray();
 		Facebook.FacebookDelegate callback = delegate(FBResult r) {
 			Dictionary<string,bool> resultDict = FBUtil.getFbResultString(r.Text);
 			Debug.Log(resultDict);
